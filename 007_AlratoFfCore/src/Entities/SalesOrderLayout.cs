@@ -1,0 +1,6 @@
+namespace Alrato.Ff.Core.Entities
+{
+    public abstract class SalesOrderLayout : SalesDocumentLayout
+    {
+    }
+}

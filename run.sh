@@ -15,6 +15,14 @@ install() {
     apt-get update -qq
     DEBIAN_FRONTEND=noninteractive apt-get install -y -qq $missing >/dev/null
   fi
+  # FirebirdClient calls its client library "fbembed" from generated code, to which Mono applies
+  # only global dllmaps: map it to Debian's embedded-capable libfbclient in the user's Mono config.
+  if ! grep -qs 'dll="fbembed"' ~/.mono/config; then
+    mkdir -p ~/.mono
+    [ -s ~/.mono/config ] || echo '<configuration>' > ~/.mono/config
+    sed -i '/<\/configuration>/d' ~/.mono/config
+    printf '  <dllmap dll="fbembed" target="libfbclient.so.2" />\n</configuration>\n' >> ~/.mono/config
+  fi
 }
 
 build() {

@@ -1,6 +1,6 @@
 using System;
 using System.Windows.Forms;
-using DataObjects.NET.Session;
+using static DataObjects.NET.Session;
 using Alrato.Data.Exceptions;
 using Alrato.Ff.App.Logic.PluginModel;
 

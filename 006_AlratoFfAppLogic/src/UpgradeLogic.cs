@@ -11,7 +11,7 @@ using Alrato.Data.Exceptions;
 using Alrato.Ff.Core.Exceptions;
 using Alrato.Ff.Core.Services;
 using Alrato.LiveUpdate;
-using Alrato.Ff.Core.Settings;
+using static Alrato.Ff.Core.Settings;
 using Alrato.Ff.App.Logic.Shared;
 using Alrato.Ff.App.Logic.Exceptions;
 

@@ -6,7 +6,7 @@ using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 
-using DataObjects.NET.Session;
+using static DataObjects.NET.Session;
 using Alrato.Data;
 using Alrato.Data.Contexts;
 using Alrato.Data.Services;

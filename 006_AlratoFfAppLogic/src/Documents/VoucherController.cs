@@ -1,6 +1,6 @@
 using System;
 
-using DataObjects.NET.Session;
+using static DataObjects.NET.Session;
 using Alrato.Data;
 using Alrato.Data.Query;
 using Alrato.Data.Services;

@@ -2,7 +2,7 @@ using System;
 using System.Drawing.Printing;
 using System.Windows.Forms;
 using DataObjects.NET;
-using DataObjects.NET.Session;
+using static DataObjects.NET.Session;
 using Alrato.Common;
 using Alrato.Data;
 using Alrato.Data.Services;

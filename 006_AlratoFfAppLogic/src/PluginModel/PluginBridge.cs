@@ -14,7 +14,7 @@ using PerpetuumSoft.Reporting.DOM;
 using PerpetuumSoft.Reporting.Rendering;
 using Alrato.Ff.Core.Reporting;
 using Alrato.WinForms.Forms;
-using DataObjects.NET.Session;
+using static DataObjects.NET.Session;
 using System.Windows.Forms;
 using Alrato.Ff.Core.Entities;
 

@@ -6,7 +6,7 @@ using Alrato.Ff.App.Logic.Shared;
 using Alrato.Ff.Localization;
 using Alrato.Ff.Core.Services;
 using DataObjects.NET;
-using DataObjects.NET.Session;
+using static DataObjects.NET.Session;
 using Alrato.Common.Assertions;
 
 namespace Alrato.Ff.App.Logic.Settings

@@ -5,7 +5,7 @@ using Alrato.Ff.Core.Entities;
 using Alrato.Ff.Core.Exceptions;
 using Alrato.Ff.Core.Services;
 using Alrato.Ff.Localization;
-using DataObjects.NET.Session;
+using static DataObjects.NET.Session;
 
 namespace Alrato.Ff.App.Logic.Settings
 {

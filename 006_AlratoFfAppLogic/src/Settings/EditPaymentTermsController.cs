@@ -4,7 +4,7 @@ using Alrato.Ff.Core.Exceptions;
 using Alrato.Ff.Core.Services;
 using Alrato.Ff.Localization;
 using Alrato.Ff.Core.Reporting;
-using DataObjects.NET.Session;
+using static DataObjects.NET.Session;
 
 namespace Alrato.Ff.App.Logic.Settings
 {

@@ -5,7 +5,7 @@ namespace Alrato.Ff.App.Logic.Settings
 
     using DataObjects.NET.Remoting.Client.ActionModels;
     using DataObjects.NET.Remoting.Client.ListModels;
-    using DataObjects.NET.Session;
+    using static DataObjects.NET.Session;
 
     using Entities=Core.Entities;
     

@@ -4,7 +4,7 @@ namespace Alrato.Ff.App.Logic.Shared
     using System.Windows.Forms;
 
     using DataObjects.NET.Remoting.Client.ListModels;
-    using DataObjects.NET.Session;
+    using static DataObjects.NET.Session;
 
     using Alrato.Common.CommonService;
 

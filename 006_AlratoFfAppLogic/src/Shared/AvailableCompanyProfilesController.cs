@@ -3,7 +3,7 @@ namespace Alrato.Ff.App.Logic.Shared
     using System.Collections.Generic;
 
     using DataObjects.NET.Remoting.Client.ListModels;
-    using DataObjects.NET.Session;
+    using static DataObjects.NET.Session;
     using Alrato.Ff.Core.Entities;
     using Alrato.Ff.Core.Services;
     using Alrato.Common.CommonService;

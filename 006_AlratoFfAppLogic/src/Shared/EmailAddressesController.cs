@@ -2,7 +2,7 @@ namespace Alrato.Ff.App.Logic.Shared
 {
     using DataObjects.NET.Remoting.Client.ActionModels;
     using DataObjects.NET.Remoting.Client.ListModels;
-    using DataObjects.NET.Session;
+    using static DataObjects.NET.Session;
     using Entities = Core.Entities;
     using Alrato.Data.Entities;
     using Alrato.Data;

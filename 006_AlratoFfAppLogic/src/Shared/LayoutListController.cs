@@ -3,7 +3,7 @@ namespace Alrato.Ff.App.Logic.Shared
     using DataObjects.NET;
     using DataObjects.NET.Remoting.Client.ActionModels;
     using DataObjects.NET.Remoting.Client.ListModels;
-    using DataObjects.NET.Session;
+    using static DataObjects.NET.Session;
 
     using Core.Entities;
     using Alrato.Data.Entities;

@@ -4,7 +4,7 @@ using System.Data;
 using System.Drawing.Printing;
 using System.Windows.Forms;
 using DataObjects.NET;
-using DataObjects.NET.Session;
+using static DataObjects.NET.Session;
 using Alrato.Data;
 using Alrato.Ff.Core;
 using Alrato.Ff.Core.Entities;

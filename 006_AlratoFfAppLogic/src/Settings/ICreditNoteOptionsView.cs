@@ -1,0 +1,9 @@
+namespace Alrato.Ff.App.Logic.Settings
+{
+	/// <summary>
+	/// Default options of credit notes.
+	/// </summary>
+	public interface ICreditNoteOptionsView : IDocumentOptionsBaseView
+	{
+	}
+}

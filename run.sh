@@ -8,7 +8,7 @@ cd "$(dirname "$(readlink -f "$0")")"
 export MONO_IOMAP=all
 
 install() {
-  local pkgs="mono-complete xvfb xauth firebird3.0-server-core libfbclient2 firebird3.0-utils" missing=""
+  local pkgs="mono-complete xvfb xauth fonts-dejavu-core firebird3.0-server-core libfbclient2 firebird3.0-utils" missing=""
   for p in $pkgs; do dpkg -s "$p" >/dev/null 2>&1 || missing="$missing $p"; done
   if [ -n "$missing" ]; then
     echo "installing:$missing"
@@ -49,6 +49,10 @@ case "${1:-test}" in
   build) install; build ;;
   test) install; build; run_tests ;;
   start) shift; install; [ -f 003_AlratoFf/bin/Debug/Alrato.Ff.exe ] || build
+         # the stand-in for the vendor's web service (stubs/OnlineService), when it isn't running
+         if ! (exec 3<>/dev/tcp/127.0.0.1/8731) 2>/dev/null; then
+           mono stubs/OnlineService/bin/Debug/OnlineService.exe >/tmp/online-service.log 2>&1 &
+         fi
          exec mono 003_AlratoFf/bin/Debug/Alrato.Ff.exe "$@" ;;
   *) echo "usage: ./run.sh test | build | start [database]" >&2; exit 2 ;;
 esac

@@ -46,7 +46,7 @@ namespace Alrato.Ff.App.Logic {
 				foreach (var item in messageData) {
 					// Consider one message at a time and show it
 
-					CommonService.CustomerMessageData msg = item;
+					Alrato.Common.CommonService.CustomerMessageData msg = item;
 					FsAccount account1 = account;
 					// The callback runs when the dialog closes, so the account's timestamp only
 					// moves forward for messages that were closed without snoozing. A snoozed
@@ -67,7 +67,7 @@ namespace Alrato.Ff.App.Logic {
 					// The template lookup is only made when an order or invoice is open, because
 					// the && short-circuits.
 					shell.CanOrderLicense = (shell.HasOpenOrders || shell.HasUnpaidInvoices)
-						&& Server.GetAvailableLicenseTemplates(account.GetCredentials(), companyProfile.Number, CommonService.FsProduct.FastReportCSharp).Length > 0;
+						&& Server.GetAvailableLicenseTemplates(account.GetCredentials(), companyProfile.Number, Alrato.Common.CommonService.FsProduct.FastReportCSharp).Length > 0;
 
 					// Warnings are refreshed on the UI thread, and only for the first profile with
 					// unpaid invoices or open orders. The remaining profiles of this account are
@@ -159,7 +159,7 @@ namespace Alrato.Ff.App.Logic {
 					// All unpaid invoices of one company profile are merged into a single
 					// document, giving one print preview per profile.
 					if (invoices.Length>0) {
-						var reports = new List<Document>();
+						var reports = new List<PerpetuumSoft.Reporting.DOM.Document>();
 						foreach (var invoice in invoices) {
 							reports.Add(ReportingUtils.LoadFromString(invoice.Report));
 						}

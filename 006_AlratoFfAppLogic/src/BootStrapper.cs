@@ -7,6 +7,7 @@ using System.IO;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
+using Alrato.Common;
 using Alrato.Common.Exceptions;
 using Alrato.Ff.App.Api;
 using Alrato.Ff.App.Logic.Exceptions;
@@ -352,42 +353,42 @@ namespace Alrato.Ff.App.Logic
 		private static void SetEnumAliases()
 		{
 			// DocumentStatus
-			Settings.SetEnumAlias( DocumentStatus.NotSent, Properties.Resources.DocumentStatus_NotSent );
-			Settings.SetEnumAlias( DocumentStatus.Sent, Properties.Resources.DocumentStatus_Sent );
-			Settings.SetEnumAlias( DocumentStatus.Cancelled, Properties.Resources.DocumentStatus_Cancelled );
+			Alrato.Data.Settings.SetEnumAlias( Alrato.Ff.Core.Entities.DocumentStatus.Draft, Properties.Resources.DocumentStatus_NotSent );
+			Alrato.Data.Settings.SetEnumAlias( Alrato.Ff.Core.Entities.DocumentStatus.Sent, Properties.Resources.DocumentStatus_Sent );
+			Alrato.Data.Settings.SetEnumAlias( Alrato.Ff.Core.Entities.DocumentStatus.Cancelled, Properties.Resources.DocumentStatus_Cancelled );
 
 			// AccountEntryStatus
-			Settings.SetEnumAlias( AccountEntryStatus.Open, Properties.Resources.AccountEntryStatus_Open );
-			Settings.SetEnumAlias( AccountEntryStatus.Closed, Properties.Resources.AccountEntryStatus_Closed );
-			Settings.SetEnumAlias( AccountEntryStatus.Draft, Properties.Resources.AccountEntryStatus_Draft );
-			Settings.SetEnumAlias( AccountEntryStatus.Cancelled, Properties.Resources.AccountEntryStatus_Cancelled );
+			Alrato.Data.Settings.SetEnumAlias( AccountEntryStatus.Open, Properties.Resources.AccountEntryStatus_Open );
+			Alrato.Data.Settings.SetEnumAlias( AccountEntryStatus.Closed, Properties.Resources.AccountEntryStatus_Closed );
+			Alrato.Data.Settings.SetEnumAlias( AccountEntryStatus.Draft, Properties.Resources.AccountEntryStatus_Draft );
+			Alrato.Data.Settings.SetEnumAlias( AccountEntryStatus.Cancelled, Properties.Resources.AccountEntryStatus_Cancelled );
 
 			// VatMode
-			Settings.SetEnumAlias( VatMode.Gross, Properties.Resources.VatMode_Gross );
-			Settings.SetEnumAlias( VatMode.Net, Properties.Resources.VatMode_Net );
-			Settings.SetEnumAlias( VatMode.NoVat, Properties.Resources.VatMode_NoVat );
+			Alrato.Data.Settings.SetEnumAlias( Alrato.Ff.Core.Entities.VatMode.Gross, Properties.Resources.VatMode_Gross );
+			Alrato.Data.Settings.SetEnumAlias( Alrato.Ff.Core.Entities.VatMode.Net, Properties.Resources.VatMode_Net );
+			Alrato.Data.Settings.SetEnumAlias( Alrato.Ff.Core.Entities.VatMode.NoVat, Properties.Resources.VatMode_NoVat );
 
 			// RoundingMode
-			Settings.SetEnumAlias( RoundingMode.None, Strings.RoundingModeNone );
-			Settings.SetEnumAlias( RoundingMode.Full, Strings.RoundingModeFull );
-			Settings.SetEnumAlias( RoundingMode.Half, Strings.RoundingModeHalf );
-			Settings.SetEnumAlias( RoundingMode.FloorFull, Strings.RoundingModeFloorFull );
-			Settings.SetEnumAlias( RoundingMode.FloorHalf, Strings.RoundingModeFloorHalf );
-			Settings.SetEnumAlias( RoundingMode.CeilingFull, Strings.RoundingModeCeilingFull );
-			Settings.SetEnumAlias( RoundingMode.CeilingHalf, Strings.RoundingModeCeilingHalf );
+			Alrato.Data.Settings.SetEnumAlias( RoundingMode.None, Strings.RoundingModeNone );
+			Alrato.Data.Settings.SetEnumAlias( RoundingMode.Full, Strings.RoundingModeFull );
+			Alrato.Data.Settings.SetEnumAlias( RoundingMode.Half, Strings.RoundingModeHalf );
+			Alrato.Data.Settings.SetEnumAlias( RoundingMode.FloorFull, Strings.RoundingModeFloorFull );
+			Alrato.Data.Settings.SetEnumAlias( RoundingMode.FloorHalf, Strings.RoundingModeFloorHalf );
+			Alrato.Data.Settings.SetEnumAlias( RoundingMode.CeilingFull, Strings.RoundingModeCeilingFull );
+			Alrato.Data.Settings.SetEnumAlias( RoundingMode.CeilingHalf, Strings.RoundingModeCeilingHalf );
 
 			// LogoAlignment
-			Settings.SetEnumAlias( LogoAlignment.Hidden, Properties.Resources.LogoAlignment_Hidden );
-			Settings.SetEnumAlias( LogoAlignment.Left, Properties.Resources.LogoAlignment_Left );
-			Settings.SetEnumAlias( LogoAlignment.Center, Properties.Resources.LogoAlignment_Center );
-			Settings.SetEnumAlias( LogoAlignment.Right, Properties.Resources.LogoAlignment_Right );
+			Alrato.Data.Settings.SetEnumAlias( LogoAlignment.Hide, Properties.Resources.LogoAlignment_Hidden );
+			Alrato.Data.Settings.SetEnumAlias( LogoAlignment.Left, Properties.Resources.LogoAlignment_Left );
+			Alrato.Data.Settings.SetEnumAlias( LogoAlignment.Center, Properties.Resources.LogoAlignment_Center );
+			Alrato.Data.Settings.SetEnumAlias( LogoAlignment.Right, Properties.Resources.LogoAlignment_Right );
 
 			// QuotesStatus
-			Settings.SetEnumAlias( QuotesStatus.Cancelled, Strings.QuoteStatusCancelled );
-			Settings.SetEnumAlias( QuotesStatus.Draft, Strings.QuoteStatusDraft );
-			Settings.SetEnumAlias( QuotesStatus.Lost, Strings.QuoteStatusLost );
-			Settings.SetEnumAlias( QuotesStatus.Open, Strings.QuoteStatusOpen );
-			Settings.SetEnumAlias( QuotesStatus.Won, Strings.QuoteStatusWon );
+			Alrato.Data.Settings.SetEnumAlias( QuotesStatus.Cancelled, Strings.QuoteStatusCancelled );
+			Alrato.Data.Settings.SetEnumAlias( QuotesStatus.Draft, Strings.QuoteStatusDraft );
+			Alrato.Data.Settings.SetEnumAlias( QuotesStatus.Lost, Strings.QuoteStatusLost );
+			Alrato.Data.Settings.SetEnumAlias( QuotesStatus.Open, Strings.QuoteStatusOpen );
+			Alrato.Data.Settings.SetEnumAlias( QuotesStatus.Won, Strings.QuoteStatusWon );
 		}
 
 		public void Run()
@@ -484,18 +485,18 @@ namespace Alrato.Ff.App.Logic
 			//must be in english only!!!
 			IAction action = this.pluginBridge.Actions.RegisterNew( WellknownActionIds.ExportMenu );
 			action.Caption = "Export";
-			action.ActionType = ActionType.Menu;
-			action.SupportedContext = ApplicationContext.Any;
+			action.ActionType = ActionType.Folder;
+			action.SupportedContext = Alrato.Ff.App.Api.ApplicationContext.All;
 
 			action = this.pluginBridge.Actions.RegisterNew( WellknownActionIds.ImportMenu );
 			action.Caption = "Import";
-			action.ActionType = ActionType.Menu;
-			action.SupportedContext = ApplicationContext.Any;
+			action.ActionType = ActionType.Folder;
+			action.SupportedContext = Alrato.Ff.App.Api.ApplicationContext.All;
 
 			action = this.pluginBridge.Actions.RegisterNew( WellknownActionIds.ActionsMenu );
 			action.Caption = "Actions";
-			action.ActionType = ActionType.Menu;
-			action.SupportedContext = ApplicationContext.Any;
+			action.ActionType = ActionType.Folder;
+			action.SupportedContext = Alrato.Ff.App.Api.ApplicationContext.All;
 
 			string pluginFolder = Path.Combine( AppDomain.CurrentDomain.BaseDirectory, "Plugins" );
 			if( !Directory.Exists( pluginFolder ) )
@@ -772,7 +773,7 @@ namespace Alrato.Ff.App.Logic
 				msg = Properties.Resources.InvalidPrinterExceptionMessage;
 				icon = MessageBoxIcon.Warning;
 			}
-			else if( DataContext.DataConnection == null || !DataContext.DataConnection.HandleException( e.Exception, ref exit, ref msg ) )
+			else if( DataContext.DataConnection == null || !DataContext.DataConnection.HandleException( e.Exception, out exit, out msg ) )
 			{
 				IUnhandledExceptionView exceptionView;
 				IControlFormView window = this.CreateViewInWindow( out exceptionView, this );

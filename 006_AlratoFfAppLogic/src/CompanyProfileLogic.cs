@@ -1,7 +1,6 @@
 using System.Windows.Forms;
 using DataObjects.NET;
 using Alrato.Ff.Core.Entities;
-using Alrato.Ff.App.Logic.Setup;
 using Alrato.Ff.App.Logic.Properties;
 using Alrato.Ff.App.Logic.Shared;
 using Alrato.Ff.Core.Services;

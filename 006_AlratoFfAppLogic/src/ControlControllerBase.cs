@@ -7,11 +7,8 @@ using Alrato.Data.Exceptions;
 using Alrato.Ff.App.Logic.Properties;
 using Alrato.Ff.Core.Entities;
 using Alrato.Ff.Core.Services;
-using Alrato.Ff.Reports.Utils;
 using Infragistics.Excel;
 using System.Windows.Forms;
-using Alrato.WinForms.Forms;
-using Alrato.WinForms.Standard;
 
 namespace Alrato.Ff.App.Logic {
 	public class ControlControllerBase : ControllerBase {

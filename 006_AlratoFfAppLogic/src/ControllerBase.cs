@@ -7,8 +7,6 @@ using Alrato.Data.Exceptions;
 using Alrato.Ff.App.Logic.Properties;
 using Alrato.Ff.Core.Entities;
 using Alrato.Ff.Core.Services;
-using Alrato.Ff.Reports.Utils;
-using Alrato.WinForms.Forms;
 
 namespace Alrato.Ff.App.Logic {
 	public abstract class ControllerBase: IDisposable {

@@ -1,6 +1,7 @@
 using System;
 using System.Windows.Forms;
 using DataObjects.NET;
+using DataObject = DataObjects.NET.DataObject;
 using Alrato.Data;
 using Alrato.Ff.App.Logic.Exceptions;
 using Alrato.Ff.App.Logic.Properties;

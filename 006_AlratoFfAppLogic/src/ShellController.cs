@@ -12,8 +12,7 @@ using Alrato.Ff.App.Logic.Settings;
 using Alrato.Ff.App.Logic.Shared;
 using Alrato.Ff.Core;
 using Alrato.Ff.Core.Entities;
-using Alrato.Ff.Core.Entities.Accounting;
-using Alrato.Ff.App.Logic.Journals;
+using Alrato.Ff.App.Logic.Journal;
 using DataObjects.NET;
 
 namespace Alrato.Ff.App.Logic

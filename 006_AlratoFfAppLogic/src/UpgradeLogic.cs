@@ -13,6 +13,7 @@ using Alrato.Ff.Core.Services;
 using Alrato.LiveUpdate;
 using static Alrato.Ff.Core.Settings;
 using Alrato.Ff.App.Logic.Shared;
+using LinkClickedEventArgs = Alrato.Ff.App.Logic.Shared.LinkClickedEventArgs;
 using Alrato.Ff.App.Logic.Exceptions;
 
 namespace Alrato.Ff.App.Logic {
@@ -225,7 +226,7 @@ namespace Alrato.Ff.App.Logic {
 			}
 		}
 		
-		public void OnDoBackroundOnlineChecks(Session session) {
+		public void OnDoBackroundOnlineChecks(DataObjects.NET.Session session) {
 			try {
 				CheckForUpgrades();
 			} catch {}

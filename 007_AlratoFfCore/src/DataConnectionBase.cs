@@ -4,6 +4,7 @@ using System.IO;
 using System.Threading;
 using DataObjects.NET;
 using DataObjects.NET.Security;
+using Permissions = DataObjects.NET.Security.Permissions;
 using Alrato.Data;
 using Alrato.Data.Entities;
 using Alrato.Ff.Core.Entities;

@@ -1,4 +1,5 @@
 using Alrato.Common;
+using CommonService = Alrato.Common.CommonService;
 using Alrato.Ff.Core.Properties;
 
 namespace Alrato.Ff.Core

@@ -2,10 +2,10 @@ using System;
 using System.IO;
 using System.Text;
 using Alrato.Ff.Core;
-using FirebirdSql.Data.Firebird;
+using FirebirdSql.Data.FirebirdClient;
 using Alrato.Ff.Core.Exceptions;
 using System.Threading;
-using Alrato.Ff.Core.Utils;
+using Alrato.Data;
 
 namespace Alrato.Ff.Firebird
 {

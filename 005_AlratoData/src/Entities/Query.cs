@@ -17,7 +17,7 @@ namespace Alrato.Data.Entities
   /// validation events through the session's EventService.
   /// </summary>
   [NotVersionized]
-  public abstract class Query : DataObject, IQuery
+  public abstract class Query : DataObject, IQuery, IQueryConditionOwner
   {
     #region Cancel
     /// <summary>

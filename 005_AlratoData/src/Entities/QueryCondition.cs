@@ -145,7 +145,7 @@ namespace Alrato.Data.Entities
                 // fail a permission check. Without an owner the security service's query container
                 // is the parent.
                 using (CreateSecurityDisabler())
-                    return Owner != null ? (DataObject)Owner : Session.GetSecurityService().QueryContainer;
+                    return Owner != null ? (DataObject)Owner : ServiceShortcuts.GetSecurityService(Session).QueryContainer;
             }
         }
 

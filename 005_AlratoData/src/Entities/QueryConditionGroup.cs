@@ -12,7 +12,7 @@ namespace Alrato.Data.Entities
     /// <summary>
     /// A condition that holds child conditions combined by Mode, so groups can nest to any depth.
     /// </summary>
-    public abstract class QueryConditionGroup : QueryCondition, IQueryConditionGroup
+    public abstract class QueryConditionGroup : QueryCondition, IQueryConditionGroup, IQueryConditionOwner
     {
         /// <summary>
         /// Paired with QueryCondition.Owner, so adding a child sets its owner and the children are

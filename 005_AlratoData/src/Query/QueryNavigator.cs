@@ -11,6 +11,7 @@ using Alrato.Data.Utility;
 using DataObjects.NET.Aspects;
 using System.Windows.Forms;
 using Alrato.Common.Utility;
+using DataObject = DataObjects.NET.DataObject;
 
 namespace Alrato.Data.Query
 {

@@ -10,6 +10,7 @@ using DataObjects.NET.Attributes;
 using Alrato.Data.Exceptions;
 using Alrato.Data.Entities;
 using Alrato.Data.Services;
+using DataObject = DataObjects.NET.DataObject;
 
 namespace Alrato.Data.Services {
 	// Class:

@@ -11,13 +11,13 @@ namespace Alrato.Data.Services
     /// </summary>
     public class QueryConditionFactoryEventArgs : EventArgs
     {
-        private readonly IQueryConditionOwner owner;
+        private readonly Entities.IQueryConditionOwner owner;
         private readonly Session session;
         private readonly IQueryCondition template;
         private readonly Type type;
         private readonly object[] parameters;
 
-        public QueryConditionFactoryEventArgs(Session session, IQueryConditionOwner owner, IQueryCondition template)
+        public QueryConditionFactoryEventArgs(Session session, Entities.IQueryConditionOwner owner, IQueryCondition template)
         {
             this.owner = owner;
             this.session = session;
@@ -34,7 +34,7 @@ namespace Alrato.Data.Services
             this.parameters = parameters;
         }
 
-        public IQueryConditionOwner Owner
+        public Entities.IQueryConditionOwner Owner
         {
             get
             {
@@ -75,7 +75,7 @@ namespace Alrato.Data.Services
         /// Set by a handler to replace the default creation. If it stays null, the built-in mapping
         /// is used.
         /// </summary>
-        public QueryCondition NewCondition
+        public Entities.QueryCondition NewCondition
         {
             get;
             set;

@@ -153,7 +153,7 @@ namespace Alrato.Data.Services
                     }
                     query.DoCancelCheck();
                     // Objects the user may not read are dropped silently and are not counted.
-                    if (!resultObject.IsAllowed(Permissions.ReadPermission.Value))
+                    if (!resultObject.IsAllowed(DataObjects.NET.Security.Permissions.ReadPermission.Value))
                         continue;
 
                     bool valid = true;
@@ -311,7 +311,7 @@ namespace Alrato.Data.Services
         {
             if (o.Type != query.ObjectType && !o.Type.IsDescendantOf(query.ObjectType))
                 return false;
-            if (!o.IsAllowed(Permissions.ReadPermission.Value))
+            if (!o.IsAllowed(DataObjects.NET.Security.Permissions.ReadPermission.Value))
                 return false;
             foreach (IQueryCondition condition in query.Conditions)
             {
@@ -345,7 +345,7 @@ namespace Alrato.Data.Services
         /// Subscribers may supply the new condition. Otherwise the template's interface picks the
         /// concrete type. An unknown template returns null.
         /// </summary>
-        public virtual QueryCondition CreateQueryCondition(IQueryConditionOwner owner, IQueryCondition template)
+        public virtual Entities.QueryCondition CreateQueryCondition(Entities.IQueryConditionOwner owner, IQueryCondition template)
         {
             if (createNew != null)
             {
@@ -355,16 +355,16 @@ namespace Alrato.Data.Services
                     return e.NewCondition;
             }
             if (template is IQueryFieldCondition)
-                return Session.CreateObject<QueryFieldCondition>(owner, template);
+                return Session.CreateObject<Entities.QueryFieldCondition>(owner, template);
             if (template is IQueryOQLCondition)
-                return Session.CreateObject<QueryOQLCondition>(owner, template);
+                return Session.CreateObject<Entities.QueryOQLCondition>(owner, template);
             if (template is IQueryConditionGroup)
-                return Session.CreateObject<QueryConditionGroup>(owner, template);
+                return Session.CreateObject<Entities.QueryConditionGroup>(owner, template);
             return null;
         }
 
         [Transactional(TransactionMode.Leave)]
-        public virtual T CreateQueryCondition<T>(IQueryConditionOwner owner, params object[] conditionParameters)
+        public virtual T CreateQueryCondition<T>(Entities.IQueryConditionOwner owner, params object[] conditionParameters)
             where T : class, IQueryCondition
         {
             // Condition creation runs in a required transaction. It commits on success and rolls
@@ -391,11 +391,11 @@ namespace Alrato.Data.Services
                 // Only the exact interface types map. Passing a concrete class or any other type
                 // returns null.
                 if (t == typeof(IQueryFieldCondition))
-                    return Session.CreateObject<QueryFieldCondition>(parameters) as T;
+                    return Session.CreateObject<Entities.QueryFieldCondition>(parameters) as T;
                 if (t == typeof(IQueryOQLCondition))
-                    return Session.CreateObject<QueryOQLCondition>(parameters) as T;
+                    return Session.CreateObject<Entities.QueryOQLCondition>(parameters) as T;
                 if (t == typeof(IQueryConditionGroup))
-                    return Session.CreateObject<QueryConditionGroup>(parameters) as T;
+                    return Session.CreateObject<Entities.QueryConditionGroup>(parameters) as T;
                 return null;
             }
             catch (Exception ex)

@@ -20,7 +20,7 @@ namespace Alrato.Ff.App.Logic.Documents
             : base(view)
         {
         	// The layout is set on the view during construction, before any load.
-        	view.SetDocumentLayoutType(DocumentLayoutTypes.Type4);
+        	view.SetDocumentLayoutType(DocumentLayoutTypes.CreditNoteLayouts);
         }
 
         public override Type ObjectType
@@ -35,7 +35,7 @@ namespace Alrato.Ff.App.Logic.Documents
 
         public override NumberSeriesType NumberSeriesUsage
         {
-            get { return NumberSeriesType.CreditNotes; }
+            get { return NumberSeriesType.CreditNote; }
         }
 
         protected override ApplicationContext CurrentApplicationContext

@@ -15,7 +15,7 @@ namespace Alrato.Ff.App.Logic.Documents
     {
         public DeliveryNoteController(IDeliveryNoteView view) : base(view)
         {
-            view.SetDocumentLayoutType(DocumentLayoutTypes.DeliveryNote);
+            view.SetDocumentLayoutType(DocumentLayoutTypes.DeliveryNoteLayouts);
         }
 
         public new IDeliveryNoteView View
@@ -42,7 +42,7 @@ namespace Alrato.Ff.App.Logic.Documents
 
         protected override ApplicationContext CurrentApplicationContext
         {
-            get { return ApplicationContext.DeliveryNotes; }
+            get { return ApplicationContext.DeliveryNote; }
         }
 
         public override void OnToolClick(string key)

@@ -8,7 +8,6 @@ using System.Windows.Forms;
 
 using static DataObjects.NET.Session;
 using Alrato.Data;
-using Alrato.Data.Contexts;
 using Alrato.Data.Services;
 using Alrato.Ff.App.Api;
 using Alrato.Ff.App.Logic.PluginModel;
@@ -17,7 +16,6 @@ using Alrato.Ff.App.Logic.Shared;
 using Alrato.Ff.Core;
 using Alrato.Ff.Core.Entities;
 using Alrato.Ff.Core.Exceptions;
-using Alrato.Common.Utils;
 using Alrato.Ff.Core.Reporting;
 using Alrato.Ff.Core.Services;
 using Alrato.Ff.Localization;
@@ -83,7 +81,7 @@ namespace Alrato.Ff.App.Logic.Documents
 			var document = (Document) obj;
 			View.Messages.LoadDocument(document);
 			// A null object shows Draft status and is treated as locked, so nothing can be edited.
-			View.SetStatus(obj == null ? DocumentStatus.Draft : document.Status);
+			View.SetStatus(obj == null ? Alrato.Ff.Core.Entities.DocumentStatus.Draft : document.Status);
 			View.SetNumber(obj == null ? default(int?) : document.Number);
 			View.SetLocked(document == null || document.IsLocked);
 			LoadAddress();
@@ -216,7 +214,7 @@ namespace Alrato.Ff.App.Logic.Documents
                                     Strings.KeepDocumentAsDraftHeader, MessageBoxButtons.YesNo, MessageBoxIcon.Warning, MessageBoxDefaultButton.Button1);
 		        if (dr == DialogResult.No)
 		        {
-		            SelectedObject.SetStatus(DocumentStatus.Ok);
+		            SelectedObject.SetStatus(Alrato.Ff.Core.Entities.DocumentStatus.Sent);
 		        }
 
 		        MessageBox.Show(View, Resources.SendEmailSuccess, ShellController.View.Text, MessageBoxButtons.OK,
@@ -262,13 +260,13 @@ namespace Alrato.Ff.App.Logic.Documents
 		/// </summary>
 		private static void SetStatusToSent(Document document)
 		{
-			if (document.Status == DocumentStatus.Draft)
+			if (document.Status == Alrato.Ff.Core.Entities.DocumentStatus.Draft)
 			{
 				var dr = MessageBox.Show(Strings.KeepDocumentAsDraftMessage,
                                     Strings.KeepDocumentAsDraftHeader, MessageBoxButtons.YesNo, MessageBoxIcon.Warning, MessageBoxDefaultButton.Button1);
 				if (dr == DialogResult.No)
 				{
-                    document.SetStatus(DocumentStatus.Ok);
+                    document.SetStatus(Alrato.Ff.Core.Entities.DocumentStatus.Sent);
 				}
 			}
 		}
@@ -290,7 +288,7 @@ namespace Alrato.Ff.App.Logic.Documents
 			LoadAddress();
 		}
 
-		public void SetStatus(DocumentStatus status)
+		public void SetStatus(Alrato.Ff.Core.Entities.DocumentStatus status)
 		{
 			Document document = SelectedObject;
 			if (document != null && status != document.Status)
@@ -322,7 +320,7 @@ namespace Alrato.Ff.App.Logic.Documents
 				return string.Format(Resources.DocumentLockedBecuaseOfClosingEntry, SelectedObject, accountEntry.ClosingEntry);
 			}
 
-			return string.Format(Resources.DocumentLockedBecauseOfStatus, SelectedObject, Settings.GetEnumAlias(SelectedObject.Status), Settings.GetEnumAlias(DocumentStatus.Draft));
+			return string.Format(Resources.DocumentLockedBecauseOfStatus, SelectedObject, Alrato.Data.Settings.GetEnumAlias(SelectedObject.Status), Alrato.Data.Settings.GetEnumAlias(Alrato.Ff.Core.Entities.DocumentStatus.Draft));
 		}
 
 		public void GotoNumber(int number)

@@ -3,7 +3,7 @@ using Alrato.Data;
 using Alrato.Data.Services;
 using Alrato.Ff.App.Logic.Properties;
 using Alrato.Ff.Core.Entities;
-using DisposingHelper=Alrato.Ff.Core.DisposingHelper;
+using DisposingHelper=Alrato.Ff.App.Logic.DisposingHelper;
 
 namespace Alrato.Ff.App.Logic.Documents
 {
@@ -72,7 +72,7 @@ namespace Alrato.Ff.App.Logic.Documents
             decimal cost = 0;
             decimal salesCost = 0;
             int count = 0;
-            foreach (var item in document.Items)
+            foreach (SalesItem item in document.Items)
             {             
                 // Items without a unit cost are left out of both sums. Cost and markup then
                 // compare like with like, and the caption shows "count of total" items.

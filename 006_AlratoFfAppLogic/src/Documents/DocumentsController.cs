@@ -1,6 +1,5 @@
 using DataObjects.NET;
 using Alrato.Ff.App.Api;
-using Alrato.Ff.App.Api.UI;
 using Alrato.Ff.Core.Entities;
 
 namespace Alrato.Ff.App.Logic.Documents

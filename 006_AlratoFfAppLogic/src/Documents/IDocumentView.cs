@@ -16,7 +16,7 @@ namespace Alrato.Ff.App.Logic.Documents
 		/// IVoucherView still gets the base member.
 		/// </summary>
 		new DocumentController Controller { get; }
-		void SetStatus(DocumentStatus status);
+		void SetStatus(Alrato.Ff.Core.Entities.DocumentStatus status);
 		void SetNumber(int? number);
 		void SetLocked(bool isLocked);
 		/// <summary>

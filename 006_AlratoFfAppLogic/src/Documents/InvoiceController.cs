@@ -21,7 +21,7 @@ namespace Alrato.Ff.App.Logic.Documents
         {
             // The layout type is set once here, so every invoice opened through this controller
             // uses the invoice print layout.
-            view.SetDocumentLayoutType(DocumentLayoutTypes.Invoice);
+            view.SetDocumentLayoutType(DocumentLayoutTypes.InvoiceLayouts);
         }
 
         /// <summary>
@@ -152,7 +152,7 @@ namespace Alrato.Ff.App.Logic.Documents
         /// </summary>
         protected override ApplicationContext CurrentApplicationContext
         {
-            get { return ApplicationContext.Sales; }
+            get { return ApplicationContext.Invoice; }
         }
 
         #region SELECTIONS BY USER

@@ -4,7 +4,6 @@ using DataObjects.NET;
 using Alrato.Data;
 using Alrato.Data.Services;
 using Alrato.Ff.App.Api;
-using Alrato.Ff.App.Api.UI;
 using Alrato.Ff.App.Logic.Products;
 using Alrato.Ff.Core.Entities;
 
@@ -191,7 +190,7 @@ namespace Alrato.Ff.App.Logic.Documents
             if (currentDocument != null)
             {
                 PriceList priceList;
-                VatMode vatMode;
+                Alrato.Ff.Core.Entities.VatMode vatMode;
                 // Default zone comes from the company profile; only sales documents carry their
                 // own zone.
                 VatZone vatZone = currentDocument.CompanyProfile.SalesDocumentOptions.VatZoneResolved;

@@ -20,7 +20,7 @@ namespace Alrato.Ff.App.Logic.Documents
             : base(view)
         {
             // The layout type is set once here, so quotes use the quote print layout.
-            view.SetDocumentLayoutType(DocumentLayoutTypes.Quote);
+            view.SetDocumentLayoutType(DocumentLayoutTypes.QuoteLayouts);
         }
 
         /// <summary>
@@ -42,9 +42,9 @@ namespace Alrato.Ff.App.Logic.Documents
         /// <summary>
         /// Gets the application context for this controller.
         /// </summary>
-        protected override ApplicationContext CurrentApplicationContext
+        protected override Alrato.Ff.App.Api.ApplicationContext CurrentApplicationContext
         {
-            get { return ApplicationContext.Quote; }
+            get { return Alrato.Ff.App.Api.ApplicationContext.Quote; }
         }
 
         /// <summary>

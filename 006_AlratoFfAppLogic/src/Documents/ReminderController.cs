@@ -18,7 +18,7 @@ namespace Alrato.Ff.App.Logic.Documents
     {
         public ReminderController(IReminderView view) : base(view)
         {
-            view.SetDocumentLayoutType(DocumentLayoutTypes.Reminder);
+            view.SetDocumentLayoutType(DocumentLayoutTypes.ReminderLayouts);
         }
 
         public new IReminderView View
@@ -30,7 +30,7 @@ namespace Alrato.Ff.App.Logic.Documents
         {
             get { return typeof (Reminder); }
         }
-        protected override void OnLoadObject(DataObject obj)
+        protected override void OnLoadObject(DataObjects.NET.DataObject obj)
         {
             Reminder reminder = (Reminder)obj;
             // Items are loaded before the base call, including when the reminder is null.
@@ -56,15 +56,15 @@ namespace Alrato.Ff.App.Logic.Documents
             get { return NumberSeriesType.Reminder; }
         }
 
-        protected override ApplicationContext CurrentApplicationContext
+        protected override Alrato.Ff.App.Api.ApplicationContext CurrentApplicationContext
         {
-            get { return ApplicationContext.Reminders; }
+            get { return Alrato.Ff.App.Api.ApplicationContext.Reminder; }
         }
 
         /// <summary>
         /// Always returns null; on OK the user is sent to account entries instead.
         /// </summary>
-        public override DataObject CreateObject()
+        public override DataObjects.NET.DataObject CreateObject()
         {
             if (
                 MessageBox.Show(View, Resources.CreateReminderText, Resources.CreateReminderCaption,

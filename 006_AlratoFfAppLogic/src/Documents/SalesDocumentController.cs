@@ -1,9 +1,6 @@
 using System;
 
 using Alrato.Data;
-using Alrato.Common.UI;
-using Alrato.Ff.App.Logic.Shared.EntryAccount;
-using Alrato.Ff.App.Logic.Shared.EntryAccount.Summary;
 using Alrato.Ff.Core;
 using Alrato.Ff.Core.Entities;
 

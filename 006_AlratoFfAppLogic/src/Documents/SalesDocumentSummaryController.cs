@@ -58,7 +58,7 @@ namespace Alrato.Ff.App.Logic.Documents
             View.SetCurrencyFormat(document.Currency.FormatString, document.Currency.EditMask);
 
             // update the view, show breakdown for net priced by default
-            if (currentDocument.VatMode == VatMode.Net)
+            if (currentDocument.VatMode == Alrato.Ff.Core.Entities.VatMode.Net)
             {
                 // Net mode shows the full breakdown from net before discount through VAT to the
                 // gross total.
@@ -69,7 +69,7 @@ namespace Alrato.Ff.App.Logic.Documents
                     currentDocument.VatTotal, 
                     currentDocument.GrossTotal);
             }
-            else if (currentDocument.VatMode == VatMode.Gross)
+            else if (currentDocument.VatMode == Alrato.Ff.Core.Entities.VatMode.Gross)
             {
                 View.ShowGross(
                     document.GrossTotalBeforeDiscount, 

@@ -1,7 +1,7 @@
 using System;
 using Alrato.Data;
 using Alrato.Data.Services;
-using DisposingHelper=Alrato.Ff.Core.DisposingHelper;
+using DisposingHelper=Alrato.Ff.App.Logic.DisposingHelper;
 using Alrato.Ff.Core.Entities;
 using Infragistics.Win.FormattedLinkLabel;
 

@@ -43,7 +43,7 @@ namespace Alrato.Ff.App.Logic.Documents
             // A non-sales document here fails the cast; null stays null and resets the VAT mode to
             // None.
             SalesDocument salesDocument = (SalesDocument) itemsDocument;
-            View.SetVatMode(salesDocument == null ? VatMode.None : salesDocument.VatMode);
+            View.SetVatMode(salesDocument == null ? VatMode.NoVat : salesDocument.VatMode);
             if (salesDocument != null)
             {
                 VatZone zone = salesDocument.VatZone;

@@ -18,7 +18,7 @@ namespace Alrato.Ff.App.Logic.Documents
             : base(view)
         {
             // The layout type is set once here, so sales orders use the sales order print layout.
-            view.SetDocumentLayoutType(DocumentLayoutTypes.SalesOrder);
+            view.SetDocumentLayoutType(DocumentLayoutTypes.SalesOrderLayouts);
         }
 
         /// <summary>
@@ -42,7 +42,7 @@ namespace Alrato.Ff.App.Logic.Documents
         /// </summary>
         protected override ApplicationContext CurrentApplicationContext
         {
-            get { return ApplicationContext.Order; }
+            get { return ApplicationContext.SalesOrder; }
         }
 
         /// <summary>

@@ -9,10 +9,8 @@ using Alrato.Ff.App.Logic.Properties;
 
 using Alrato.Ff.Core.Services;
 
-using Alrato.Ff.Api.Services;
 using Alrato.Ff.Core.Entities;
 using Alrato.Ff.Core.Reporting;
-using Alrato.Ff.Api;
 using Alrato.Data;
 
 using DataObjects.NET;
@@ -25,7 +23,7 @@ namespace Alrato.Ff.App.Logic.Journal
         {
 			from = null;
 			View.From = null;
-			entryStatusFilter = AccountEntryStatus.Opened;
+			entryStatusFilter = AccountEntryStatus.Open;
         }
 
 		public new IAccountEntriesView View
@@ -242,7 +240,7 @@ namespace Alrato.Ff.App.Logic.Journal
 					row.Cells[coIndex++].Value = entry is Invoice || entry is Reminder ? entry.GetType().GetProperty("DateDue").GetValue(entry, null) : null;
 					Alrato.Ff.Core.Entities.Document document = entry as Alrato.Ff.Core.Entities.Document;
 					// Only documents have a status; other entries leave the cell empty.
-					row.Cells[coIndex++].Value = document == null ? (object)null : Settings.GetEnumAlias(document.Status);
+					row.Cells[coIndex++].Value = document == null ? (object)null : Alrato.Data.Settings.GetEnumAlias(document.Status);
 
 					Customer vouchercustomer = entry.Customer;
 					row.Cells[coIndex++].Value = vouchercustomer == null ? (object)null : vouchercustomer.Number;

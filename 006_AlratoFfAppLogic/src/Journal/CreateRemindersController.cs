@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Alrato.Ff.Api;
 using Alrato.Ff.Core.Entities;
-using Alrato.Ff.Api.Services;
 using Alrato.Ff.Core.Services;
 
 namespace Alrato.Ff.App.Logic.Journal

@@ -10,7 +10,6 @@ using DataObjects.NET;
 using Alrato.Data;
 using Alrato.WinForms;
 using Infragistics.Excel;
-using Alrato.Ff.Core.Queries;
 
 namespace Alrato.Ff.App.Logic.Journal
 {
@@ -128,9 +127,9 @@ namespace Alrato.Ff.App.Logic.Journal
       {
         // Only New documents move to Printed; documents already in any other status are left as
         // they are, so reprinting never changes them.
-        if (document.Status == Alrato.Ff.Core.Entities.DocumentStatus.New)
+        if (document.Status == Alrato.Ff.Core.Entities.DocumentStatus.Draft)
         {
-          document.SetStatus(Alrato.Ff.Core.Entities.DocumentStatus.Printed);
+          document.SetStatus(Alrato.Ff.Core.Entities.DocumentStatus.Sent);
         }
       }
     }
@@ -193,7 +192,7 @@ namespace Alrato.Ff.App.Logic.Journal
             row.Cells[cn++].Value = document.Date;
             row.Cells[cn++].Value = document.VoucherType;
             row.Cells[cn++].Value = document.Number;
-            row.Cells[cn++].Value = Settings.GetEnumAlias(document.Status);
+            row.Cells[cn++].Value = Alrato.Data.Settings.GetEnumAlias(document.Status);
             var customer = document.Customer;
             row.Cells[cn++].Value = customer == null ? (object)null : customer.Number;
             row.Cells[cn++].Value = customer == null ? (object)null : customer.Name;

@@ -9,7 +9,7 @@ using Alrato.Data.Services;
 using Alrato.Ff.Core.Entities;
 using Infragistics.Excel;
 using PerpetuumSoft.Reporting.DOM;
-using DisposingHelper=Alrato.Ff.Core.DisposingHelper;
+using DisposingHelper=Alrato.Ff.App.Logic.DisposingHelper;
 using Alrato.Ff.Core.Reporting;
 using Alrato.WinForms;
 using Alrato.Ff.App.Logic.Properties;

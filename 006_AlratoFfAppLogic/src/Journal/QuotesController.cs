@@ -9,11 +9,9 @@ using Alrato.Ff.App.Logic.Properties;
 
 using Alrato.Ff.Core.Services;
 
-using Alrato.Ff.Api.Services;
 using Alrato.Ff.App.Logic.Shared;
 using Alrato.Ff.Core.Entities;
 using Alrato.Ff.Core.Reporting;
-using Alrato.Ff.Api;
 using Alrato.Data;
 
 using DataObjects.NET;
@@ -28,7 +26,7 @@ namespace Alrato.Ff.App.Logic.Journal
 			// a start date; only Pending quotes show at first.
 			from = null;
 			View.From = null;
-			entryStatusFilter = QuotesStatus.Pending;
+			entryStatusFilter = QuotesStatus.Open;
 		}
 
 		public new IQuotesView View
@@ -119,7 +117,7 @@ namespace Alrato.Ff.App.Logic.Journal
 					row.Cells[coIndex++].Value = entry.Date;
 					row.Cells[coIndex++].Value = entry.VoucherType;
 					row.Cells[coIndex++].Value = entry.Number;
-					row.Cells[coIndex++].Value = Settings.GetEnumAlias(entry.Status);
+					row.Cells[coIndex++].Value = Alrato.Data.Settings.GetEnumAlias(entry.Status);
 
 					Customer vouchercustomer = entry.Customer;
 					row.Cells[coIndex++].Value = vouchercustomer == null ? (object)null : vouchercustomer.Number;
@@ -213,8 +211,8 @@ namespace Alrato.Ff.App.Logic.Journal
 			{
 				// Only Created documents move to Printed; reprinting never moves a later status
 				// back.
-				if (document.Status == DocumentStatus.Created)
-					document.SetStatus(DocumentStatus.Printed);
+				if (document.Status == DocumentStatus.Draft)
+					document.SetStatus(DocumentStatus.Sent);
 			}
 		}
 

@@ -3,8 +3,7 @@ using System.Collections.Generic;
 
 using Alrato.Data;
 
-using Alrato.Ff.App.Api.Logic.Journal;
-using Alrato.Ff.Api.Services;
+using Alrato.Ff.App.Logic.Journal;
 using Alrato.Ff.Core.Entities;
 using Alrato.Ff.Core.Services;
 using DataObjects.NET;

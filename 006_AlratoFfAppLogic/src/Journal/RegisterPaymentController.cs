@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using DataObjects.NET;
 using Alrato.Data;
-using Alrato.Ff.App.Api.UI;
 using Alrato.Ff.Core.Entities;
 using Alrato.Ff.Core.Services;
 using Alrato.Ff.Localization;

@@ -1,7 +1,6 @@
 using DataObjects.NET;
 using Alrato.Data;
 using Alrato.Ff.Core.Entities;
-using Alrato.Ff.Core.Queries;
 using Alrato.Ff.Core.Services;
 using Alrato.Ff.App.Logic.Properties;
 using Alrato.WinForms;
@@ -91,7 +90,7 @@ namespace Alrato.Ff.App.Logic.Journal
           row.Cells[cn++].Value = turnoverEntry.Date;
           row.Cells[cn++].Value = turnoverEntry.VoucherType;
           row.Cells[cn++].Value = turnoverEntry.Number;
-          row.Cells[cn++].Value = Settings.GetEnumAlias(turnoverEntry.Status);
+          row.Cells[cn++].Value = Alrato.Data.Settings.GetEnumAlias(turnoverEntry.Status);
           var customer = turnoverEntry.Customer;
           row.Cells[cn++].Value = customer == null ? (object)null : customer.Number;
           row.Cells[cn++].Value = customer == null ? (object)null : customer.Name;

@@ -4,7 +4,6 @@ using System.Linq;
 using DataObjects.NET;
 using Alrato.Ff.App.Api;
 using Alrato.Ff.Core.Entities;
-using Alrato.Ff.Core.Queries;
 using Alrato.Ff.App.Logic;
 using DocumentStatus = Alrato.Ff.App.Api.DocumentStatus;
 using VatMode = Alrato.Ff.App.Api.VatMode;
@@ -204,7 +203,7 @@ namespace Alrato.Ff.App.Logic.PluginModel
       set { Source.CustomerReference = value; }
     }
     public IAddress Address { get { return Context.Get<AddressWrapper>(Source.Address); } }
-    public DocumentStatus Status { get { return Source.Status; } }
+    public DocumentStatus Status { get { return (DocumentStatus)Source.Status; } }
   }
 
   public class ItemsDocumentWrapper : DocumentWrapper, IItemsDocument
@@ -310,6 +309,6 @@ namespace Alrato.Ff.App.Logic.PluginModel
       set { Source.Discount = value; }
     }
     public IVatZone VatZone { get { return Context.Get<VatZoneWrapper>(Source.VatZone); } }
-    public VatMode VatMode { get { return Source.VatMode; } }
+    public VatMode VatMode { get { return (VatMode)Source.VatMode; } }
   }
 }

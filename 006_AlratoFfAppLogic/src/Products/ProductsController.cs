@@ -40,7 +40,7 @@ namespace Alrato.Ff.App.Logic.Products
             EventService.AfterChanges += EventService_OnAfterChanges;
         }
 
-        private static void EventService_OnAfterChanges(BatchEventsArgs e)
+        private static void EventService_OnAfterChanges(Alrato.Data.BatchEventsArgs e)
         {
             // Nothing to do when no products view is alive.
             if (UnitChanged == null)
@@ -49,7 +49,7 @@ namespace Alrato.Ff.App.Logic.Products
             }
 
             // unit changed
-            foreach (ChangeEventArgs args in e.Events)
+            foreach (Alrato.Data.ChangeEventArgs args in e.Events)
             {
                 // UnitChanged is raised once for each matching Unit event, so one batch with
                 // several unit changes reloads the units several times.
@@ -381,7 +381,7 @@ namespace Alrato.Ff.App.Logic.Products
 
                        // The export uses the same query as the grid, so the current search filter
                        // also applies to the file.
-                       foreach (Product product in Session.CreateQuery(GetQueryString()).Execute(QueryOptions.EvaluateAll))
+                       foreach (Product product in Session.CreateQuery(GetQueryString()).Execute(DataObjects.NET.QueryOptions.EvaluateAll))
                        {
                            row++;
                            cell = 0;

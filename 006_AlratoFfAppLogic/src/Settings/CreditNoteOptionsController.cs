@@ -75,17 +75,17 @@ namespace Alrato.Ff.App.Logic.Settings
     protected override void OnLoadCompanyProfile(CompanyProfile companyProfile)
     {
       base.OnLoadCompanyProfile(companyProfile);
-      View.LoadLayouts(companyProfile, DocumentLayoutTypes.CreditNote);
+      View.LoadLayouts(companyProfile, DocumentLayoutTypes.CreditNoteLayouts);
       // Binds to the customer's credit note options when a customer is set, otherwise to the
       // company's.
-      View.SetDataBinding(Customer==null ? (object) companyProfile.CreditNoteOptions : Customer.CreditNoteOptions);
+      View.SetDataBinding(Customer==null ? (DocumentOptionsBase) companyProfile.CreditNoteOptions : Customer.CreditNoteOptions);
     }
 
     protected override void OnCustomerSet()
     {
       // Clearing Customer unbinds the view instead of falling back to company options; a later
       // profile load rebinds them.
-      View.SetDataBinding(Customer==null ? null : (object) Customer.CreditNoteOptions);
+      View.SetDataBinding(Customer==null ? null : (DocumentOptionsBase) Customer.CreditNoteOptions);
     }
   }
 }

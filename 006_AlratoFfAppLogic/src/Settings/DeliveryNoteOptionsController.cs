@@ -22,15 +22,15 @@ namespace Alrato.Ff.App.Logic.Settings
     protected override void OnLoadCompanyProfile(CompanyProfile companyProfile)
     {
       base.OnLoadCompanyProfile(companyProfile);
-      View.LoadLayouts(companyProfile, DocumentLayoutTypes.DeliveryNote);
+      View.LoadLayouts(companyProfile, DocumentLayoutTypes.DeliveryNoteLayouts);
       // Same customer-or-company choice as the other document option controllers.
-      View.SetDataBinding(Customer==null ? (object) companyProfile.DeliveryNoteOptions : Customer.DeliveryNoteOptions);
+      View.SetDataBinding(Customer==null ? (DocumentOptionsBase) companyProfile.DeliveryNoteOptions : Customer.DeliveryNoteOptions);
     }
 
     protected override void OnCustomerSet()
     {
       // A null Customer unbinds the view until the next profile load.
-      View.SetDataBinding(Customer==null ? null : (object) Customer.DeliveryNoteOptions);
+      View.SetDataBinding(Customer==null ? null : (DocumentOptionsBase) Customer.DeliveryNoteOptions);
     }
   }
 }

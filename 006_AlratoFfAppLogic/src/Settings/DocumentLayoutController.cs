@@ -7,7 +7,6 @@ using Alrato.Ff.Localization;
 using Alrato.Ff.Core.Services;
 using DataObjects.NET;
 using static DataObjects.NET.Session;
-using Alrato.Common.Assertions;
 
 namespace Alrato.Ff.App.Logic.Settings
 {

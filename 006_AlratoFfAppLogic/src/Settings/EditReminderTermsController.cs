@@ -37,7 +37,7 @@ namespace Alrato.Ff.App.Logic.Settings
     protected override void OnLoadCompanyProfile(CompanyProfile companyProfile)
     {
       View.LoadCompanyProfileData(companyProfile);
-      View.LoadDocumentLayouts(companyProfile, DocumentLayoutTypes.ReminderNote);
+      View.LoadDocumentLayouts(companyProfile, DocumentLayoutTypes.ReminderLayouts);
       Currency cur = companyProfile.BaseCurrency;
       // Amount fields follow the company base currency's format and edit masks.
       View.SetCurrencyFormat(cur.FormatString, cur.EditMask, cur.EditMaskDetailed);

@@ -95,10 +95,10 @@ namespace Alrato.Ff.App.Logic.Settings
         case NumberSeriesType.Payment:
           View.SetDefaultNumberSeries(cp.PaymentNumberSeries);
           break;
-        case NumberSeriesType.ReminderNote:
+        case NumberSeriesType.Reminder:
           View.SetDefaultNumberSeries(cp.DefaultReminderTerms.NumberSeries);
           break;
-        case NumberSeriesType.InvoiceCorrection:
+        case NumberSeriesType.Correction:
           View.SetDefaultNumberSeries(cp.CorrectionNumberSeries);
           break;
         case NumberSeriesType.CashDiscount:
@@ -136,13 +136,13 @@ namespace Alrato.Ff.App.Logic.Settings
         case NumberSeriesType.Customer:
           cp.CustomerNumberSeries = numberSeries;
           break;
-        case NumberSeriesType.ReminderNote:
+        case NumberSeriesType.Reminder:
           cp.DefaultReminderTerms.NumberSeries = numberSeries;
           break;
         case NumberSeriesType.Payment:
           cp.PaymentNumberSeries = numberSeries;
           break;
-        case NumberSeriesType.InvoiceCorrection:
+        case NumberSeriesType.Correction:
           cp.CorrectionNumberSeries = numberSeries;
           break;
         case NumberSeriesType.CashDiscount:

@@ -31,13 +31,13 @@ namespace Alrato.Ff.App.Logic.Settings
     {
       base.OnLoadCompanyProfile(companyProfile);
       View.LoadPaymentTerms(companyProfile.PaymentTerms);
-      View.LoadLayouts(companyProfile, DocumentLayoutTypes.Invoice);
-      View.SetDataBinding(Customer==null ? (object) companyProfile.InvoiceOptions : Customer.InvoiceOptions);
+      View.LoadLayouts(companyProfile, DocumentLayoutTypes.InvoiceLayouts);
+      View.SetDataBinding(Customer==null ? (DocumentOptionsBase) companyProfile.InvoiceOptions : Customer.InvoiceOptions);
     }
 
     protected override void OnCustomerSet()
     {
-      View.SetDataBinding(Customer==null ? null : (object) Customer.InvoiceOptions);
+      View.SetDataBinding(Customer==null ? null : (DocumentOptionsBase) Customer.InvoiceOptions);
     }
 
     /// <summary>

@@ -31,7 +31,7 @@ namespace Alrato.Ff.App.Logic.Settings
             // Each series editor is told its type inside one transaction, before the base load.
             ExecTransactionally(new TransactionalOperation(delegate()
             {
-                View.CustomerNumberSeries.NumberSeriesUsage = NumberSeriesType.CustomerNo;
+                View.CustomerNumberSeries.NumberSeriesUsage = NumberSeriesType.Customer;
 
                 View.InvoiceNumberSeries.NumberSeriesUsage = NumberSeriesType.Invoice;
                 View.CreditNoteNumberSeries.NumberSeriesUsage = NumberSeriesType.CreditNote;

@@ -22,15 +22,15 @@ namespace Alrato.Ff.App.Logic.Settings
     protected override void OnLoadCompanyProfile(CompanyProfile companyProfile)
     {
       base.OnLoadCompanyProfile(companyProfile);
-      View.LoadLayouts(companyProfile, DocumentLayoutTypes.Quote);
+      View.LoadLayouts(companyProfile, DocumentLayoutTypes.QuoteLayouts);
       // Binds the customer's quote options when set, otherwise the company's.
-      View.SetDataBinding(Customer==null ? (object) companyProfile.QuoteOptions : Customer.QuoteOptions);
+      View.SetDataBinding(Customer==null ? (DocumentOptionsBase) companyProfile.QuoteOptions : Customer.QuoteOptions);
     }
 
     protected override void OnCustomerSet()
     {
       // A null Customer unbinds the view until the next profile load.
-      View.SetDataBinding(Customer==null ? null : (object) Customer.QuoteOptions);
+      View.SetDataBinding(Customer==null ? null : (DocumentOptionsBase) Customer.QuoteOptions);
     }
   }
 }

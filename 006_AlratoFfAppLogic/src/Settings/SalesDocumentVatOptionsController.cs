@@ -25,7 +25,7 @@ namespace Alrato.Ff.App.Logic.Settings
       View.LoadCompanyProfile(companyProfile);
       base.OnLoadCompanyProfile(companyProfile);
       // Binds the customer's sales document options when set, otherwise the company's.
-      View.SetDataBinding(customer==null ? (object) companyProfile.SalesDocumentOptions : customer.SalesDocumentOptions);
+      View.SetDataBinding(customer==null ? (SalesDocumentOptions) companyProfile.SalesDocumentOptions : customer.SalesDocumentOptions);
     }
     
     private Customer customer;
@@ -40,7 +40,7 @@ namespace Alrato.Ff.App.Logic.Settings
       {
         customer = value;
         // Setting null unbinds the view; the company options return only on the next profile load.
-        View.SetDataBinding(value==null ? null : (object) value.SalesDocumentOptions);
+        View.SetDataBinding(value==null ? null : (SalesDocumentOptions) value.SalesDocumentOptions);
       }
     }
   }

@@ -22,15 +22,15 @@ namespace Alrato.Ff.App.Logic.Settings
     protected override void OnLoadCompanyProfile(CompanyProfile companyProfile)
     {
       base.OnLoadCompanyProfile(companyProfile);
-      View.LoadLayouts(companyProfile, DocumentLayoutTypes.SalesOrder);
+      View.LoadLayouts(companyProfile, DocumentLayoutTypes.SalesOrderLayouts);
       // Binds the customer's sales order options when set, otherwise the company's.
-      View.SetDataBinding(Customer==null ? (object) companyProfile.SalesOrderOptions : Customer.SalesOrderOptions);
+      View.SetDataBinding(Customer==null ? (DocumentOptionsBase) companyProfile.SalesOrderOptions : Customer.SalesOrderOptions);
     }
 
     protected override void OnCustomerSet()
     {
       // A null Customer unbinds the view until the next profile load.
-      View.SetDataBinding(Customer==null ? null : (object) Customer.SalesOrderOptions);
+      View.SetDataBinding(Customer==null ? null : (DocumentOptionsBase) Customer.SalesOrderOptions);
     }
   }
 }

@@ -1,5 +1,3 @@
-using Alrato.Ff.App.Logic.General;
-using Alrato.Ff.App.Logic.Printing;
 using Alrato.Ff.Core.Entities;
 
 namespace Alrato.Ff.App.Logic.Settings {

@@ -1,7 +1,5 @@
 using System;
 using DataObjects.NET;
-using Alrato.Ff.App.Logic.Orders;
-using Alrato.Ff.App.Logic.Quotations;
 using Alrato.Ff.Core.Entities;
 
 namespace Alrato.Ff.App.Logic.Shared {

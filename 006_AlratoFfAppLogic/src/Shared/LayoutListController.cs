@@ -37,11 +37,11 @@ namespace Alrato.Ff.App.Logic.Shared
         public void ReloadList()
         {
             // All seven layout kinds are combined, so the list shows every layout of the profile.
-            View.LoadList(GetLayouts(Context.CompanyProfile, DocumentLayoutTypes.InvoiceLayout 
-                | DocumentLayoutTypes.CreditNoteLayout | DocumentLayoutTypes.QuoteLayout 
-                | DocumentLayoutTypes.SalesOrderLayout | DocumentLayoutTypes.DeliveryNoteLayout
-                | DocumentLayoutTypes.ReminderLayout         
-                | DocumentLayoutTypes.DocumentLayout
+            View.LoadList(GetLayouts(Context.CompanyProfile, DocumentLayoutTypes.InvoiceLayouts 
+                | DocumentLayoutTypes.CreditNoteLayouts | DocumentLayoutTypes.QuoteLayouts 
+                | DocumentLayoutTypes.SalesOrderLayouts | DocumentLayoutTypes.DeliveryNoteLayouts
+                | DocumentLayoutTypes.ReminderLayouts         
+                | DocumentLayoutTypes.DocumentLayouts
                 ));
         }
 
@@ -54,25 +54,25 @@ namespace Alrato.Ff.App.Logic.Shared
             // IDs of one collection, and no flags gives an empty result.
             QueryResult documentLayouts = companyProfile.Session.CreateQueryResult();
 
-            if ((includeTypes & DocumentLayoutTypes.DocumentLayout) != 0)
+            if ((includeTypes & DocumentLayoutTypes.DocumentLayouts) != 0)
                 documentLayouts.AddRange(
                     companyProfile.DocumentLayouts.GetIDs());
-            if ((includeTypes & DocumentLayoutTypes.InvoiceLayout) != 0)
+            if ((includeTypes & DocumentLayoutTypes.InvoiceLayouts) != 0)
                 documentLayouts.AddRange(
                     companyProfile.InvoiceLayouts.GetIDs());
-            if ((includeTypes & DocumentLayoutTypes.CreditNoteLayout) != 0)
+            if ((includeTypes & DocumentLayoutTypes.CreditNoteLayouts) != 0)
                 documentLayouts.AddRange(
                     companyProfile.CreditNoteLayouts.GetIDs());
-            if ((includeTypes & DocumentLayoutTypes.QuoteLayout) != 0)
+            if ((includeTypes & DocumentLayoutTypes.QuoteLayouts) != 0)
                 documentLayouts.AddRange(
                     companyProfile.QuoteLayouts.GetIDs());
-            if ((includeTypes & DocumentLayoutTypes.SalesOrderLayout) != 0)
+            if ((includeTypes & DocumentLayoutTypes.SalesOrderLayouts) != 0)
                 documentLayouts.AddRange(
                     companyProfile.SalesOrderLayouts.GetIDs());
-            if ((includeTypes & DocumentLayoutTypes.DeliveryNoteLayout) != 0)
+            if ((includeTypes & DocumentLayoutTypes.DeliveryNoteLayouts) != 0)
                 documentLayouts.AddRange(
                     companyProfile.DeliveryNoteLayouts.GetIDs());
-            if ((includeTypes & DocumentLayoutTypes.ReminderLayout) != 0)
+            if ((includeTypes & DocumentLayoutTypes.ReminderLayouts) != 0)
                 documentLayouts.AddRange(
                     companyProfile.ReminderLayouts.GetIDs());
 

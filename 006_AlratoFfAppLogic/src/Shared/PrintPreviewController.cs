@@ -3,7 +3,6 @@ using System.Diagnostics;
 using System.Drawing.Printing;
 using System.IO;
 using Alrato.Data;
-using Alrato.Data.Adapter;
 using Alrato.WinForms.Mapi;
 using Alrato.Ff.Core.Entities;
 using Alrato.Ff.Core.Reporting;

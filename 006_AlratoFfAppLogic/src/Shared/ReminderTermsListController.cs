@@ -1,5 +1,4 @@
 using Alrato.Data;
-using Alrato.Data.Adapter;
 using Alrato.Ff.Core.Entities;
 using DataObjects.NET;
 

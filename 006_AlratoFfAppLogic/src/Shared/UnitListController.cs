@@ -1,6 +1,5 @@
 using System;
 using Alrato.Data;
-using Alrato.Data.Adapter;
 using Alrato.Data.Services;
 using Alrato.Ff.Core.Entities;
 using DataObjects.NET;

@@ -95,7 +95,7 @@ namespace Alrato.Ff.App.Logic.Statistics {
 			}
 		}
 
-		private Document RenderReport() {
+		private PerpetuumSoft.Reporting.DOM.Document RenderReport() {
 			string header1 = string.Empty;
 			switch (View.ChartType) {
 				case "CompareYearsNet":

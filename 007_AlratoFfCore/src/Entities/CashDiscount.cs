@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using DataObjects.NET;
 using DataObjects.NET.Attributes;
-using Alrato.Ff.Core.Interfaces;
+using Alrato.Ff.Core;
 using Alrato.Data.Entities;
 
 namespace Alrato.Ff.Core.Entities

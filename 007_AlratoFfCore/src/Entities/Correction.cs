@@ -1,6 +1,6 @@
 using DataObjects.NET;
 using DataObjects.NET.Attributes;
-using Alrato.Ff.Core.Interfaces;
+using Alrato.Ff.Core;
 
 namespace Alrato.Ff.Core.Entities
 {

@@ -3,10 +3,10 @@ namespace Alrato.Ff.Core.Entities
 	using DataObjects.NET;
 	using DataObjects.NET.Attributes;
 	using Alrato.Common;
-	using Alrato.Common.Utils.DataObjects.NET;
+	using Alrato.Common;
 	using Alrato.Data;
 	using Alrato.Data.Entities;
-	using Alrato.Data.Search;
+	using Alrato.Data;
 	using Alrato.Ff.Core.Services;
 
 	/// <summary>

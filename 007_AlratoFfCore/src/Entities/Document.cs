@@ -4,12 +4,12 @@ using System.Collections.Generic;
 using Alrato.Data;
 using Alrato.Data.Entities;
 using Alrato.Ff.Core.Exceptions;
-using Alrato.Ff.Core.Exceptions.Util;
-using Alrato.Ff.Core.Interfaces;
+using Alrato.Ff.Core.Exceptions;
+using Alrato.Ff.Core;
 using DataObjects.NET;
 using DataObjects.NET.ObjectModel;
 using DataObjects.NET.Attributes;
-using Alrato.Common.Utils.Tuples;
+using Alrato.Common;
 #endregion
 
 namespace Alrato.Ff.Core.Entities

@@ -7,6 +7,7 @@ using DataObjects.NET.Attributes;
 using DataObjects.NET.Helpers;
 using Alrato.Ff.Core.Properties;
 using Alrato.Common;
+using CommonService = Alrato.Common.CommonService;
 using Alrato.Data;
 using Alrato.Data.Services;
 using Alrato.Data.Entities;
@@ -61,7 +62,7 @@ namespace Alrato.Ff.Core.Entities {
 				// The container is read with security disabled, because resolving the parent must
 				// not itself require permissions.
 				using (CreateSecurityDisabler())
-					result = Session.GetService<SecurityService>().FsAccountContainer;
+					result = Session.GetService<Services.SecurityService>().FsAccountContainer;
 				return result;
 			}
 		}

@@ -7,7 +7,7 @@ using DataObjects.NET;
 using DataObjects.NET.Attributes;
 using DataObjects.NET.Indexing;
 using DataObjects.NET.Modeling;
-using Alrato.Common.Entities;
+using Alrato.Common;
 using Alrato.Data.Entities;
 using Alrato.Ff.Core.Services;
 using Alrato.Ff.Localization;

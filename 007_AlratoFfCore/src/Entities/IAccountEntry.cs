@@ -1,6 +1,6 @@
 using System;
 using Alrato.Data.Entities;
-using Alrato.Ff.Core.Qa;
+using Alrato.Ff.Core;
 using DataObjects.NET.Attributes;
 using DataObjects.NET;
 

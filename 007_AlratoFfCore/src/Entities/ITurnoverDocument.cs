@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Alrato.Data.Entities;
-using Alrato.Ff.Core.Qa;
+using Alrato.Ff.Core;
 using DataObjects.NET.Attributes;
 
 namespace Alrato.Ff.Core.Entities

@@ -1,6 +1,6 @@
 using Alrato.Data.Entities;
 using System.Collections.Generic;
-using Alrato.Ff.Core.Qa;
+using Alrato.Ff.Core;
 using DataObjects.NET.Attributes;
 
 namespace Alrato.Ff.Core.Entities

@@ -6,7 +6,7 @@ namespace Alrato.Ff.Core.Entities
 	using DataObjects.NET.Attributes;
 	using DataObjects.NET.ObjectModel;
 	using Alrato.Common.Exceptions;
-	using Alrato.Common.Utils.DataObjects.NET;
+	using Alrato.Common;
 	using Alrato.Data;
 	using Alrato.Data.Entities;
 

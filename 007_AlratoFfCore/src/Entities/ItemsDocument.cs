@@ -5,10 +5,10 @@ using System.Collections.Generic;
 using Alrato.Ff.Core.Exceptions;
 using Alrato.Data;
 using Alrato.Data.Entities;
-using Alrato.Ff.Core.Interfaces;
+using Alrato.Ff.Core;
 using DataObjects.NET;
 using DataObjects.NET.Attributes;
-using Alrato.Common.Utils.Tuples;
+using Alrato.Common;
 
 #endregion
 

@@ -57,7 +57,7 @@ namespace Alrato.Ff.Core.Entities
 
             // When the series belongs to a company, only that company's records count as using a
             // number.
-            Query query = Session.CreateQuery("Select " + type.DbName + " Where {" + numberField + "} = @nextNumber" + (Owner is CompanyProfile ? " and {CompanyProfile} = " + Owner.ID : string.Empty));
+            DataObjects.NET.Query query = Session.CreateQuery("Select " + type.DbName + " Where {" + numberField + "} = @nextNumber" + (Owner is CompanyProfile ? " and {CompanyProfile} = " + Owner.ID : string.Empty));
             
             query.Parameters.Add("@nextNumber", nextNumber);
             

@@ -106,7 +106,7 @@ namespace Alrato.Ff.Core.Entities
 			// set, since Calculate reads each of them.
 			Calculate();
 
-			Session.GetService<EventService>().ChangedEvent(accountEntry);
+			Session.GetService<EventService>().ChangedEvent((DataObject)accountEntry);
 		}
 
         /// <exclude/>

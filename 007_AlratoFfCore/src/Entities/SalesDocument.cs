@@ -6,13 +6,13 @@ namespace Alrato.Ff.Core.Entities
 	using DataObjects.NET;
 	using DataObjects.NET.Attributes;
 	using Alrato.Common;
-	using Alrato.Common.Utils.DataObjects.NET;
+	using Alrato.Common;
 	using Alrato.Data;
 	using Alrato.Data.Entities;
-	using Alrato.Data.Search;
+	using Alrato.Data;
 	using Alrato.Ff.Core.Exceptions;
-	using Alrato.Ff.Core.Exceptions.Search;
-	using Alrato.Ff.Core.Message;
+	using Alrato.Ff.Core.Exceptions;
+	using Alrato.Ff.Core;
 	using Alrato.Ff.Core.Services;
 	using PerpetuumSoft.Reporting.Services;
 	using PerpetuumSoft.Reporting.Services.Emailing;

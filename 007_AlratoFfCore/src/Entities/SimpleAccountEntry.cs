@@ -3,16 +3,16 @@ using DataObjects.NET;
 using DataObjects.NET.Attributes;
 using DataObjects.NET.ObjectModel;
 using DataObjects.NET.Security;
-using Alrato.Common.Diagnostics;
+using Alrato.Common;
 using Alrato.Common.Exceptions;
-using Alrato.Common.Security;
-using Alrato.Common.Utils.Tuples;
+using Alrato.Common;
+using Alrato.Common;
 using Alrato.Data;
 using Alrato.Data.Entities;
 using Alrato.Data.Services;
 using Alrato.Ff.Core.Exceptions;
-using Alrato.Ff.Core.Exceptions.Util;
-using Alrato.Ff.Core.Interfaces;
+using Alrato.Ff.Core.Exceptions;
+using Alrato.Ff.Core;
 using Alrato.Ff.Core.Services;
 
 namespace Alrato.Ff.Core.Entities

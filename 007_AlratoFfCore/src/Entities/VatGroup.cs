@@ -95,7 +95,7 @@ namespace Alrato.Ff.Core.Entities
 				{
 					// Falls back to the shared country container when Country reads null, so a
 					// security parent is always returned.
-					return Country ?? Session.GetService<SecurityService>().CountryContainer;
+					return (DataObjects.NET.DataObject)Country ?? Session.GetService<SecurityService>().CountryContainer;
 				}
 			}
 		}

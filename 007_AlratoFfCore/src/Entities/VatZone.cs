@@ -86,7 +86,7 @@ namespace Alrato.Ff.Core.Entities
 			{
 				using (CreateSecurityDisabler())
 				{
-					return Country ?? Session.GetService<SecurityService>().CountryContainer;
+					return (DataObjects.NET.DataObject)Country ?? Session.GetService<SecurityService>().CountryContainer;
 				}
 			}
 		}

@@ -6,6 +6,7 @@ using Alrato.Ff.Core.Services;
 using Alrato.Common;
 using PerpetuumSoft.Reporting.Components;
 using PerpetuumSoft.Reporting.DOM;
+using Document = PerpetuumSoft.Reporting.DOM.Document;
 using PerpetuumSoft.Reporting.Export;
 using PerpetuumSoft.Reporting.Rendering;
 using PerpetuumSoft.Reporting.Rendering.Text;

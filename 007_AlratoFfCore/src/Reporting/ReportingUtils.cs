@@ -5,7 +5,7 @@ using System.Xml;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using DataObjects.NET;
-using Alrato.Common.Xhtml;
+using Alrato.Common;
 using PerpetuumSoft.Reporting.Components;
 using PerpetuumSoft.Reporting.DOM;
 using PerpetuumSoft.Reporting.Export.Pdf;

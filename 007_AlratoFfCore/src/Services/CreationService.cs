@@ -4,6 +4,7 @@ using DataObjects.NET;
 using Alrato.Common.CommonService;
 using Alrato.Data.Entities;
 using Alrato.Ff.Core.Entities;
+using Address = Alrato.Ff.Core.Entities.Address;
 
 namespace Alrato.Ff.Core.Services
 {

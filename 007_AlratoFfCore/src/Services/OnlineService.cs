@@ -14,6 +14,7 @@ namespace Alrato.Ff.Core.Services
     using System.Reflection;
 
     using Alrato.Common.CommonService;
+    using Address = Alrato.Common.CommonService.Address;
     using Alrato.Common.Exceptions;
     using Alrato.Common.UrlLocator;
     using Alrato.Common;
@@ -72,7 +73,7 @@ namespace Alrato.Ff.Core.Services
         public virtual List<FsAccount> GetFsAccounts()
         {
             var accounts = Session.CreateQuery("Select FsAccount Order By {Email}").Execute();
-            return new List<FsAccount>(accounts.CastEnumerable<FsAccount>());
+            return new List<FsAccount>(Utils.CastEnumerable<FsAccount>(accounts));
         }
         #endregion
 

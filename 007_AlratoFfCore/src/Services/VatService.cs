@@ -5,7 +5,7 @@ using DataObjects.NET;
 using DataObjects.NET.Attributes;
 using Alrato.Ff.Core.Entities;
 using Alrato.Ff.Core.Exceptions;
-using Alrato.Ff.Core.Qa;
+using Alrato.Ff.Core;
 
 namespace Alrato.Ff.Core.Services
 {

@@ -1,0 +1,4 @@
+namespace Alrato.Data.Exceptions
+{
+  public delegate void ExceptionEventHandler(object sender, ExceptionEventArgs e);
+}

@@ -1,0 +1,78 @@
+// Part of the stand-in for DataObjects.NET: transactions of a session. They nest; each keeps an undo log, so a
+// rollback really returns the objects to their state at the transaction's start; the outermost commit writes
+// the changed objects to the domain's database.
+using System;
+using System.Collections.Generic;
+
+namespace DataObjects.NET
+{
+	/// <summary>A (possibly nested) transaction of a session.</summary>
+	public class Transaction
+	{
+		internal readonly List<Action> undo = new List<Action>();
+
+		internal Transaction(Session session, Transaction outer)
+		{
+			Session = session;
+			Outer = outer;
+		}
+
+		public Session Session { get; private set; }
+		public Transaction Outer { get; private set; }
+		public bool IsOutermost { get { return Outer == null; } }
+		public bool IsActive { get; internal set; }
+	}
+
+	/// <summary>Ends the transaction it opened with Commit or Rollback.</summary>
+	public class TransactionController : IDisposable
+	{
+		private readonly Session session;
+		private readonly TransactionMode mode;
+		private bool finished;
+
+		internal TransactionController(Session session, TransactionMode mode, Transaction transaction)
+		{
+			this.session = session;
+			this.mode = mode;
+			Transaction = transaction;
+		}
+
+		/// <summary>The transaction opened by this controller; null when it joined none.</summary>
+		public Transaction Transaction { get; private set; }
+		public Session Session { get { return session; } }
+		public bool IsFinished { get { return finished; } }
+
+		public void Commit()
+		{
+			if (finished) return;
+			finished = true;
+			if (Transaction != null) session.CommitTransaction(Transaction);
+		}
+
+		public void Rollback()
+		{
+			if (finished) return;
+			finished = true;
+			if (Transaction != null) session.RollbackTransaction(Transaction);
+		}
+
+		public void Rollback(Exception reason)
+		{
+			Rollback();
+		}
+
+		/// <summary>Commits when no exception is given, otherwise rolls back.</summary>
+		public void CommitOrRollback(Exception exception)
+		{
+			if (exception == null) Commit();
+			else Rollback(exception);
+		}
+
+		public void Dispose()
+		{
+			if (finished) return;
+			if ((mode & TransactionMode.AutoCommitOnDispose) != 0) Commit();
+			else Rollback();
+		}
+	}
+}

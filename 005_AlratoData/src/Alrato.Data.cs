@@ -68,7 +68,7 @@ namespace Alrato.Data
     }
 
   }
-  public class Utils
+  public static class Utils
   {
     /// <summary>
     /// Null items are dropped, and nullval is returned when nothing is left to join, including an
@@ -147,7 +147,7 @@ namespace Alrato.Data
     /// <summary>
     /// Casts lazily, so a wrong element type throws only when that element is reached.
     /// </summary>
-    public static IEnumerable<T> CastEnumerable<T>(IEnumerable enumerable)
+    public static IEnumerable<T> CastEnumerable<T>(this IEnumerable enumerable)
     {
       foreach (object current in enumerable)
       {

@@ -9,6 +9,8 @@ using Alrato.Data;
 using Alrato.Data.Services;
 using Alrato.Data.Exceptions;
 using DataObjects.NET.Services;
+using DataObject = DataObjects.NET.DataObject;
+using Permissions = DataObjects.NET.Security.Permissions;
 
 namespace Alrato.WinForms
 {

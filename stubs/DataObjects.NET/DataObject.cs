@@ -71,7 +71,14 @@ namespace DataObjects.NET
 			int dot = name.IndexOf('.');
 			if (dot > 0)
 				return GetPath(GetProperty(name.Substring(0, dot)), name.Substring(dot + 1));
-			Field field = FieldOf(name);
+			Field field = type.Fields[name];
+			if (field == null)
+			{
+				// a property that isn't stored (e.g. a computed one) is read from the object itself
+				PropertyInfo p = type.SourceType.GetProperty(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+				if (p != null && p.GetIndexParameters().Length == 0) return p.GetValue(this, null);
+				FieldOf(name);
+			}
 			if (field.Translatable)
 				return GetProperty(name, session.Culture);
 			object value = GetValue(field, null);

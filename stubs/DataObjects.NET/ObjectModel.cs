@@ -101,7 +101,7 @@ namespace DataObjects.NET.ObjectModel
 			if (SourceType.IsInterface)
 			{
 				List<System.Type> all = new List<System.Type> { SourceType };
-				all.AddRange(SourceType.GetInterfaces());
+				all.AddRange(SourceType.GetInterfaces().Where(i => i != typeof(IDataObject)));
 				foreach (System.Type i in all)
 					foreach (PropertyInfo p in i.GetProperties())
 						if (p.GetIndexParameters().Length == 0 && !Attribute.IsDefined(p, typeof(NotPersistentAttribute), true)
@@ -157,8 +157,10 @@ namespace DataObjects.NET.ObjectModel
 			DbName = dbName != null ? dbName.Name : property.Name;
 			SourceType = property.PropertyType;
 			NullableAttribute nullable = (NullableAttribute)GetAttribute(typeof(NullableAttribute));
+			// strings and plain values need [Nullable] to hold null; references, nullable values and other objects may
 			Nullable = nullable != null ? nullable.Value
-				: (!SourceType.IsValueType && !IsReference && !IsCollection) || System.Nullable.GetUnderlyingType(SourceType) != null;
+				: SourceType.IsValueType ? System.Nullable.GetUnderlyingType(SourceType) != null
+				: SourceType != typeof(string) && !IsCollection && !IsValueTypeCollection;
 			Translatable = GetAttribute(typeof(TranslatableAttribute)) != null;
 			ItemTypeAttribute itemType = (ItemTypeAttribute)GetAttribute(typeof(ItemTypeAttribute));
 			PairToAttribute pairTo = (PairToAttribute)GetAttribute(typeof(PairToAttribute));

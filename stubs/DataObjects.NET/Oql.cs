@@ -342,7 +342,11 @@ namespace DataObjects.NET
 					if (f == null)
 					{
 						if (string.Equals(part, "TypeID", StringComparison.OrdinalIgnoreCase)) { current = (long)d.Type.ID; continue; }
-						throw new OqlException("Type " + d.Type.Name + " has no field '" + part + "'.");
+						System.Reflection.PropertyInfo p = d.Type.SourceType.GetProperty(part);
+						if (p == null || p.GetIndexParameters().Length != 0)
+							throw new OqlException("Type " + d.Type.Name + " has no field '" + part + "'.");
+						current = p.GetValue(d, null);
+						continue;
 					}
 					object value = f.IsCollection || f.IsValueTypeCollection ? null : d.GetValue(f, f.Translatable ? c.Session.Culture : null);
 					if (i == parts.Length - 1 && f.IsReference)

@@ -73,7 +73,7 @@ namespace Alrato.Ff.Core.Services
         public virtual List<FsAccount> GetFsAccounts()
         {
             var accounts = Session.CreateQuery("Select FsAccount Order By {Email}").Execute();
-            return new List<FsAccount>(Utils.CastEnumerable<FsAccount>(accounts));
+            return new List<FsAccount>(accounts.CastEnumerable<FsAccount>());
         }
         #endregion
 

@@ -17,6 +17,8 @@ using DataObjects.NET.ObjectModel;
 using Alrato.Data;
 using Alrato.Data.Services;
 using Alrato.Data.Entities;
+using Type = System.Type;
+using Query = DataObjects.NET.Query;
 
 namespace Alrato.WinForms.Data {
 	[Designer(typeof(WinfraDataSourceDesigner))]

@@ -11,6 +11,7 @@ using System.Reflection;
 using DataObjects.NET.Attributes;
 using Alrato.Data.Entities;
 using DataObject = DataObjects.NET.DataObject;
+using Permissions = DataObjects.NET.Security.Permissions;
 
 namespace Alrato.WinForms.Editors
 {

@@ -32,6 +32,14 @@ namespace Alrato.Common.Exceptions {
         }
     }
 
+    /// <summary>A message of the online service meant for the user, shown as it is.</summary>
+    [Serializable]
+    public class UserMessageException : FsException {
+        public UserMessageException(string message)
+            : base(message) {
+        }
+    }
+
     [Serializable]
     public class InvalidCredentialsException : FsException {
         public InvalidCredentialsException()

@@ -64,7 +64,7 @@ namespace Alrato.Ff.App.Logic {
             Alrato.Data.Utils.ExecTransactionally(Context.Session, TransactionMode.IsolatedTransaction, handler);
         }
 
-	    public bool TryExecTransactionally(Session.TransactionalOperation handler, bool showExceptionMessage) {
+	    public bool TryExecTransactionally(Session.TransactionalOperation handler, bool showExceptionMessage = true) {
 			try {
                 // The export and callers run non-isolated here, while ExecTransactionally uses an
                 // isolated transaction; failures return false and are optionally reported.

@@ -171,7 +171,7 @@ namespace Alrato.Ff.App.Logic.Products
             {
                 VatCode code = currentVatZone.GetCode(product.VatGroup, DateTime.Now, true);
                 if (code != null)
-                    return Calc.DoVatConversion(price, isNet,currentVatMode == VatMode.Eu ? VatComponent.Vat : VatComponent.Net,code,currentVatMode);
+                    return Calc.DoVatConversion(price, isNet,currentVatMode == VatMode.Gross ? VatComponent.Gross : VatComponent.Net,code,currentVatMode);
             }
             return null;
         }

@@ -571,7 +571,7 @@ namespace Alrato.Ff.Core.Services
                         case "LicenseTemplateNotFound":
                             return new LicenseTemplateNotFoundException();
                         case "FsUserMessage":
-                            return new UserMessageException(soapException.Detail.FirstChild.InnerText);
+                            return new Alrato.Common.Exceptions.UserMessageException(soapException.Detail.FirstChild.InnerText);
                     }
                 }
             }

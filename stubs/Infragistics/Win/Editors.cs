@@ -70,7 +70,7 @@ namespace Infragistics.Win.UltraWinEditors
 	/// Drop-down list whose Value is the chosen item (or its ValueMember when bound to a list); a value that
 	/// no item has is kept and shown with no item chosen.
 	/// </summary>
-	public class UltraComboEditor : ComboBox, ISupportInitialize
+	public class UltraComboEditor : ComboBox
 	{
 		private object value;
 		private bool selecting;
@@ -141,14 +141,6 @@ namespace Infragistics.Win.UltraWinEditors
 				OnValueChanged(EventArgs.Empty);
 			}
 		}
-
-		public void BeginInit()
-		{
-		}
-
-		public void EndInit()
-		{
-		}
 	}
 
 	public enum NumericType
@@ -162,7 +154,7 @@ namespace Infragistics.Win.UltraWinEditors
 	/// Numeric editor whose Value is an int, double or decimal after NumericType, or null when Nullable and
 	/// the text is cleared.
 	/// </summary>
-	public class UltraNumericEditor : NumericUpDown, ISupportInitialize
+	public class UltraNumericEditor : NumericUpDown
 	{
 		private NumericType numericType = NumericType.Integer;
 		private bool nullable;
@@ -286,14 +278,6 @@ namespace Infragistics.Win.UltraWinEditors
 			else
 				base.UpdateEditText();
 		}
-
-		public void BeginInit()
-		{
-		}
-
-		public void EndInit()
-		{
-		}
 	}
 
 	/// <summary>
@@ -301,7 +285,7 @@ namespace Infragistics.Win.UltraWinEditors
 	/// ("dd.mm.yyyy hh:mm": d, m, y, h stand for digits, "mm" after "hh" for minutes). Focus enters edit mode
 	/// and leaving it exits, parsing the text into Value.
 	/// </summary>
-	public class UltraDateTimeEditor : MaskedTextBox, ISupportInitialize
+	public class UltraDateTimeEditor : MaskedTextBox
 	{
 		private object value;
 		private string maskInput = "dd.mm.yyyy";
@@ -470,11 +454,12 @@ namespace Infragistics.Win.UltraWinEditors
 				OnBeforeExitEditMode(args);
 				if (!args.Cancel)
 				{
+					// The typed text becomes the value while still in edit mode (it is the user's change);
+					// text that is no date gives way to the value it had.
 					object parsed = ParseText(Text);
-					isInEditMode = false;
-					// Text that is no date gives way to the value it had.
 					if (parsed is string) RenderText();
 					else Value = parsed;
+					isInEditMode = false;
 					OnAfterExitEditMode(EventArgs.Empty);
 				}
 			}
@@ -500,14 +485,6 @@ namespace Infragistics.Win.UltraWinEditors
 		protected virtual void OnValueChanged(EventArgs e)
 		{
 			if (ValueChanged != null) ValueChanged(this, e);
-		}
-
-		public void BeginInit()
-		{
-		}
-
-		public void EndInit()
-		{
 		}
 	}
 }

@@ -186,19 +186,9 @@ namespace Infragistics.Win.UltraWinGrid
 			this.grid = grid;
 		}
 
-		public int Count
-		{
-			get { return grid.Columns.Count; }
-		}
-
 		public bool Exists(string key)
 		{
 			return grid.Columns.Contains(key);
-		}
-
-		public UltraGridColumn this[string key]
-		{
-			get { return grid.ColumnOf(grid.Columns[key]); }
 		}
 
 		public IEnumerator<UltraGridColumn> GetEnumerator()
@@ -292,7 +282,7 @@ namespace Infragistics.Win.UltraWinGrid
 			this.index = index;
 		}
 
-		public int Index
+		internal int Index
 		{
 			get { return index; }
 		}
@@ -396,11 +386,6 @@ namespace Infragistics.Win.UltraWinGrid
 		public UltraGridColumn Column
 		{
 			get { return column; }
-		}
-
-		public UltraGridRow Row
-		{
-			get { return row; }
 		}
 
 		public object Value

@@ -6,6 +6,8 @@
 set -euo pipefail
 cd "$(dirname "$(readlink -f "$0")")"
 export MONO_IOMAP=all
+# no X input method: Mono's set-up of one can stall a window under Xvfb for minutes
+export MONO_WINFORMS_XIM_STYLE=disabled
 
 install() {
   local pkgs="mono-complete xvfb xauth fonts-dejavu-core firebird3.0-server-core libfbclient2 firebird3.0-utils" missing=""

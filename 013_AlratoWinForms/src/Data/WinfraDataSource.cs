@@ -607,6 +607,7 @@ namespace Alrato.WinForms.Data {
 		protected override void Dispose(bool disposing) {
 			base.Dispose(disposing);
 			
+			EventService.AfterChanges -= EventService_AfterChanges;
 		}
 		#region Update Functions
 		protected override void OnCellDataUpdated(CellDataUpdatedEventArgs e) {

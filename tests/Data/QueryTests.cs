@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using Alrato.Data;
@@ -12,26 +13,34 @@ namespace Alrato.Tests.Data
 {
 	public class QueryTests
 	{
-		[Fact]
-		public void StoredQueryWithFieldConditionsAndGroupBuildsOqlAndFindsMatches()
+		[Theory]
+		[InlineData(true)]
+		[InlineData(false)]
+		public void QueryWithFieldConditionsAndGroupBuildsOqlAndFindsMatches(bool stored)
 		{
 			using (var data = new DataDomain())
 			using (Session session = data.Domain.CreateSession())
 			{
 				data.AddItems(session, 5);
-				StoredQuery query = null;
-				session.ExecTransactionally(delegate { query = session.CreateObject<StoredQuery>(typeof(DataItem)); });
+				IQuery query = null;
+				if (stored)
+					session.ExecTransactionally(delegate { query = session.CreateObject<StoredQuery>(typeof(DataItem)); });
+				else
+					query = new Alrato.Data.Query.Query(session, typeof(DataItem));
 
 				// Number > 2 and (Name = "c" or Name = "e" or Name = "a")
 				var number = query.AddCondition<IQueryFieldCondition>("Number", Operator.GreaterThan, 2);
-				var group = (StoredGroup)query.AddCondition<IQueryConditionGroup>(QueryConditionGroupMode.AtLeastOne);
-				var c = group.AddCondition<IQueryFieldCondition>("Name", Operator.Equal, "c");
-				var e = group.AddCondition<IQueryFieldCondition>("Name", Operator.Equal, "e");
-				var a = group.AddCondition<IQueryFieldCondition>("Name", Operator.Equal, "a");
+				var group = query.AddCondition<IQueryConditionGroup>(QueryConditionGroupMode.AtLeastOne);
+				Func<string, IQueryFieldCondition> addName = name => stored
+					? ((StoredGroup)group).AddCondition<IQueryFieldCondition>("Name", Operator.Equal, name)
+					: ((Alrato.Data.Query.QueryConditionGroup)group).AddCondition<IQueryFieldCondition>("Name", Operator.Equal, name);
+				var c = addName("c");
+				var e = addName("e");
+				var a = addName("a");
 
 				Assert.Equal("Select distinct DataItem as $query_object Where ({$query_object.Number} > @val" + number.ID + ")"
 					+ " And ( ({$query_object.Name} = @val" + c.ID + ") or ({$query_object.Name} = @val" + e.ID + ")"
-					+ " or ({$query_object.Name} = @val" + a.ID + "))", query.GetOQLString(null));
+					+ " or ({$query_object.Name} = @val" + a.ID + "))", query.GetOQLString(null, null));
 				QueryResult result = query.Execute();
 				Assert.Equal(new[] { "c", "e" }, result.Cast<DataItem>().Select(i => i.Name).OrderBy(n => n));
 			}

@@ -43,7 +43,7 @@ namespace Alrato.Data.Query
     public long ID
     {
       // The ID is the hash code, so it is not guaranteed to be unique or stable between runs.
-      get { return this.GetHashCode(); }
+      get { return this.GetHashCode() & int.MaxValue; }
     }
 
     public virtual bool Hidden { get; set; }

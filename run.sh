@@ -33,7 +33,7 @@ build() {
 
 run_tests() {
   local runner
-  runner=$(find "$(dotnet nuget locals global-packages -l | sed 's/^[^:]*: *//')/xunit.runner.console/2.9.3" -name xunit.console.exe -path '*net48*' | head -n 1)
+  runner="$(dotnet nuget locals global-packages -l | sed 's/^[^:]*: *//')/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe"
   mkdir -p tests/out
   set +e
   xvfb-run -a -s "-screen 0 1280x1024x24" mono "$runner" tests/bin/Debug/Alrato.Tests.dll -noshadow -xml tests/out/results.xml

@@ -105,7 +105,7 @@ namespace Alrato.Ff.App.Logic
 		public IControlFormView CreateWizardWindow<TController>( out IWizardView wizardView, out TController wizardController, params object[] parameters ) where TController: WizardController
 		{
 			IControlFormView window = this.CreateViewInWindow( out wizardView, typeof( TController ), parameters );
-			wizardController = window.Controller as TController;
+			wizardController = wizardView.Controller as TController;
 			return window;
 		}
 
@@ -581,6 +581,8 @@ namespace Alrato.Ff.App.Logic
 			{
 				ShellShortcut sc = new ShellShortcut( DatabaseLinkPath );
 				sc.Path = fileName;
+				// The shortcut's folder may not exist yet on a first run.
+				Directory.CreateDirectory( Path.GetDirectoryName( DatabaseLinkPath ) );
 				sc.Save();
 
 				MessageBox.Show( string.Format( Properties.Resources.DatabaseRegisteredAsDefaultDb, fileName ), Properties.Resources.ApplicationName, MessageBoxButtons.OK, MessageBoxIcon.Asterisk );

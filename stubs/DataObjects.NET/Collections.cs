@@ -39,7 +39,7 @@ namespace DataObjects.NET
 
 		public DataObject Owner { get { return owner; } }
 		public Session Session { get { return owner.Session; } }
-		public Field Field { get { return field; } }
+		public Field Field { get { return this.field; } }
 		public System.Type ItemType { get { return itemType; } }
 
 		public int Count { get { return Items().Count; } }
@@ -102,7 +102,7 @@ namespace DataObjects.NET
 				Field pair = field.PairToName == null ? null : item.Type.Fields[field.PairToName];
 				if (pair != null && pair.IsReference)
 				{
-					if (ReferenceEquals(item.GetValue(pair, null), owner) && item.State != DataObjectState.Removed) item.SetValue(pair, null, null);
+					if (ReferenceEquals(item.GetValue(pair, null), owner) && item.StoredState != DataObjectState.Removed) item.SetValue(pair, null, null);
 					RemoveInternal(item);
 				}
 				else if (pair != null && pair.IsCollection)
@@ -255,7 +255,7 @@ namespace DataObjects.NET
 		internal object[] ToArray() { return items.ToArray(); }
 
 		public object Owner { get { return owner; } }
-		public Field Field { get { return field; } }
+		public Field Field { get { return this.field; } }
 		public int Count { get { return items.Count; } }
 		public ValueTypeCollectionEntry this[int index]
 		{

@@ -39,6 +39,7 @@ namespace DataObjects.NET
 		private DataObjectState state;
 		private bool isCreating;
 		private bool isRemoving;
+		private bool discarded;
 		internal Dictionary<string, object> values = new Dictionary<string, object>();
 
 		protected DataObject() { }
@@ -53,14 +54,17 @@ namespace DataObjects.NET
 
 		public long ID { get { return id; } }
 		public int VersionID { get { return versionId; } }
-		public DataObjectState State { get { return state; } }
+		/// <summary>An object whose creation was rolled back reads as Created (never stored), though it is gone.</summary>
+		public DataObjectState State { get { return discarded ? DataObjectState.Created : state; } }
 		public Session Session { get { return session; } }
 		public Domain Domain { get { return session == null ? null : session.Domain; } }
 		public ObjectModel.Type Type { get { return type; } }
 		public bool IsCreating { get { return isCreating; } }
 		public bool IsRemoving { get { return isRemoving; } }
 
+		internal DataObjectState StoredState { get { return state; } }
 		internal void SetState(DataObjectState value) { state = value; }
+		internal void Discard() { state = DataObjectState.Removed; discarded = true; }
 		internal void SetCreating(bool value) { isCreating = value; }
 		internal int Version { get { return versionId; } set { versionId = value; } }
 
@@ -144,8 +148,9 @@ namespace DataObjects.NET
 				if (!ReferenceEquals(decoded, value) && !(value is ObjRef)) values[key] = decoded;
 				value = decoded;
 			}
-			if (value is DataObject && ((DataObject)value).State == DataObjectState.Removed) value = null;
-			return Coerce(value, field.SourceType);
+			if (value is DataObject && ((DataObject)value).StoredState == DataObjectState.Removed) value = null;
+			// a [Nullable] plain value field keeps null
+			return value == null && field.Nullable ? null : Coerce(value, field.SourceType);
 		}
 
 		internal object GetCollection(Field field)
@@ -172,6 +177,12 @@ namespace DataObjects.NET
 			}
 			values[field.Name] = collection;
 			return collection;
+		}
+
+		/// <summary>Used by the generated getters: a stored null reads as the type's default.</summary>
+		internal static T ValueOrDefault<T>(object value)
+		{
+			return value == null ? default(T) : (T)value;
 		}
 
 		internal static object Coerce(object value, System.Type target)
@@ -232,7 +243,7 @@ namespace DataObjects.NET
 			}
 			if (state == DataObjectState.Removed)
 				throw new InvalidOperationException("Object " + id + " is removed.");
-			value = Coerce(value, field.SourceType);
+			if (value != null || !field.Nullable) value = Coerce(value, field.SourceType);
 			session.InTransaction(() =>
 			{
 				object old = GetValue(field, culture);

@@ -224,7 +224,7 @@ namespace DataObjects.NET
 			Dictionary<long, Record> written = new Dictionary<long, Record>();
 			foreach (DataObject o in changed)
 			{
-				if (o.State == DataObjectState.Removed)
+				if (o.StoredState == DataObjectState.Removed)
 				{
 					if (GetRecord(o.ID) != null || persistence.Exists) written[o.ID] = null;
 				}

@@ -246,7 +246,7 @@ namespace DataObjects.NET
 		{
 			if (value == null) return null;
 			DataObject o = value as DataObject;
-			if (o != null) return o.State == DataObjectState.Removed ? null : new ObjRef(o.ID);
+			if (o != null) return o.StoredState == DataObjectState.Removed ? null : new ObjRef(o.ID);
 			if (value is DataObjectCollection) return new IdList(((DataObjectCollection)value).GetIDs());
 			if (value is ValueTypeCollection) return ((ValueTypeCollection)value).ToArray().Select(EncodeValue).ToArray();
 			System.Type t = value.GetType();

@@ -128,7 +128,7 @@ namespace DataObjects.NET
 				if (t != null && type.IsAssignableFrom(t.SourceType) && !removedIds.Contains(r.Key)) ids.Add(r.Key);
 			}
 			foreach (DataObject o in objects.Values)
-				if (o.State != DataObjectState.Removed && type.IsInstanceOfType(o)) ids.Add(o.ID);
+				if (o.StoredState != DataObjectState.Removed && type.IsInstanceOfType(o)) ids.Add(o.ID);
 			List<DataObject> result = new List<DataObject>();
 			foreach (long id in ids)
 			{
@@ -173,12 +173,12 @@ namespace DataObjects.NET
 		private void Register(DataObject o)
 		{
 			objects[o.ID] = o;
-			Undo(() => { objects.Remove(o.ID); o.SetState(DataObjectState.Removed); });
+			Undo(() => { objects.Remove(o.ID); o.Discard(); });
 		}
 
 		internal void Unregister(DataObject o)
 		{
-			DataObjectState old = o.State;
+			DataObjectState old = o.StoredState;
 			o.SetState(DataObjectState.Removed);
 			objects.Remove(o.ID);
 			removedIds.Add(o.ID);
@@ -215,11 +215,11 @@ namespace DataObjects.NET
 					if (o != null) candidates.Add(o);
 				}
 			foreach (DataObject o in objects.Values.ToList())
-				if (o != target && o.State != DataObjectState.Removed && !candidates.Contains(o) && Mentions(o, target))
+				if (o != target && o.StoredState != DataObjectState.Removed && !candidates.Contains(o) && Mentions(o, target))
 					candidates.Add(o);
 			foreach (DataObject o in candidates)
 			{
-				if (o.State == DataObjectState.Removed) continue;
+				if (o.StoredState == DataObjectState.Removed) continue;
 				foreach (KeyValuePair<string, object> v in o.values.ToList())
 				{
 					int at = v.Key.IndexOf('@');
@@ -357,9 +357,9 @@ namespace DataObjects.NET
 			Domain.Store(this, changed);
 			foreach (DataObject o in changed)
 			{
-				if (o.State == DataObjectState.Removed) removedIds.Remove(o.ID);
+				if (o.StoredState == DataObjectState.Removed) removedIds.Remove(o.ID);
 				else o.SetState(DataObjectState.Persisted);
-				if (o.State != DataObjectState.Removed)
+				if (o.StoredState != DataObjectState.Removed)
 					foreach (IDataObjectEventWatcher w in ObjectWatchers) w.OnDataObjectPersisted(o);
 			}
 		}

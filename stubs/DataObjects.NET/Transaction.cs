@@ -1,6 +1,7 @@
 // Part of the stand-in for DataObjects.NET: transactions of a session. They nest; each keeps an undo log, so a
 // rollback really returns the objects to their state at the transaction's start; the outermost commit writes
-// the changed objects to the domain's database.
+// the changed objects to the domain's database. [Transactional] methods of the generated subclasses open
+// theirs through TransactionalCall.
 using System;
 using System.Collections.Generic;
 
@@ -73,6 +74,40 @@ namespace DataObjects.NET
 			if (finished) return;
 			if ((mode & TransactionMode.AutoCommitOnDispose) != 0) Commit();
 			else Rollback();
+		}
+	}
+
+	/// <summary>Called by the generated overrides of [Transactional] methods around the call of the base method.</summary>
+	internal static class TransactionalCall
+	{
+		/// <summary>Modes that leave the method to whatever transaction is there (or none).</summary>
+		private const TransactionMode Untouched = TransactionMode.Disabled | TransactionMode.SupressTransaction | TransactionMode.External;
+
+		internal static bool Opens(TransactionMode mode)
+		{
+			return (mode & Untouched) == 0;
+		}
+
+		/// <summary>TransactionRequired joins the current transaction and opens one only when there is none;
+		/// New and Default run in a transaction of their own (nested in the current one), so a failing call
+		/// undoes just its own changes.</summary>
+		internal static TransactionController Begin(object target, int mode)
+		{
+			TransactionMode m = (TransactionMode)mode;
+			Session session = target is DataObject ? ((DataObject)target).Session : target is DataService ? ((DataService)target).Session : null;
+			if (session == null || session.IsDisposed || !Opens(m)) return null;
+			if ((m & TransactionMode.TransactionRequired) != 0 && (m & TransactionMode.New) == 0 && session.Transaction != null) return null;
+			return new TransactionController(session, m, session.BeginTransaction());
+		}
+
+		internal static void Commit(TransactionController controller)
+		{
+			if (controller != null) controller.Commit();
+		}
+
+		internal static void Fail(Exception e, TransactionController controller)
+		{
+			if (controller != null) controller.Rollback(e);
 		}
 	}
 }

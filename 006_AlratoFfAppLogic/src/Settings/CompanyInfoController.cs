@@ -23,6 +23,11 @@ namespace Alrato.Ff.App.Logic.Settings
     /// </summary>
     public ICompanyInfoView View { get { return (ICompanyInfoView) base.View; } }
 
+    public void ShowNewCompanyWizard()
+    {
+      ShellController.ShowNewCompanyWizard();
+    }
+
     protected override void OnLoadCompanyProfile(CompanyProfile companyProfile)
     {
       // Company profile may not be a profile following one from shell controller

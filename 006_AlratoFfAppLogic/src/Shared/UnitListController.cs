@@ -112,9 +112,9 @@ namespace Alrato.Ff.App.Logic.Shared
 		///  Creates a new unit.
 		/// </summary>
 		/// <returns>The created <see cref="Unit"/> object.</returns>
-		public Unit CreateNew()
+		public Unit CreateNew(string code)
 		{
-			return Create.Unit(Context.CompanyProfile.Units, string.Empty);
+			return Create.Unit(Context.CompanyProfile.Units, code);
 		}
 
 		#region ViewEvent Response Methods

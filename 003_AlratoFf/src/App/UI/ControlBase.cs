@@ -42,7 +42,7 @@ namespace Alrato.Ff.App.UI
             get
             {
                 var form = FindForm() as IFormView;
-                return form != null ? form.Controller : ControlControllerBase.DefaultFormController.Value;
+                return form != null ? form.Controller : ControlControllerBase.DefaultFormController.CurrentOrDefault;
             }
         }
 
@@ -82,6 +82,46 @@ namespace Alrato.Ff.App.UI
             foreach (UltraExpandableGroupBox other in groups)
                 if (other != group)
                     other.Expanded = false;
+        }
+
+        /// <summary>
+        /// A table of fields (caption and editor per row) at the top of the control; see AddField.
+        /// </summary>
+        protected static TableLayoutPanel CreateFieldTable()
+        {
+            var table = new TableLayoutPanel();
+            table.Dock = DockStyle.Top;
+            table.AutoSize = true;
+            table.AutoSizeMode = AutoSizeMode.GrowAndShrink;
+            table.Padding = new Padding(6);
+            table.ColumnCount = 2;
+            table.ColumnStyles.Add(new ColumnStyle(SizeType.AutoSize));
+            table.ColumnStyles.Add(new ColumnStyle(SizeType.Percent, 100F));
+            return table;
+        }
+
+        /// <summary>
+        /// Adds a row to a field table: the caption and the editor beside it, or without a caption
+        /// the editor over the whole row; gives the caption's label.
+        /// </summary>
+        protected static Label AddField(TableLayoutPanel table, string caption, Control editor)
+        {
+            int row = table.RowCount++;
+            table.RowStyles.Add(new RowStyle(SizeType.AutoSize));
+            editor.Dock = DockStyle.Fill;
+            if (caption == null)
+            {
+                table.Controls.Add(editor, 0, row);
+                table.SetColumnSpan(editor, 2);
+                return null;
+            }
+            var label = new Label();
+            label.Text = caption;
+            label.AutoSize = true;
+            label.Anchor = AnchorStyles.Left;
+            table.Controls.Add(label, 0, row);
+            table.Controls.Add(editor, 1, row);
+            return label;
         }
 
         protected override void Dispose(bool disposing)

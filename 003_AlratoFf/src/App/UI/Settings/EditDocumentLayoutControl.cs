@@ -4,7 +4,7 @@ using System.Windows.Forms;
 using Alrato.Ff.App.Logic;
 using Alrato.Ff.App.Logic.Settings;
 using Alrato.Ff.Core.Entities;
-using Alrato.Ff.Core.Entities.Printing;
+using Alrato.Ff.Core.Entities;
 using Infragistics.Win;
 using Infragistics.Win.Misc;
 using Infragistics.Win.UltraWinEditors;

@@ -1,0 +1,148 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using Alrato.Ff.App.Logic;
+using Alrato.Ff.App.UI;
+using DataObjects.NET;
+
+namespace Alrato.Tests.Shell
+{
+    /// <summary>
+    /// Runs the program (BootStrapper.Run with the program's assembly) on a database path in a thread of
+    /// its own, as Program.Main does. A timer on that thread hands each window that opens to the test's
+    /// step (dialogs, wizards, message boxes, the shell) until the step ends the run or the time is up.
+    /// </summary>
+    public sealed class ProgramRun
+    {
+        readonly string[] arguments;
+
+        public ProgramRun(params string[] arguments)
+        {
+            this.arguments = arguments;
+        }
+
+        public BootStrapper BootStrapper { get; private set; }
+
+        /// <summary>Captions of the message boxes the run showed (each closed as if by its close box).</summary>
+        public List<string> MessageBoxes { get; } = new List<string>();
+
+        /// <summary>
+        /// Runs the program; step gets each window that is open at a timer tick (while no step runs).
+        /// Gives false when the program did not end within the time.
+        /// </summary>
+        public bool Run(Action<Form> step, TimeSpan timeout)
+        {
+            Exception failure = null;
+            bool timedOut = false;
+            var thread = new Thread(delegate()
+            {
+                try
+                {
+                    ResetDataContext();
+                    BootStrapper = new BootStrapper(arguments, new[] { typeof(ShellForm).Assembly });
+                    bool stepRunning = false;
+                    DateTime end = DateTime.Now + timeout;
+                    var timer = new System.Windows.Forms.Timer { Interval = 200 };
+                    timer.Tick += delegate
+                    {
+                        if (DateTime.Now > end)
+                        {
+                            timedOut = true;
+                            timer.Stop();
+                            Stop();
+                            return;
+                        }
+                        var forms = new List<Form>();
+                        foreach (Form form in Application.OpenForms)
+                            if (form.Visible && !form.IsDisposed)
+                                forms.Add(form);
+                        foreach (Form form in forms)
+                        {
+                            if (!(form is IFormView))
+                            {
+                                MessageBoxes.Add(form.Text);
+                                form.Close();
+                            }
+                            else if (!stepRunning)
+                            {
+                                // Posted, so that a window the step opens runs its loop outside this tick;
+                                // meanwhile message boxes are closed, but no other step runs.
+                                Form target = form;
+                                form.BeginInvoke((MethodInvoker) delegate
+                                {
+                                    if (stepRunning || !target.Visible)
+                                        return;
+                                    stepRunning = true;
+                                    try
+                                    {
+                                        step(target);
+                                    }
+                                    catch (Exception e)
+                                    {
+                                        failure = failure ?? e;
+                                        Stop();
+                                    }
+                                    finally
+                                    {
+                                        stepRunning = false;
+                                    }
+                                });
+                            }
+                        }
+                    };
+                    timer.Start();
+                    BootStrapper.Run();
+                    timer.Stop();
+                }
+                catch (Exception e)
+                {
+                    failure = failure ?? e;
+                }
+            });
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.Start();
+            bool ended = thread.Join(timeout + TimeSpan.FromSeconds(30));
+            if (failure != null)
+                throw new Exception("The run failed: " + failure.Message, failure);
+            return ended && !timedOut;
+        }
+
+        /// <summary>Ends the run without asking: closes every window.</summary>
+        void Stop()
+        {
+            if (BootStrapper.Shell != null)
+                BootStrapper.Shell.Controller.AskForExit = false;
+            Application.Exit();
+        }
+
+        /// <summary>
+        /// DataContext keeps the database of the process's first run; each run opens its own.
+        /// </summary>
+        static void ResetDataContext()
+        {
+            typeof(DataContext).GetProperty("DataConnection").SetValue(null, null, null);
+            typeof(DataContext).GetField("session", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+        }
+
+        /// <summary>The number of company profiles in the run's database.</summary>
+        public static int CompanyProfileCount()
+        {
+            int count = 0;
+            Session session = DataContext.GetNewSession();
+            session.ExecTransactionally(delegate { count = session.CreateQuery("Select CompanyProfile").Execute().Count; });
+            session.Dispose();
+            return count;
+        }
+
+        /// <summary>A new database path in a new temp folder (the file does not exist).</summary>
+        public static string NewDatabasePath()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "alrato-shell-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            return Path.Combine(folder, "New.ffen");
+        }
+    }
+}

@@ -36,11 +36,13 @@ namespace Alrato.Tests.Online
 
             // A shell starts it in the background and ends, so it is no child of the tests: with Firebird's
             // client library loaded, Mono may hang (at exit, or while waiting) for a child process it started.
-            var start = new ProcessStartInfo("/bin/sh", "-c 'mono \"$0\" --url \"$1\" --data \"$2\" >\"$3\" 2>&1 & echo $!'") {
+            // It stops by itself when the tests' process ends without Dispose (a run that was killed).
+            var start = new ProcessStartInfo("/bin/sh", "-c 'mono \"$0\" --url \"$1\" --data \"$2\" --parent $4 >\"$3\" 2>&1 & echo $!'") {
                 UseShellExecute = false,
                 RedirectStandardOutput = true
             };
-            start.Arguments += string.Format(" \"{0}\" {1} \"{2}\" \"{3}\"", exe, Url, DataFolder, Path.Combine(folder, "online-service.log"));
+            start.Arguments += string.Format(" \"{0}\" {1} \"{2}\" \"{3}\" {4}", exe, Url, DataFolder, Path.Combine(folder, "online-service.log"),
+                Process.GetCurrentProcess().Id);
             using (var shell = Process.Start(start))
             {
                 pid = int.Parse(shell.StandardOutput.ReadToEnd().Trim());

@@ -46,6 +46,34 @@ namespace Alrato.Tests.Products
 				.Invoke(item.Owner, new object[] { new ToolStripItemClickedEventArgs(item) });
 		}
 
+		/// <summary>
+		/// Answers the next save dialog as a user does: types the file name into its name box and
+		/// presses its Save button.
+		/// </summary>
+		static IDisposable AnswerSaveDialog(string file)
+		{
+			var timer = new Timer { Interval = 100 };
+			timer.Tick += delegate {
+				Form dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && f.Text == "Save As");
+				if (dialog == null)
+					return;
+				timer.Stop();
+				Descendants(dialog).OfType<ComboBox>().Single(c => c.DropDownStyle == ComboBoxStyle.DropDown).Text = file;
+				((Button)dialog.AcceptButton).PerformClick();
+			};
+			timer.Start();
+			return timer;
+		}
+
+		static System.Collections.Generic.IEnumerable<Control> Descendants(Control root)
+		{
+			foreach (Control child in root.Controls) {
+				yield return child;
+				foreach (Control grandChild in Descendants(child))
+					yield return grandChild;
+			}
+		}
+
 		static void Wait(int milliseconds)
 		{
 			DateTime end = DateTime.Now.AddMilliseconds(milliseconds);
@@ -62,33 +90,21 @@ namespace Alrato.Tests.Products
 			Assert.True(grid.BeginEdit(true));
 			var list = grid.EditingControl as ComboBox;
 			if (list != null)
-			{
 				list.SelectedIndex = list.FindStringExact(text);
-				for (int i = 0; i < list.Items.Count; i++) Console.WriteLine("DBG item '{0}'", list.GetItemText(list.Items[i]));
-				Console.WriteLine("DBG combo items={0} idx={1} val={2} fv={3}", list.Items.Count, list.SelectedIndex, list.SelectedValue, grid.EditingControl is IDataGridViewEditingControl ? ((IDataGridViewEditingControl)grid.EditingControl).GetEditingControlFormattedValue(DataGridViewDataErrorContexts.Commit) : null);
-			}
 			else
 				grid.EditingControl.Text = text;
 			Assert.True(grid.EndEdit());
-			Console.WriteLine("DBG {0} -> {1} / {2} {3}", key, grid[key, row].Value, grid.Rows[row].Cells[key].Value, grid.Rows[row].Cells[key].Value == null ? null : grid.Rows[row].Cells[key].Value.GetType());
 		}
 
 		/// <summary>Presses New and types the product into the new row, leaving it (which saves it).</summary>
 		static void NewProduct(ProductsControl view, string code, string unit, string price)
 		{
 			var grid = Find<WinfraGrid>(view, "grid");
-			Console.WriteLine("DBG rows={0} data={1} ro={2} cur={3}", grid.RowCount, grid.Rows.Count, grid.ReadOnly, grid.CurrentCell);
 			Click(Tools(view).Items["New"]);
-			Console.WriteLine("DBG after click cur={0}", grid.CurrentCell);
-			var r = grid.DisplayLayout.Bands[0].AddNew();
-			Console.WriteLine("DBG addnew {0} {1}", r == null ? -1 : r.ListIndex, grid.CurrentCell);
-			Console.WriteLine("DBG rows={0} data={1} ro={2} cur={3}", grid.RowCount, grid.Rows.Count, grid.ReadOnly, grid.CurrentCell);
 			int row = grid.CurrentCell.RowIndex;
 			Type(grid, row, "Code", code);
 			Type(grid, row, "UnitCode", unit);
 			Type(grid, row, "Price", price);
-			Type(grid, row, "UnitCost", "1.25");
-			Type(grid, row, "VatGroupId", "Reduced");
 			grid.CurrentCell = null;
 		}
 
@@ -98,6 +114,31 @@ namespace Alrato.Tests.Products
 			Tools(view).Items["search"].Text = text;
 			Wait(1200);
 			return Find<WinfraGrid>(view, "grid");
+		}
+
+		/// <summary>Chooses the price list at the top and types the product's price in it.</summary>
+		static void SetPrice(ProductsControl view, PriceList priceList, string code, string price)
+		{
+			((ToolStripComboBox)Tools(view).Items["priceLists"]).SelectedItem = priceList;
+			var grid = Find<WinfraGrid>(view, "grid");
+			int row = Enumerable.Range(0, grid.Rows.Count).Single(i => (string)Cell(grid, i, "Code") == code);
+			Type(grid, row, "Price", price);
+			grid.CurrentCell = null;
+		}
+
+		static PriceList CreatePriceList(FfDatabase db, CompanyProfile profile, string name)
+		{
+			PriceList list = null;
+			db.Session.ExecTransactionally(delegate { list = db.Service<CreationService>().PriceList(profile.PriceLists, name); });
+			return list;
+		}
+
+		static Product Product(FfDatabase db, CompanyProfile profile, string code)
+		{
+			var query = db.Session.CreateQuery("Select Product Where {CompanyProfile} = @profile and {Code} = @code");
+			query.Parameters.Add("@profile", profile.ID);
+			query.Parameters.Add("@code", code);
+			return query.Execute().Cast<Product>().Single();
 		}
 
 		static object Cell(WinfraGrid grid, int row, string key)
@@ -135,6 +176,108 @@ namespace Alrato.Tests.Products
 					Assert.Equal("P-100", Cell(grid, 0, "Code"));
 					Assert.Equal("pcs", Cell(grid, 0, "UnitCode"));
 					Assert.Equal(12.50m, Cell(grid, 0, "Price"));
+				}
+			}
+		}
+
+		[Fact]
+		public void PriceInASecondPriceListIsThePriceOfAnItemLineForACustomerOnThatList()
+		{
+			using (var db = new FfDatabase()) {
+				CompanyProfile profile = db.CreateCompanyProfile("Price Lists Ltd");
+				db.StoreLicense(profile);
+				PriceList trade = CreatePriceList(db, profile, "Trade");
+				ProgramContext.Use(db);
+				var view = new ProductsControl();
+				using (Show(view)) {
+					NewProduct(view, "T-1", "", "20");
+					SetPrice(view, trade, "T-1", "15");
+				}
+
+				Customer customer = null;
+				SalesItem line = null;
+				db.Session.ExecTransactionally(delegate {
+					customer = db.Service<CreationService>().Customer(profile, "Trade Customer");
+					customer.SalesDocumentOptions.PriceList = trade;
+					var invoice = (Invoice)db.Session.CreateObject(typeof(Invoice), profile, profile.InvoiceOptions.NumberSeries);
+					invoice.Customer = customer;
+					line = (SalesItem)invoice.AppendNewItem();
+					line.Product = Product(db, profile, "T-1");
+				});
+				Assert.Equal(15m, line.UnitPrice);
+
+				// The list a customer without a list of its own is on keeps its price.
+				db.Session.ExecTransactionally(delegate {
+					var invoice = (Invoice)db.Session.CreateObject(typeof(Invoice), profile, profile.InvoiceOptions.NumberSeries);
+					invoice.Customer = db.Service<CreationService>().Customer(profile, "Other Customer");
+					line = (SalesItem)invoice.AppendNewItem();
+					line.Product = Product(db, profile, "T-1");
+				});
+				Assert.Equal(20m, line.UnitPrice);
+			}
+		}
+
+		[Fact]
+		public void ExcelExportListsTheProductsWithTheirPrices()
+		{
+			using (var db = new FfDatabase()) {
+				CompanyProfile profile = db.CreateCompanyProfile("Export Ltd");
+				CreateUnit(db, profile, "pcs");
+				PriceList trade = CreatePriceList(db, profile, "Trade");
+				ProgramContext.Use(db);
+				string file = Path.Combine(Path.GetDirectoryName(db.DatabasePath), "Products.xls");
+				var view = new ProductsControl();
+				using (Show(view)) {
+					NewProduct(view, "E-1", "pcs", "7.25");
+					NewProduct(view, "E-2", "", "100");
+					SetPrice(view, trade, "E-2", "80");
+					using (AnswerSaveDialog(file))
+						Click(Tools(view).Items["ExportToExcel"]);
+				}
+
+				using (var stream = File.OpenRead(file)) {
+					ISheet sheet = new HSSFWorkbook(stream).GetSheetAt(0);
+					string defaultList = profile.SalesDocumentOptions.PriceList.Name;
+					Assert.Equal(new[] { defaultList, "Trade" }, new[] { sheet.GetRow(0).GetCell(6).StringCellValue, sheet.GetRow(0).GetCell(8).StringCellValue }.OrderBy(n => n != defaultList));
+					int tradeColumn = sheet.GetRow(0).GetCell(6).StringCellValue == "Trade" ? 6 : 8;
+					int defaultColumn = 14 - tradeColumn;
+					IRow e1 = Enumerable.Range(2, 2).Select(sheet.GetRow).Single(r => r.GetCell(0).StringCellValue == "E-1");
+					IRow e2 = Enumerable.Range(2, 2).Select(sheet.GetRow).Single(r => r.GetCell(0).StringCellValue == "E-2");
+					Assert.Equal("pcs", e1.GetCell(1).StringCellValue);
+					Assert.Equal(7.25, e1.GetCell(defaultColumn).NumericCellValue);
+					Assert.Equal(100, e2.GetCell(defaultColumn).NumericCellValue);
+					Assert.Equal(80, e2.GetCell(tradeColumn).NumericCellValue);
+					Assert.Null(sheet.GetRow(4));
+				}
+			}
+		}
+
+		[Fact]
+		public void AddProductListFindsAProductByCodeWithThePriceOfTheDocumentsPriceList()
+		{
+			using (var db = new FfDatabase()) {
+				CompanyProfile profile = db.CreateCompanyProfile("Search Ltd");
+				PriceList trade = CreatePriceList(db, profile, "Trade");
+				Product product = null;
+				db.Session.ExecTransactionally(delegate {
+					var create = db.Service<CreationService>();
+					create.Product(profile, "S-2");
+					product = create.Product(profile, "S-1");
+					profile.SalesDocumentOptions.PriceList.GetOrCreatePrice(product).UnitPrice = 10m;
+					trade.GetOrCreatePrice(product).UnitPrice = 8m;
+				});
+				ProgramContext.Use(db);
+				var view = new ProductSearchListControl();
+				using (Show(view)) {
+					view.Controller.SetPriceContext(trade, VatMode.Net, profile.Country.DefaultVatZone);
+					Find<TextBox>(view, "search").Text = "S-1";
+					Wait(1200);
+					var grid = Find<WinfraGrid>(view, "grid");
+					Assert.Equal(1, grid.Rows.Count);
+					Assert.Equal("S-1", Cell(grid, 0, "Code"));
+					Assert.Equal(8m, Cell(grid, 0, "Price"));
+					grid.CurrentCell = grid["Code", 0];
+					Assert.Same(product, view.Controller.SelectedProduct);
 				}
 			}
 		}

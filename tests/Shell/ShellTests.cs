@@ -50,12 +50,16 @@ namespace Alrato.Tests.Shell
             var run = new ProgramRun(path);
             string[] areas = null;
             string companyName = null, activeArea = null, warning = null;
+            var seen = new System.Collections.Generic.List<string>();
 
             bool ended = run.Run(delegate(Form form)
             {
                 if (CreateDatabase(form, path))
                     return;
                 WizardController wizard = Wizard(form);
+                string what = wizard != null ? wizard.CurrentView.GetType().Name : form.GetType().Name;
+                if (seen.Count == 0 || seen[seen.Count - 1] != what)
+                    seen.Add(what);
                 if (wizard is RegisterCompanyProfileController)
                 {
                     if (wizard.CurrentView is IRegisterCompanyProfileWelcomeView)
@@ -91,7 +95,7 @@ namespace Alrato.Tests.Shell
                 }
             }, Timeout);
 
-            Assert.True(ended, "The program did not end.");
+            Assert.True(ended, "The program did not end; windows: " + string.Join(", ", seen) + "; messages: " + string.Join(", ", run.MessageBoxes));
             Assert.Equal(new[] { "Documents", "Journals", "Customers", "Products", "Statistics", "Settings" }, areas);
             Assert.Equal("Settings", activeArea);
             Assert.Equal("Shell Ltd", companyName);

@@ -19,10 +19,11 @@ namespace Alrato.Ff.App.UI.Products
     public class ProductsControl : GridControlBase, IProductsView
     {
         private ToolStripButton deleteButton;
-        private ToolStripTextBox search;
+        private TextBox search;
         private ToolStripComboBox priceLists;
         private DataGridViewComboBoxColumn unitColumn;
         private DataGridViewComboBoxColumn vatGroupColumn;
+        private readonly List<VatGroup> vatGroups = new List<VatGroup>();
         private PriceList priceList;
         private Product active;
 
@@ -93,15 +94,19 @@ namespace Alrato.Ff.App.UI.Products
         }
 
         /// <summary>
-        /// Offers the groups that have a VAT code in the zone today (all groups without a zone).
+        /// Offers (by name) the groups that have a VAT code in the zone today, all without a zone.
         /// </summary>
         public void LoadVatGroups(IEnumerable<VatGroup> vatGroups, VatZone vatZone)
         {
-            var choices = new List<KeyValuePair<long, string>> { new KeyValuePair<long, string>(0L, string.Empty) };
+            var names = new List<string>();
+            this.vatGroups.Clear();
             foreach (VatGroup group in vatGroups)
                 if (vatZone == null || vatZone.GetCode(group, DateTime.Today, true) != null)
-                    choices.Add(new KeyValuePair<long, string>(group.ID, group.Name));
-            SetChoices(vatGroupColumn, choices);
+                {
+                    this.vatGroups.Add(group);
+                    names.Add(group.Name);
+                }
+            SetChoices(vatGroupColumn, names);
         }
 
         public void SetCurrencyFormat(string formatString, string editMask, string editMaskDetailed)
@@ -141,18 +146,25 @@ namespace Alrato.Ff.App.UI.Products
             Controller.OnPriceListChanged(priceList);
         }
 
-        #region Price columns
+        #region VAT group and price columns
 
         private void dataSource_ResolveCustomFieldName(object sender, CustomFieldNameEventArgs e)
         {
-            e.PropertyType = e.RequestedFieldName == "Price" ? typeof(decimal?) : typeof(bool);
+            e.PropertyType = e.RequestedFieldName == "Price" ? typeof(decimal?) : e.RequestedFieldName == "VatGroup" ? typeof(string) : typeof(bool);
         }
 
         /// <summary>
-        /// The price the chosen list gives the product (its own, inherited or from the markup).
+        /// The VAT group by its name; the price the chosen list gives the product (its own,
+        /// inherited or from the markup).
         /// </summary>
         private void dataSource_ResolveCustomFieldValue(object sender, CustomFieldValueEventArgs e)
         {
+            if (e.FieldName == "VatGroup")
+            {
+                VatGroup group = ((Product) e.Object).VatGroup;
+                e.Value = group == null ? null : group.Name;
+                return;
+            }
             decimal price = 0;
             bool gross = false;
             bool found = priceList != null && priceList.ResolvePrice((Product) e.Object, out price, out gross);
@@ -163,13 +175,20 @@ namespace Alrato.Ff.App.UI.Products
         }
 
         /// <summary>
-        /// Writes the product's own price in the chosen list; an emptied price leaves the product to
-        /// the list's other prices.
+        /// Sets the VAT group chosen by name; writes the product's own price in the chosen list (an
+        /// emptied price leaves the product to the list's other prices).
         /// </summary>
         private void dataSource_UpdateCustomFieldValue(object sender, CustomFieldUpdateValueEventArgs e)
         {
             var product = (Product) e.Object;
             ProductPrice own;
+            if (e.FieldName == "VatGroup")
+            {
+                foreach (VatGroup group in vatGroups)
+                    if (group.Name == (string) e.Value)
+                        product.VatGroup = group;
+                return;
+            }
             if (priceList == null)
                 return;
             if (e.FieldName == "Price" && e.Value == null)
@@ -197,16 +216,14 @@ namespace Alrato.Ff.App.UI.Products
         }
 
         /// <summary>
-        /// The grid hands on what was typed or chosen as text: amounts (shown in the currency's
-        /// format) are read without their sign, a VAT group by its name.
+        /// The grid hands on what was typed as text: amounts (shown in the currency's format) are
+        /// read without their sign.
         /// </summary>
         private void grid_CellValuePushed(object sender, DataGridViewCellValueEventArgs e)
         {
             var text = e.Value as string;
             string key = grid.Columns[e.ColumnIndex].Name;
-            if (text == null)
-                return;
-            if (key == "UnitCost" || key == "Price")
+            if (text != null && (key == "UnitCost" || key == "Price"))
             {
                 string digits = string.Empty;
                 foreach (char c in text)
@@ -214,10 +231,6 @@ namespace Alrato.Ff.App.UI.Products
                         digits += c;
                 e.Value = digits.Length == 0 ? null : (object) decimal.Parse(digits, NumberStyles.Number, CultureInfo.CurrentCulture);
             }
-            else if (key == "VatGroupId")
-                foreach (KeyValuePair<long, string> choice in (IEnumerable<KeyValuePair<long, string>>) vatGroupColumn.DataSource)
-                    if (choice.Value == text)
-                        e.Value = choice.Key;
         }
 
         #endregion
@@ -225,15 +238,13 @@ namespace Alrato.Ff.App.UI.Products
         /// <summary>
         /// A list column in place of the grid's own one of the field.
         /// </summary>
-        private DataGridViewComboBoxColumn ChoiceColumn(string key, string valueMember, string displayMember)
+        private DataGridViewComboBoxColumn ChoiceColumn(string key)
         {
             DataGridViewColumn old = grid.Columns[key];
             var column = new DataGridViewComboBoxColumn();
             column.Name = key;
             column.HeaderText = old.HeaderText;
             column.ValueType = old.ValueType;
-            column.ValueMember = valueMember;
-            column.DisplayMember = displayMember;
             column.DisplayStyle = DataGridViewComboBoxDisplayStyle.Nothing;
             int index = old.Index;
             grid.Columns.Remove(old);
@@ -253,7 +264,7 @@ namespace Alrato.Ff.App.UI.Products
 
         private void InitializeComponent()
         {
-            this.search = new ToolStripTextBox();
+            this.search = new TextBox();
             this.priceLists = new ToolStripComboBox();
             AddTool("New", "New");
             this.deleteButton = AddTool("Delete", "Delete");
@@ -261,9 +272,10 @@ namespace Alrato.Ff.App.UI.Products
             this.toolStrip.Items.Add(new ToolStripSeparator());
             this.toolStrip.Items.Add(new ToolStripLabel("Search"));
             this.search.Name = "search";
+            this.search.Width = 150;
             this.search.TextChanged += (s, e) => Controller.OnSearchChanged(search.Text, true);
-            this.toolStrip.Items.Add(this.search);
-            this.toolStrip.Items.Add(new ToolStripLabel(Strings.ExportProductsUnitPrice));
+            this.toolStrip.Items.Add(new ToolStripControlHost(this.search) { Name = "search" });
+            this.toolStrip.Items.Add(new ToolStripLabel("Price list"));
             this.priceLists.Name = "priceLists";
             this.priceLists.DropDownStyle = ComboBoxStyle.DropDownList;
             this.priceLists.SelectedIndexChanged += priceLists_SelectedIndexChanged;
@@ -273,16 +285,18 @@ namespace Alrato.Ff.App.UI.Products
             dataSource.UpdateCustomFieldValue += dataSource_UpdateCustomFieldValue;
             dataSource.CreateDataObject += (s, e) => e.DataObject = Controller.CreateProduct();
             SetColumns(typeof(Product),
-                new[] { "Code", "Description", "UnitCode", "VatGroupId", "UnitCost", "UnitCostIsGross" },
-                new[] { Strings.ExportProductsCode, Strings.ExportProductsDescription, Strings.ExportProductsUnit, Strings.ExportProductsVatGroup,
-                    Strings.ExportProductsUnitCost, Strings.ExportProductsUnitCostGross });
-            // The price columns of the chosen list, after the product's own fields.
-            dataSource.WinfraBand.Fields.AddRange(new[] { "custom#Price", "custom#PriceIsGross" });
+                new[] { "Code", "Description", "UnitCode" },
+                new[] { Strings.ExportProductsCode, Strings.ExportProductsDescription, Strings.ExportProductsUnit });
+            // The VAT group by name, the cost, and the price columns of the chosen list.
+            dataSource.WinfraBand.Fields.AddRange(new[] { "custom#VatGroup", "UnitCost", "UnitCostIsGross", "custom#Price", "custom#PriceIsGross" });
             dataSource.Rebuild();
+            grid.Columns["VatGroup"].HeaderText = Strings.ExportProductsVatGroup;
+            grid.Columns["UnitCost"].HeaderText = Strings.ExportProductsUnitCost;
+            grid.Columns["UnitCostIsGross"].HeaderText = Strings.ExportProductsUnitCostGross;
             grid.Columns["Price"].HeaderText = Strings.ExportProductsUnitPrice;
             grid.Columns["PriceIsGross"].HeaderText = Strings.ExportProductsUnitPriceGross;
-            this.unitColumn = ChoiceColumn("UnitCode", null, null);
-            this.vatGroupColumn = ChoiceColumn("VatGroupId", "Key", "Value");
+            this.unitColumn = ChoiceColumn("UnitCode");
+            this.vatGroupColumn = ChoiceColumn("VatGroup");
             grid.Columns["Description"].FillWeight = 300;
             grid.CurrentCellChanged += grid_CurrentCellChanged;
             grid.CellValuePushed += grid_CellValuePushed;

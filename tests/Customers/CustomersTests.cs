@@ -151,6 +151,7 @@ namespace Alrato.Tests.Customers
 				foreach (Form form in Application.OpenForms.Cast<Form>().ToList())
 					if (form != main && form.Visible && !seen.Contains(form.Text + form.GetHashCode())) {
 						seen.Add(form.Text + form.GetHashCode());
+						Console.WriteLine("DBG form {0} '{1}': {2}", form.GetType(), form.Text, string.Join(" | ", All(form).Select(c => c.GetType().Name + ":" + c.Name + ":" + c.Text)));
 						answer(form);
 					}
 			};

@@ -111,7 +111,7 @@ namespace Alrato.Tests.Products
 		/// <summary>Types the text into the search box and waits for the list to follow.</summary>
 		static WinfraGrid Search(ProductsControl view, string text)
 		{
-			Tools(view).Items["search"].Text = text;
+			Find<TextBox>(view, "search").Text = text;
 			Wait(1200);
 			return Find<WinfraGrid>(view, "grid");
 		}
@@ -119,7 +119,7 @@ namespace Alrato.Tests.Products
 		/// <summary>Chooses the price list at the top and types the product's price in it.</summary>
 		static void SetPrice(ProductsControl view, PriceList priceList, string code, string price)
 		{
-			((ToolStripComboBox)Tools(view).Items["priceLists"]).SelectedItem = priceList;
+			Find<ComboBox>(view, "priceLists").SelectedItem = priceList;
 			var grid = Find<WinfraGrid>(view, "grid");
 			int row = Enumerable.Range(0, grid.Rows.Count).Single(i => (string)Cell(grid, i, "Code") == code);
 			Type(grid, row, "Price", price);

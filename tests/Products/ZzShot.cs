@@ -1,4 +1,5 @@
 using System.Drawing;
+using System.Linq;
 using System.Windows.Forms;
 using Alrato.Ff.App.UI.Products;
 using Alrato.Ff.Core.Entities;
@@ -35,7 +36,7 @@ namespace Alrato.Tests.Products
 				var view = new ProductsControl { Dock = DockStyle.Fill };
 				form.Controls.Add(view); form.Show();
 				for (int i = 0; i < 20; i++) { Application.DoEvents(); System.Threading.Thread.Sleep(20); }
-				form.Location = new Point(0, 0); for (int i = 0; i < 20; i++) { Application.DoEvents(); System.Threading.Thread.Sleep(20); } Snap(form, "/tmp/products.png"); foreach (ToolStripItem it in ((ToolStrip)view.Controls[1]).Items) System.Console.WriteLine("DBG {0} {1} {2} {3}", it.GetType().Name, it.Name, it.Bounds, it.Visible);
+				form.Location = new Point(0, 0); for (int i = 0; i < 20; i++) { Application.DoEvents(); System.Threading.Thread.Sleep(20); } Snap(form, "/tmp/products.png"); foreach (ToolStripItem it in System.Linq.Enumerable.OfType<ToolStrip>(view.Controls).Single().Items) System.Console.WriteLine("DBG {0} {1} {2} {3}", it.GetType().Name, it.Name, it.Bounds, it.Visible);
 				form.Close();
 				form = new Form { Width = 600, Height = 300 };
 				var list = new ProductSearchListControl { Dock = DockStyle.Fill };

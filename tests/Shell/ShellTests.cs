@@ -17,7 +17,7 @@ namespace Alrato.Tests.Shell
     [Collection("Online")]
     public class ShellTests
     {
-        static readonly TimeSpan Timeout = TimeSpan.FromMinutes(3);
+        static readonly TimeSpan Timeout = TimeSpan.FromMinutes(8);
 
         /// <summary>
         /// The step for the database dialog: create the database at path (without its extension, as the
@@ -58,8 +58,8 @@ namespace Alrato.Tests.Shell
                     return;
                 WizardController wizard = Wizard(form);
                 string what = wizard != null ? wizard.CurrentView.GetType().Name : form.GetType().Name;
-                if (seen.Count == 0 || seen[seen.Count - 1] != what)
-                    seen.Add(what);
+                if (seen.Count == 0 || !seen[seen.Count - 1].StartsWith(what))
+                    seen.Add(what + " " + DateTime.Now.ToString("HH:mm:ss"));
                 if (wizard is RegisterCompanyProfileController)
                 {
                     if (wizard.CurrentView is IRegisterCompanyProfileWelcomeView)

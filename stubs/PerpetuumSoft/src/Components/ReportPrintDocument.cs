@@ -72,6 +72,48 @@ namespace PerpetuumSoft.Reporting.Components
 			e.HasMorePages = pageIndex <= lastPage;
 		}
 
+		/// <summary>
+		/// The number of pages of the prepared document (the slot is prepared when it is not yet).
+		/// </summary>
+		public int PageCount
+		{
+			get { return Prepared().Pages.Count; }
+		}
+
+		/// <summary>
+		/// Stand-in only (a preview under Mono, where Print needs an installed printer): draws the page
+		/// with the given index, in millimetres from the sheet's corner scaled by the resolution of the
+		/// graphics, over its current transform.
+		/// </summary>
+		public void DrawPage(int pageIndex, Graphics graphics)
+		{
+			Document prepared = Prepared();
+			GraphicsState state = graphics.Save();
+			try
+			{
+				graphics.PageUnit = GraphicsUnit.Pixel;
+				graphics.ScaleTransform(graphics.DpiX / 25.4f, graphics.DpiY / 25.4f);
+				PagePainter.Paint(prepared.Pages[pageIndex], new GdiSurface(graphics));
+			}
+			finally
+			{
+				graphics.Restore(state);
+			}
+		}
+
+		private Document Prepared()
+		{
+			if (Source == null)
+			{
+				throw new InvalidOperationException("No report to print.");
+			}
+			if (Source.PreparedDocument == null)
+			{
+				Source.Prepare();
+			}
+			return Source.PreparedDocument;
+		}
+
 		private class GdiSurface : PageSurface
 		{
 			private readonly Graphics graphics;

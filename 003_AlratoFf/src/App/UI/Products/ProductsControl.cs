@@ -20,7 +20,8 @@ namespace Alrato.Ff.App.UI.Products
     {
         private ToolStripButton deleteButton;
         private TextBox search;
-        private ToolStripComboBox priceLists;
+        private ComboBox priceLists;
+        private FlowLayoutPanel filterPanel;
         private DataGridViewComboBoxColumn unitColumn;
         private DataGridViewComboBoxColumn vatGroupColumn;
         private readonly List<VatGroup> vatGroups = new List<VatGroup>();
@@ -265,21 +266,26 @@ namespace Alrato.Ff.App.UI.Products
         private void InitializeComponent()
         {
             this.search = new TextBox();
-            this.priceLists = new ToolStripComboBox();
+            this.priceLists = new ComboBox();
+            this.filterPanel = new FlowLayoutPanel();
             AddTool("New", "New");
             this.deleteButton = AddTool("Delete", "Delete");
             AddTool("ExportToExcel", "Export to Excel");
-            this.toolStrip.Items.Add(new ToolStripSeparator());
-            this.toolStrip.Items.Add(new ToolStripLabel("Search"));
             this.search.Name = "search";
             this.search.Width = 150;
             this.search.TextChanged += (s, e) => Controller.OnSearchChanged(search.Text, true);
-            this.toolStrip.Items.Add(new ToolStripControlHost(this.search) { Name = "search" });
-            this.toolStrip.Items.Add(new ToolStripLabel("Price list"));
             this.priceLists.Name = "priceLists";
             this.priceLists.DropDownStyle = ComboBoxStyle.DropDownList;
+            this.priceLists.Width = 150;
             this.priceLists.SelectedIndexChanged += priceLists_SelectedIndexChanged;
-            this.toolStrip.Items.Add(this.priceLists);
+            this.filterPanel.Dock = DockStyle.Top;
+            this.filterPanel.AutoSize = true;
+            this.filterPanel.Controls.Add(new Label { Text = "Search", AutoSize = true, Margin = new Padding(3, 7, 3, 0) });
+            this.filterPanel.Controls.Add(this.search);
+            this.filterPanel.Controls.Add(new Label { Text = "Price list", AutoSize = true, Margin = new Padding(12, 7, 3, 0) });
+            this.filterPanel.Controls.Add(this.priceLists);
+            this.Controls.Add(this.filterPanel);
+            this.Controls.SetChildIndex(this.filterPanel, 1);
             dataSource.ResolveCustomFieldName += dataSource_ResolveCustomFieldName;
             dataSource.ResolveCustomFieldValue += dataSource_ResolveCustomFieldValue;
             dataSource.UpdateCustomFieldValue += dataSource_UpdateCustomFieldValue;

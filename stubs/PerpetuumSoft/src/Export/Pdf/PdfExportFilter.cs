@@ -93,7 +93,16 @@ namespace PerpetuumSoft.Reporting.Export.Pdf
 			public override void DrawImage(Image image, double x, double y, double width, double height)
 			{
 				var png = new MemoryStream();
-				image.Save(png, ImageFormat.Png);
+				try
+				{
+					image.Save(png, ImageFormat.Png);
+				}
+				catch (Exception)
+				{
+					// An image that can't be saved (libgdiplus can't record a Metafile, so a chart's
+					// picture is blank under Mono) is left out rather than failing the whole export.
+					return;
+				}
 				png.Position = 0;
 				using (XImage xImage = XImage.FromStream(png))
 				{

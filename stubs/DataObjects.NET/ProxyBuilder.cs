@@ -124,7 +124,7 @@ namespace DataObjects.NET
 			if (access == MethodAttributes.FamORAssem) access = MethodAttributes.Family;
 			MethodBuilder mb = tb.DefineMethod(m.Name, access | MethodAttributes.Virtual | MethodAttributes.HideBySig
 				| MethodAttributes.Final | (m.Attributes & MethodAttributes.SpecialName), m.ReturnType, types);
-			for (int i = 0; i < ps.Length; i++) mb.DefineParameter(i + 1, ps[i].Attributes, ps[i].Name);
+			for (int i = 0; i < ps.Length; i++) mb.DefineParameter(i + 1, ps[i].Attributes & (ParameterAttributes.In | ParameterAttributes.Out), ps[i].Name);
 			ILGenerator il = mb.GetILGenerator();
 			LocalBuilder controller = il.DeclareLocal(typeof(TransactionController));
 			LocalBuilder result = m.ReturnType == typeof(void) ? null : il.DeclareLocal(m.ReturnType);

@@ -140,18 +140,19 @@ namespace Alrato.Tests.Customers
 		}
 
 		/// <summary>
-		/// Runs action while a timer hands every other window that opens (a message box, the save
-		/// dialog) to answer, as a user at the screen would; gives the captions of those windows.
+		/// Runs action while a timer hands every other window that is open (a message box, the save
+		/// dialog) to answer, as a user at the screen would, at each tick until it closes; gives the
+		/// captions of those windows.
 		/// </summary>
 		static List<string> Answering(Form main, Action<Form> answer, Action action)
 		{
-			var seen = new List<string>();
-			var timer = new Timer { Interval = 200 };
+			var seen = new List<Form>();
+			var timer = new Timer { Interval = 300 };
 			timer.Tick += delegate {
 				foreach (Form form in Application.OpenForms.Cast<Form>().ToList())
-					if (form != main && form.Visible && !seen.Contains(form.Text + form.GetHashCode())) {
-						seen.Add(form.Text + form.GetHashCode());
-						Console.WriteLine("DBG form {0} '{1}': {2}", form.GetType(), form.Text, string.Join(" | ", All(form).Select(c => c.GetType().Name + ":" + c.Name + ":" + c.Text)));
+					if (form != main && form.Visible) {
+						if (!seen.Contains(form))
+							seen.Add(form);
 						answer(form);
 					}
 			};
@@ -162,7 +163,7 @@ namespace Alrato.Tests.Customers
 			finally {
 				timer.Stop();
 			}
-			return seen;
+			return seen.Select(f => f.Text).ToList();
 		}
 
 		static void PressButton(Form form, DialogResult result)

@@ -9,6 +9,7 @@ using Alrato.Ff.App.UI;
 using Alrato.Ff.App.UI.Documents;
 using Alrato.Ff.Core.Entities;
 using Alrato.Tests.Support;
+using Xunit;
 
 namespace Alrato.Tests.Documents
 {
@@ -75,7 +76,12 @@ namespace Alrato.Tests.Documents
 					NewDocumentCaption = control.Controls.Find("caption", true).Single().Text;
 					((Button) control.Controls.Find("ok", true).Single()).PerformClick();
 				}
-				else if (window == null) {
+				else if (window != null) {
+					// Another window of the program (an error report): recorded and closed.
+					MessageBoxes.Add(window.Control.GetType().Name);
+					form.Close();
+				}
+				else {
 					// A message box: Mono keeps its text in a field of its form.
 					FieldInfo field = form.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic);
 					string text = field == null ? string.Empty : (string) field.GetValue(form);
@@ -90,14 +96,29 @@ namespace Alrato.Tests.Documents
 			}
 		}
 
-		/// <summary>Clicks the tool as the mouse does: posted to the message loop, whose errors the program handles.</summary>
+		/// <summary>
+		/// Clicks the tool with the mouse (xdotool on the X display of the run), so the click comes
+		/// through the message loop, whose errors the program handles.
+		/// </summary>
 		public static void Click(ToolStripItem item)
 		{
-			item.Owner.BeginInvoke((MethodInvoker) delegate {
-				typeof(ToolStrip).GetMethod("OnItemClicked", BindingFlags.Instance | BindingFlags.NonPublic)
-					.Invoke(item.Owner, new object[] { new ToolStripItemClickedEventArgs(item) });
-			});
-			Wait(300);
+			Assert.True(item.Visible && item.Enabled, item.Name + " can't be clicked");
+			System.Drawing.Point point = item.Owner.PointToScreen(new System.Drawing.Point(
+				item.Bounds.X + item.Bounds.Width / 2, item.Bounds.Y + item.Bounds.Height / 2));
+			Wait(100);
+			using (var xdotool = System.Diagnostics.Process.Start("xdotool", "mousemove --sync " + point.X + " " + point.Y + " click 1")) {
+				while (!xdotool.HasExited)
+					Wait(20);
+			}
+			Wait(500);
+		}
+
+		/// <summary>Waits (at most the time given) until the condition holds.</summary>
+		public static void WaitFor(Func<bool> condition, int milliseconds)
+		{
+			DateTime end = DateTime.Now.AddMilliseconds(milliseconds);
+			while (!condition() && DateTime.Now < end)
+				Wait(50);
 		}
 
 		public static ToolStripItem Tool(Control view, string name)

@@ -237,7 +237,9 @@ namespace Alrato.Tests.Journal
 					};
 					JournalsWindow.Tool(documents, "ExportToExcel");
 					WaitFor(() => File.Exists(file));
+					JournalsWindow.Log("exported");
 				}
+				JournalsWindow.Log("window closed");
 
 				using (var stream = File.OpenRead(file)) {
 					ISheet sheet = new HSSFWorkbook(stream).GetSheetAt(0);

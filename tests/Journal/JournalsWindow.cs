@@ -134,8 +134,10 @@ namespace Alrato.Tests.Journal
 			timer.Stop();
 			timer.Dispose();
 			foreach (Form form in Application.OpenForms.Cast<Form>().ToList())
-				if (form != Shell)
+				if (form != Shell && form.Visible) {
+					Log("closing " + form.Text);
 					form.Close();
+				}
 			Shell.Close();
 			Shell.Dispose();
 			ControllerBase.IsActive = false;

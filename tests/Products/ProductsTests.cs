@@ -2,9 +2,11 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
+using Alrato.Ff.App.Logic;
 using Alrato.Ff.App.UI.Products;
 using Alrato.Ff.Core.Entities;
 using Alrato.Ff.Core.Services;
+using Alrato.Tests.Shell;
 using Alrato.Tests.Support;
 using Alrato.WinForms.Editors;
 using NPOI.HSSF.UserModel;
@@ -279,6 +281,41 @@ namespace Alrato.Tests.Products
 					grid.CurrentCell = grid["Code", 0];
 					Assert.Same(product, view.Controller.SelectedProduct);
 				}
+			}
+		}
+
+		/// <summary>
+		/// As an item line's "save as product" does: the product is made and the shell goes to it in
+		/// one transaction, before the list has heard of it.
+		/// </summary>
+		[Fact]
+		public void GotoProductShowsANewProductSelectedInTheProductsArea()
+		{
+			using (var db = new FfDatabase()) {
+				db.CreateCompanyProfile("Goto Ltd");
+				db.Close();
+				var run = new ProgramRun(db.DatabasePath);
+				Product saved = null, selected = null;
+				bool shown = false;
+				bool ended = run.Run(delegate(Form form) {
+					var shell = form as IShellView;
+					if (shell == null || shell.Controller.Context.CompanyProfile == null)
+						return;
+					DataContext.Session.ExecTransactionally(delegate {
+						saved = DataContext.Session.GetService<CreationService>().Product(shell.Controller.Context.CompanyProfile, "SAVED-1");
+						shell.Controller.GotoProduct(saved);
+					});
+					Application.DoEvents();
+					var view = (ProductsControl)shell.ProductsController.View;
+					shown = view.Visible;
+					selected = view.SelectedProduct;
+					shell.Controller.AskForExit = false;
+					form.Close();
+				}, TimeSpan.FromMinutes(2));
+
+				Assert.True(ended, "The program did not end; messages: " + string.Join(", ", run.MessageBoxes));
+				Assert.True(shown);
+				Assert.Same(saved, selected);
 			}
 		}
 	}

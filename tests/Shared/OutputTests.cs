@@ -19,20 +19,11 @@ using Xunit;
 namespace Alrato.Tests.Shared
 {
 	/// <summary>
-	/// Issue 21: a document's PDF from its editor and from the print preview, sent by e-mail through
-	/// the vendor's server, and the error dialog with its report to the vendor.
+	/// Issue 21: a document's PDF from its editor and from the print preview.
 	/// </summary>
-	[Collection("Online")]
 	public class OutputTests
 	{
-		readonly OnlineServiceStandIn standIn;
-
-		public OutputTests(OnlineServiceStandIn standIn)
-		{
-			this.standIn = standIn;
-		}
-
-		static Invoice CreateInvoice(FfDatabase db, CompanyProfile profile)
+		internal static Invoice CreateInvoice(FfDatabase db, CompanyProfile profile)
 		{
 			var create = db.Service<CreationService>();
 			Invoice invoice = null;
@@ -48,7 +39,7 @@ namespace Alrato.Tests.Shared
 			return invoice;
 		}
 
-		static string PdfText(byte[] pdf)
+		internal static string PdfText(byte[] pdf)
 		{
 			using (PdfDocument document = PdfDocument.Open(pdf))
 				return string.Join(" ", document.GetPages().SelectMany(p => p.GetWords()).Select(w => w.Text));
@@ -59,7 +50,7 @@ namespace Alrato.Tests.Shared
 			return Path.Combine(Path.GetTempPath(), "alrato-output-" + Guid.NewGuid().ToString("N") + ".pdf");
 		}
 
-		static string AnswerBoxes(string text)
+		internal static string AnswerBoxes(string text)
 		{
 			// Keep the document as a draft? No; information: OK.
 			return text == Alrato.Ff.Localization.Strings.KeepDocumentAsDraftMessage ? "No" : "OK";
@@ -82,7 +73,7 @@ namespace Alrato.Tests.Shared
 						window.Answer = AnswerBoxes;
 						InvoiceControl editor = window.Open(invoice);
 						DocumentsWindow.Click(DocumentsWindow.Tool(editor, "ExportToPdf"));
-						Assert.True(OutputWindow.WaitFor(() => File.Exists(path), 20), "No PDF written; boxes: " + string.Join(" | ", window.MessageBoxes));
+						Assert.True(OutputWindow.WaitFor(() => File.Exists(path), 20), "No PDF written; boxes: " + string.Join(" | ", window.MessageBoxes) + "; windows: " + string.Join(", ", window.Windows.Select(w => w.GetType().Name)));
 						OutputWindow.Wait(500);
 					}
 					string text = PdfText(File.ReadAllBytes(path));
@@ -118,8 +109,9 @@ namespace Alrato.Tests.Shared
 						PictureBox page = DocumentsWindow.Find<PictureBox>(preview, "pagePicture");
 						Assert.NotNull(page.Image);
 						Assert.Equal("Page 1 of 1", DocumentsWindow.Tool(preview, "page").Text);
+						{ var f = preview.FindForm(); var bmp = new System.Drawing.Bitmap(f.ClientSize.Width, f.ClientSize.Height); Action<Control> draw = null; draw = c => { if (!c.Visible || c.Width <= 0 || c.Height <= 0) return; var p = f.PointToClient(c.PointToScreen(System.Drawing.Point.Empty)); using (var part = new System.Drawing.Bitmap(c.Width, c.Height)) { c.DrawToBitmap(part, new System.Drawing.Rectangle(0, 0, c.Width, c.Height)); using (var g = System.Drawing.Graphics.FromImage(bmp)) g.DrawImage(part, p); } foreach (Control k in c.Controls.Cast<Control>().Reverse()) draw(k); }; foreach (Control k in f.Controls) draw(k); bmp.Save("/tmp/w21/preview.png"); } // TEMPSHOT
 						DocumentsWindow.Click(DocumentsWindow.Tool(preview, "Export"));
-						Assert.True(OutputWindow.WaitFor(() => File.Exists(path), 20), "No PDF written; boxes: " + string.Join(" | ", window.MessageBoxes));
+						Assert.True(OutputWindow.WaitFor(() => File.Exists(path), 20), "No PDF written; boxes: " + string.Join(" | ", window.MessageBoxes) + "; windows: " + string.Join(", ", window.Windows.Select(w => w.GetType().Name)));
 						OutputWindow.Wait(500);
 					}
 					string text = PdfText(File.ReadAllBytes(path));
@@ -131,6 +123,21 @@ namespace Alrato.Tests.Shared
 					File.Delete(path);
 				}
 			}
+		}
+	}
+
+	/// <summary>
+	/// Issue 21: a document sent by e-mail through the vendor's server, and the error dialog with its
+	/// report to the vendor (the stand-in of the online service).
+	/// </summary>
+	[Collection("Online")]
+	public class MailAndErrorTests
+	{
+		readonly OnlineServiceStandIn standIn;
+
+		public MailAndErrorTests(OnlineServiceStandIn standIn)
+		{
+			this.standIn = standIn;
 		}
 
 		[Fact]
@@ -146,14 +153,14 @@ namespace Alrato.Tests.Shared
 						"Output Ltd", "1 High Street", "", "AB1 2CD", "London", "01234 567890", "office@example.com", null);
 				});
 				db.StoreLicense(profile);
-				Invoice invoice = CreateInvoice(db, profile);
+				Invoice invoice = OutputTests.CreateInvoice(db, profile);
 				bool useMapi = UserSettings.Default.UseMapiClientForEmails;
 				UserSettings.Default.UseMapiClientForEmails = false;
 				try
 				{
 					using (var window = new OutputWindow(db))
 					{
-						window.Answer = AnswerBoxes;
+						window.Answer = OutputTests.AnswerBoxes;
 						window.OnWindow = view => {
 							if (view is SendEmailControl)
 								OutputWindow.Press(view, "Send");
@@ -165,14 +172,14 @@ namespace Alrato.Tests.Shared
 						Func<string> delivered = () => Directory.Exists(mail)
 							? Directory.GetFiles(mail).FirstOrDefault(f => File.ReadAllText(f).Contains(invoice.Name + ".pdf")) : null;
 						Assert.True(OutputWindow.WaitFor(() => delivered() != null, 30),
-							"Nothing delivered; boxes: " + string.Join(" | ", window.MessageBoxes));
+							"Nothing delivered; boxes: " + string.Join(" | ", window.MessageBoxes) + "; windows: " + string.Join(", ", window.Windows.Select(w => w.GetType().Name)));
 						EmailMessage message;
 						using (var file = File.OpenRead(delivered()))
 							message = (EmailMessage) new XmlSerializer(typeof(EmailMessage)).Deserialize(file);
 						Assert.Equal("accounts@bakery.example", message.Recipients);
 						EmailAttachment pdf = message.Attachments.Single();
 						Assert.Equal(invoice.Name + ".pdf", pdf.FileName);
-						Assert.Contains(invoice.Number.ToString(), PdfText(pdf.Data));
+						Assert.Contains(invoice.Number.ToString(), OutputTests.PdfText(pdf.Data));
 						OutputWindow.WaitFor(() => window.MessageBoxes.Any(m => m.Contains(Alrato.Ff.App.Logic.Properties.Resources.SendEmailSuccess)), 10);
 					}
 				}
@@ -190,10 +197,10 @@ namespace Alrato.Tests.Shared
 			{
 				CompanyProfile profile = db.CreateCompanyProfile("Output Ltd");
 				db.StoreLicense(profile);
-				Invoice invoice = CreateInvoice(db, profile);
+				Invoice invoice = OutputTests.CreateInvoice(db, profile);
 				using (var window = new OutputWindow(db))
 				{
-					window.Answer = AnswerBoxes;
+					window.Answer = OutputTests.AnswerBoxes;
 					window.OnWindow = view => {
 						if (view is UnhandledExceptionControl)
 							OutputWindow.Press(view, "Send error report");
@@ -212,7 +219,7 @@ namespace Alrato.Tests.Shared
 					Func<string> reported = () => Directory.Exists(errors)
 						? Directory.GetFiles(errors).Select(File.ReadAllText).FirstOrDefault(r => r.Contains("Ann Tester")) : null;
 					Assert.True(OutputWindow.WaitFor(() => reported() != null, 30),
-						"No report; boxes: " + string.Join(" | ", window.MessageBoxes));
+						"No report; boxes: " + string.Join(" | ", window.MessageBoxes) + "; windows: " + string.Join(", ", window.Windows.Select(w => w.GetType().Name)));
 					Assert.Contains(window.Windows, v => v is UnhandledExceptionControl);
 					string report = reported();
 					Assert.Contains("Opened a related document", report);

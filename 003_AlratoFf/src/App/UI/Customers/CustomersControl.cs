@@ -27,11 +27,12 @@ namespace Alrato.Ff.App.UI.Customers
         private TabPage turnoverPage;
         private TabPage accountPage;
         private TabPage journalPage;
-        private bool isEditable = true;
+        private bool isEditable;
 
         public CustomersControl()
         {
             InitializeComponent();
+            IsEditable = false;
             // made now, so that it hears the search list's first choice (the list loads before this control)
             CustomersController controller = Controller;
         }
@@ -180,7 +181,9 @@ namespace Alrato.Ff.App.UI.Customers
             this.split.Panel1.Controls.Add(this.searchList);
             this.split.Panel2.Controls.Add(this.tabs);
             this.split.Panel2.Controls.Add(this.createCustomer);
-            this.split.SplitterDistance = 300;
+            this.split.Size = new Size(1000, 575);
+            this.split.SplitterDistance = 360;
+            this.split.FixedPanel = FixedPanel.Panel1;
             this.Controls.Add(this.split);
             this.Controls.Add(this.toolStrip);
             this.Name = "CustomersControl";

@@ -44,15 +44,19 @@ namespace Alrato.Ff.App.UI.Documents
         }
 
         /// <summary>
-        /// Digits after the decimal point that the currency's format string gives ("#,##0.00" gives 2).
+        /// The digits after the decimal point that the currency's format string always shows
+        /// ("#,##0.00##" gives 2).
         /// </summary>
         public void SetFormat(string formatString)
         {
             int point = formatString == null ? -1 : formatString.LastIndexOf('.');
+            int places = 0;
+            while (point >= 0 && point + places + 1 < formatString.Length && formatString[point + places + 1] == '0')
+                places++;
             setting++;
             try
             {
-                DecimalPlaces = point < 0 ? 0 : formatString.Length - point - 1;
+                DecimalPlaces = places;
             }
             finally
             {

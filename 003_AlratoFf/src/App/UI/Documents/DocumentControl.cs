@@ -30,8 +30,8 @@ namespace Alrato.Ff.App.UI.Documents
         protected TableLayoutPanel fields;
         protected Panel body;
         private WinfraQueryNavigator navigator;
-        private ToolStripTextBox number;
-        private ToolStripComboBox status;
+        private TextBox number;
+        private ComboBox status;
         private ToolStripDropDownButton related;
         private ToolStripDropDownButton actions;
         private Label infoBar;
@@ -76,7 +76,6 @@ namespace Alrato.Ff.App.UI.Documents
             foreach (ToolStripItem tool in toolStrip.Items)
                 if (tool.Name != "NewObject" && !(tool is ToolStripControlHost))
                     tool.Enabled = enabled;
-            status.Enabled = enabled;
         }
 
         public CustomerChooserController CustomerChooser
@@ -134,7 +133,9 @@ namespace Alrato.Ff.App.UI.Documents
         /// </summary>
         public virtual void SetLocked(bool isLocked)
         {
-            fields.Enabled = !isLocked;
+            foreach (Control field in fields.Controls)
+                if (field != number && field != status && !(field is Label))
+                    field.Enabled = !isLocked;
             customerChooser.Enabled = !isLocked;
             addressChooser.Enabled = !isLocked;
         }
@@ -245,9 +246,9 @@ namespace Alrato.Ff.App.UI.Documents
         {
             this.toolStrip = new ToolStrip();
             this.navigator = new WinfraQueryNavigator();
-            this.number = new ToolStripTextBox();
-            this.status = new ToolStripComboBox();
-            this.related = new ToolStripDropDownButton("Related documents");
+            this.number = new TextBox();
+            this.status = new ComboBox();
+            this.related = new ToolStripDropDownButton("Related");
             this.actions = new ToolStripDropDownButton("Actions");
             this.infoBar = new Label();
             this.header = new TableLayoutPanel();
@@ -271,19 +272,17 @@ namespace Alrato.Ff.App.UI.Documents
             this.actions.Visible = false;
             this.actions.DropDownItemClicked += (s, e) => OnToolClick(e.ClickedItem.Name);
             this.navigator.Name = "navigator";
-            this.toolStrip.Items.Add(new ToolStripControlHost(this.navigator) { Name = "navigatorHost" });
+            this.navigator.Size = new Size(110, 22);
+            this.toolStrip.Items.Add(new ToolStripControlHost(this.navigator) { Name = "navigatorHost", AutoSize = false, Size = new Size(110, 22) });
             this.number.Name = "number";
-            this.number.Width = 60;
             this.number.KeyDown += number_KeyDown;
-            this.toolStrip.Items.Add(this.number);
             this.toolStrip.Items.Add(this.related);
-            this.toolStrip.Items.Add(new ToolStripLabel("Status"));
             this.status.Name = "status";
             this.status.DropDownStyle = ComboBoxStyle.DropDownList;
+            this.status.DisplayMember = "Name";
             foreach (DocumentStatus value in new[] { DocumentStatus.Draft, DocumentStatus.Sent, DocumentStatus.Cancelled })
                 this.status.Items.Add(new Choice(value, Alrato.Data.Settings.GetEnumAlias(value)));
             this.status.SelectedIndexChanged += status_SelectedIndexChanged;
-            this.toolStrip.Items.Add(this.status);
             this.toolStrip.Items.Add(this.actions);
             AddTool("NewObject", "New");
             AddTool("DeleteObject", "Delete");
@@ -305,13 +304,15 @@ namespace Alrato.Ff.App.UI.Documents
             // Header: the customer, its address, then the document's fields.
             this.header.Name = "header";
             this.header.Dock = DockStyle.Top;
-            this.header.Height = 250;
+            this.header.Height = 300;
             this.header.RowCount = 1;
             this.header.RowStyles.Add(new RowStyle(SizeType.Percent, 100F));
             this.header.ColumnCount = 1;
             this.header.ColumnStyles.Add(new ColumnStyle(SizeType.Percent, 25F));
             this.fields.Name = "fields";
             this.fields.Dock = DockStyle.Fill;
+            this.fields.AutoSize = false;
+            this.fields.AutoScroll = true;
             this.header.Controls.Add(this.fields, 0, 0);
             this.customerChooser.Name = "customerChooser";
             this.addressChooser.Name = "addressChooser";
@@ -321,6 +322,8 @@ namespace Alrato.Ff.App.UI.Documents
             this.customerReference.Name = "customerReference";
             this.language.Name = "language";
             this.documentLayout.Name = "documentLayout";
+            AddField(this.fields, "Number", this.number);
+            AddField(this.fields, "Status", this.status);
             AddField(this.fields, "Date", this.date);
             AddField(this.fields, "Your reference", this.customerReference);
             AddField(this.fields, "Language", this.language);

@@ -188,6 +188,23 @@ namespace Alrato.Ff.App.UI.Documents
             }
         }
 
+        /// <summary>
+        /// A list column of IDs shows the name of the chosen one.
+        /// </summary>
+        private void grid_CellFormatting(object sender, DataGridViewCellFormattingEventArgs e)
+        {
+            var column = grid.Columns[e.ColumnIndex] as DataGridViewComboBoxColumn;
+            var choices = column == null ? null : column.DataSource as IEnumerable<KeyValuePair<long, string>>;
+            if (choices == null || e.Value == null)
+                return;
+            foreach (KeyValuePair<long, string> choice in choices)
+                if (Equals(choice.Key, e.Value))
+                {
+                    e.Value = choice.Value;
+                    e.FormattingApplied = true;
+                }
+        }
+
         private void grid_EditingControlShowing(object sender, DataGridViewEditingControlShowingEventArgs e)
         {
             var box = e.Control as TextBox;
@@ -257,6 +274,7 @@ namespace Alrato.Ff.App.UI.Documents
             grid.CurrentCellChanged += (s, e) => ItemActivated();
             grid.CellValuePushed += grid_CellValuePushed;
             grid.EditingControlShowing += grid_EditingControlShowing;
+            grid.CellFormatting += grid_CellFormatting;
             grid.Enter += (s, e) => Controller.OnGridHasFocusChanged(true);
             grid.Leave += (s, e) => Controller.OnGridHasFocusChanged(false);
             // The grid and its tools beside the product list (shown by Add products).

@@ -96,7 +96,7 @@ namespace Alrato.Ff.App.UI.Documents
             this.summary.Name = "summary";
             this.totals.Name = "totals";
             this.totals.Dock = DockStyle.Bottom;
-            this.totals.Height = 240;
+            this.totals.Height = 280;
             this.totals.RowCount = 1;
             this.totals.RowStyles.Add(new RowStyle(SizeType.Percent, 100F));
             this.totals.ColumnCount = 4;

@@ -34,6 +34,7 @@ namespace Alrato.Ff.App.UI.Shared
         private Button create;
         private Button cancel;
         private string offeredNumber;
+        private object defaultVatZone = string.Empty;
 
         public CreateCustomerControl()
         {
@@ -67,8 +68,8 @@ namespace Alrato.Ff.App.UI.Shared
             foreach (Control control in table.Controls)
                 if (control is TextBox && control != number)
                     control.Text = string.Empty;
-            if (vatZone.Items.Count > 0)
-                vatZone.SelectedIndex = 0;
+            if (vatZone.Items.Contains(defaultVatZone))
+                vatZone.SelectedItem = defaultVatZone;
         }
 
         public void SetCustomerName(string value)
@@ -89,7 +90,8 @@ namespace Alrato.Ff.App.UI.Shared
             if (country != null)
                 foreach (VatZone zone in country.VatZones)
                     vatZone.Items.Add(zone);
-            vatZone.SelectedItem = country != null && country.DefaultVatZone != null ? (object) country.DefaultVatZone : string.Empty;
+            defaultVatZone = country != null && country.DefaultVatZone != null ? (object) country.DefaultVatZone : string.Empty;
+            vatZone.SelectedItem = defaultVatZone;
         }
 
         #endregion

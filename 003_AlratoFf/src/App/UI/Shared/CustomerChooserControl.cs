@@ -90,7 +90,6 @@ namespace Alrato.Ff.App.UI.Shared
 
         public void EndEdit()
         {
-            Validate();
             Show(customerPanel);
         }
 

@@ -52,6 +52,7 @@ namespace DataObjects.NET
 		{
 			ConnectionUrl = connectionUrl;
 			Types = new TypeCollection();
+			Types.Root = new ObjectModel.Type(this, typeof(DataObject));
 			Cultures = new CultureCollection();
 			SystemObjectNames = new SystemObjectNames();
 			Utils = new OqlUtils();

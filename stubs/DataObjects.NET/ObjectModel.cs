@@ -55,7 +55,7 @@ namespace DataObjects.NET.ObjectModel
 		{
 			get
 			{
-				for (System.Type t = SourceType.BaseType; t != null; t = t.BaseType)
+				for (System.Type t = SourceType.BaseType; t != null && t != typeof(DataObject); t = t.BaseType)
 				{
 					Type found = Domain.Types[t];
 					if (found != null) return found;
@@ -285,6 +285,9 @@ namespace DataObjects.NET.ObjectModel
 		private readonly Dictionary<string, Type> byName = new Dictionary<string, Type>(StringComparer.OrdinalIgnoreCase);
 		private readonly Dictionary<int, Type> byId = new Dictionary<int, Type>();
 
+		/// <summary>DataObject itself, found by the indexer (its base fields: none) but not listed as a registered type.</summary>
+		internal Type Root { get; set; }
+
 		internal void Add(Type type)
 		{
 			if (bySource.ContainsKey(type.SourceType)) return;
@@ -301,6 +304,7 @@ namespace DataObjects.NET.ObjectModel
 			get
 			{
 				if (type == null) return null;
+				if (type == typeof(DataObject)) return Root;
 				Type t;
 				if (bySource.TryGetValue(type, out t)) return t;
 				// a generated subclass stands for its persistent base

@@ -20,6 +20,7 @@ namespace Alrato.Tests.Journal
 	{
 		readonly Timer timer = new Timer { Interval = 100 };
 		readonly List<Form> seen = new List<Form>();
+		readonly System.Threading.ThreadExceptionEventHandler threadException;
 
 		public JournalsWindow(FfDatabase db)
 		{
@@ -29,6 +30,8 @@ namespace Alrato.Tests.Journal
 			BootStrapper = new BootStrapper(new string[0], new[] { typeof(ShellForm).Assembly });
 			Shell = (ShellForm) BootStrapper.CreateView<IShellView>();
 			typeof(BootStrapper).GetField("shell", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(BootStrapper, Shell);
+			threadException = (s, e) => { Log("error " + e.Exception); BootStrapper.HandleException(null, new Alrato.Data.Exceptions.ExceptionEventArgs(e.Exception)); };
+			Application.ThreadException += threadException;
 			Shell.Width = 1200;
 			Shell.Height = 800;
 			Log("shell made");
@@ -138,9 +141,14 @@ namespace Alrato.Tests.Journal
 					Log("closing " + form.Text);
 					form.Close();
 				}
+			Application.ThreadException -= threadException;
+			Shell.Controller.AskForExit = false;
+			Log("closing shell");
 			Shell.Close();
 			Shell.Dispose();
+			Application.DoEvents();
 			ControllerBase.IsActive = false;
+			Log("closed");
 		}
 	}
 }

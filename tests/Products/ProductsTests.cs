@@ -299,7 +299,8 @@ namespace Alrato.Tests.Products
 				bool shown = false;
 				bool ended = run.Run(delegate(Form form) {
 					var shell = form as IShellView;
-					if (shell == null || shell.Controller.Context.CompanyProfile == null)
+					if (shell == null || shell.Controller.Context.CompanyProfile == null
+						|| Application.OpenForms.Cast<Form>().Any(f => f != form && f.Visible))
 						return;
 					DataContext.Session.ExecTransactionally(delegate {
 						saved = DataContext.Session.GetService<CreationService>().Product(shell.Controller.Context.CompanyProfile, "SAVED-1");

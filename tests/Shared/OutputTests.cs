@@ -30,6 +30,7 @@ namespace Alrato.Tests.Shared
 			db.Session.ExecTransactionally(delegate {
 				invoice = (Invoice) db.Session.CreateObject(typeof(Invoice), profile, profile.InvoiceOptions.NumberSeries);
 				invoice.Customer = create.Customer(profile, "Harbour Bakery");
+				invoice.Customer.ContactPerson = "Ann Baker";
 				create.EmailAddress(invoice.Customer.EmailAddresses, "Accounts", "accounts@bakery.example");
 				SalesItem item = invoice.AppendNewItem();
 				item.Description = "Consulting hours";
@@ -73,7 +74,7 @@ namespace Alrato.Tests.Shared
 						window.Answer = AnswerBoxes;
 						InvoiceControl editor = window.Open(invoice);
 						DocumentsWindow.Click(DocumentsWindow.Tool(editor, "ExportToPdf"));
-						Assert.True(OutputWindow.WaitFor(() => File.Exists(path), 20), "No PDF written; boxes: " + string.Join(" | ", window.MessageBoxes) + "; windows: " + string.Join(", ", window.Windows.Select(w => w.GetType().Name)) + string.Join(" ", window.Windows.OfType<UnhandledExceptionControl>().Select(v => DocumentsWindow.Find<TextBox>(v, "details").Text)));
+						Assert.True(OutputWindow.WaitFor(() => File.Exists(path), 20), "No PDF written; boxes: " + string.Join(" | ", window.MessageBoxes) + "; windows: " + string.Join(", ", window.Windows.Select(w => w.GetType().Name)) + window.Errors);
 						OutputWindow.Wait(500);
 					}
 					string text = PdfText(File.ReadAllBytes(path));
@@ -109,9 +110,8 @@ namespace Alrato.Tests.Shared
 						PictureBox page = DocumentsWindow.Find<PictureBox>(preview, "pagePicture");
 						Assert.NotNull(page.Image);
 						Assert.Equal("Page 1 of 1", DocumentsWindow.Tool(preview, "page").Text);
-						{ var f = preview.FindForm(); var bmp = new System.Drawing.Bitmap(f.ClientSize.Width, f.ClientSize.Height); Action<Control> draw = null; draw = c => { if (!c.Visible || c.Width <= 0 || c.Height <= 0) return; var p = f.PointToClient(c.PointToScreen(System.Drawing.Point.Empty)); using (var part = new System.Drawing.Bitmap(c.Width, c.Height)) { c.DrawToBitmap(part, new System.Drawing.Rectangle(0, 0, c.Width, c.Height)); using (var g = System.Drawing.Graphics.FromImage(bmp)) g.DrawImage(part, p); } foreach (Control k in c.Controls.Cast<Control>().Reverse()) draw(k); }; foreach (Control k in f.Controls) draw(k); bmp.Save("/tmp/w21/preview.png"); } // TEMPSHOT
 						DocumentsWindow.Click(DocumentsWindow.Tool(preview, "Export"));
-						Assert.True(OutputWindow.WaitFor(() => File.Exists(path), 20), "No PDF written; boxes: " + string.Join(" | ", window.MessageBoxes) + "; windows: " + string.Join(", ", window.Windows.Select(w => w.GetType().Name)) + string.Join(" ", window.Windows.OfType<UnhandledExceptionControl>().Select(v => DocumentsWindow.Find<TextBox>(v, "details").Text)));
+						Assert.True(OutputWindow.WaitFor(() => File.Exists(path), 20), "No PDF written; boxes: " + string.Join(" | ", window.MessageBoxes) + "; windows: " + string.Join(", ", window.Windows.Select(w => w.GetType().Name)) + window.Errors);
 						OutputWindow.Wait(500);
 					}
 					string text = PdfText(File.ReadAllBytes(path));
@@ -172,7 +172,7 @@ namespace Alrato.Tests.Shared
 						Func<string> delivered = () => Directory.Exists(mail)
 							? Directory.GetFiles(mail).FirstOrDefault(f => File.ReadAllText(f).Contains(invoice.Name + ".pdf")) : null;
 						Assert.True(OutputWindow.WaitFor(() => delivered() != null, 30),
-							"Nothing delivered; boxes: " + string.Join(" | ", window.MessageBoxes) + "; windows: " + string.Join(", ", window.Windows.Select(w => w.GetType().Name)) + string.Join(" ", window.Windows.OfType<UnhandledExceptionControl>().Select(v => DocumentsWindow.Find<TextBox>(v, "details").Text)));
+							"Nothing delivered; boxes: " + string.Join(" | ", window.MessageBoxes) + "; windows: " + string.Join(", ", window.Windows.Select(w => w.GetType().Name)) + window.Errors);
 						EmailMessage message;
 						using (var file = File.OpenRead(delivered()))
 							message = (EmailMessage) new XmlSerializer(typeof(EmailMessage)).Deserialize(file);
@@ -217,14 +217,16 @@ namespace Alrato.Tests.Shared
 					var click = new Timer { Interval = 10 };
 					click.Tick += delegate {
 						click.Stop();
-						editor.Controller.OnToolClick("RelatedDocument_x");
+						// What the message loop does with an exception of an event handler.
+						try { editor.Controller.OnToolClick("RelatedDocument_x"); }
+						catch (Exception e) { Application.OnThreadException(e); }
 					};
 					click.Start();
 					string errors = Path.Combine(standIn.DataFolder, "errors");
 					Func<string> reported = () => Directory.Exists(errors)
 						? Directory.GetFiles(errors).Select(File.ReadAllText).FirstOrDefault(r => r.Contains("Ann Tester")) : null;
 					Assert.True(OutputWindow.WaitFor(() => reported() != null, 30),
-						"No report; boxes: " + string.Join(" | ", window.MessageBoxes) + "; windows: " + string.Join(", ", window.Windows.Select(w => w.GetType().Name)) + string.Join(" ", window.Windows.OfType<UnhandledExceptionControl>().Select(v => DocumentsWindow.Find<TextBox>(v, "details").Text)));
+						"No report; boxes: " + string.Join(" | ", window.MessageBoxes) + "; windows: " + string.Join(", ", window.Windows.Select(w => w.GetType().Name)) + window.Errors);
 					Assert.Contains(window.Windows, v => v is UnhandledExceptionControl);
 					string report = reported();
 					Assert.Contains("Opened a related document", report);

@@ -66,6 +66,9 @@ namespace Alrato.Tests.Shared
 
 		public List<Control> Windows { get; } = new List<Control>();
 
+		/// <summary>The details of the errors shown in the error dialog.</summary>
+		public string Errors { get; private set; } = string.Empty;
+
 		void AnswerDialogs()
 		{
 			foreach (Form form in Application.OpenForms.Cast<Form>().ToList()) {
@@ -75,6 +78,9 @@ namespace Alrato.Tests.Shared
 				var window = form as IControlFormView;
 				if (window != null) {
 					Windows.Add((Control) window.Control);
+					TextBox details = DocumentsWindow.Descendants((Control) window.Control).OfType<TextBox>().FirstOrDefault(t => t.Name == "details");
+					if (details != null)
+						Errors += details.Text + Environment.NewLine;
 					if (OnWindow != null)
 						form.BeginInvoke((MethodInvoker) delegate { OnWindow((Control) window.Control); });
 				}

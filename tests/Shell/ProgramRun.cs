@@ -26,6 +26,9 @@ namespace Alrato.Tests.Shell
 
         public BootStrapper BootStrapper { get; private set; }
 
+        /// <summary>The errors the program's error handling got (Application.ThreadException).</summary>
+        public List<Exception> Errors { get; } = new List<Exception>();
+
         /// <summary>Captions of the message boxes the run showed (each closed as if by its close box).</summary>
         public List<string> MessageBoxes { get; } = new List<string>();
 
@@ -42,6 +45,7 @@ namespace Alrato.Tests.Shell
                 try
                 {
                     ResetDataContext();
+                    Application.ThreadException += (sender, e) => Errors.Add(e.Exception);
                     BootStrapper = new BootStrapper(arguments, new[] { typeof(ShellForm).Assembly });
                     bool stepRunning = false;
                     DateTime end = DateTime.Now + timeout;
@@ -103,6 +107,7 @@ namespace Alrato.Tests.Shell
                 }
             });
             thread.SetApartmentState(ApartmentState.STA);
+            thread.IsBackground = true;
             thread.Start();
             bool ended = thread.Join(timeout + TimeSpan.FromSeconds(30));
             if (failure != null)

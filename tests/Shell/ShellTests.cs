@@ -95,7 +95,8 @@ namespace Alrato.Tests.Shell
                 }
             }, Timeout);
 
-            Assert.True(ended, "The program did not end; windows: " + string.Join(", ", seen) + "; messages: " + string.Join(", ", run.MessageBoxes));
+            Assert.True(ended, "The program did not end; windows: " + string.Join(", ", seen) + "; messages: " + string.Join(", ", run.MessageBoxes)
+                + "; errors: " + string.Join(" | ", run.Errors));
             Assert.Equal(new[] { "Documents", "Journals", "Customers", "Products", "Statistics", "Settings" }, areas);
             Assert.Equal("Settings", activeArea);
             Assert.Equal("Shell Ltd", companyName);

@@ -170,10 +170,22 @@ namespace Alrato.Ff.App.UI.Documents
 
         public void RegisterAction(IAction action)
         {
+            actions.DropDownItems.Add(CreateActionItem(action));
+            actions.Visible = true;
+        }
+
+        /// <summary>
+        /// The menu item of a plug-in action; a folder (Export, Import, Actions) holds the items
+        /// of its children.
+        /// </summary>
+        private ToolStripMenuItem CreateActionItem(IAction action)
+        {
             var tool = new ToolStripMenuItem(action.Caption, action.Icon);
             tool.Name = "Action_" + action.Id;
-            actions.DropDownItems.Add(tool);
-            actions.Visible = true;
+            foreach (IAction child in action.Children.All)
+                tool.DropDownItems.Add(CreateActionItem(child));
+            tool.DropDownItemClicked += (s, e) => OnToolClick(e.ClickedItem.Name);
+            return tool;
         }
 
         #endregion

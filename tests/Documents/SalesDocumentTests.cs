@@ -16,7 +16,7 @@ namespace Alrato.Tests.Documents
 	/// </summary>
 	public class SalesDocumentTests
 	{
-		/// <summary>A company with the test's licence, a customer with an address and a product.</summary>
+		/// <summary>A company with the test's licence, a customer with an address and a product (50.00 in its price list).</summary>
 		sealed class Company
 		{
 			public CompanyProfile Profile;
@@ -35,6 +35,7 @@ namespace Alrato.Tests.Documents
 					Product = create.Product(Profile, "P1");
 					Product.Description = "Widget";
 					Product.VatGroup = Profile.Country.VatGroups.Cast<VatGroup>().Single(g => g.Name == "Normal");
+					Profile.SalesDocumentOptions.PriceList.GetOrCreatePrice(Product).UnitPrice = 50m;
 				});
 			}
 		}
@@ -79,7 +80,7 @@ namespace Alrato.Tests.Documents
 
 		/// <summary>
 		/// A new document in the editor for the customer and its address, with the product (its
-		/// quantity, at 50.00) from the product list and, when priced, a line typed by hand
+		/// quantity) from the product list and, when priced, a line typed by hand
 		/// (3 x 100.00 of reduced VAT).
 		/// </summary>
 		static void FillNewDocument(Control view, Company company, decimal quantity, bool priced)
@@ -100,7 +101,6 @@ namespace Alrato.Tests.Documents
 
 			DataGridView grid = ItemGrid(view);
 			if (priced) {
-				Type(grid, 0, "UnitPrice", "50");
 				int row = grid.Rows.Count - 1;
 				Type(grid, row, "Description", "Consulting");
 				Type(grid, row, "Quantity", "3");
@@ -160,9 +160,8 @@ namespace Alrato.Tests.Documents
 				using (var window = new DocumentsWindow(db.Db)) {
 					var orderView = Page<SalesOrderControl>(window, "SalesOrder");
 					FillNewDocument(orderView, db.Company, 10m, false);
-					Type(ItemGrid(orderView), 0, "UnitPrice", "50");
-					LeaveRow(ItemGrid(orderView));
 					var order = (SalesOrder) orderView.Controller.SelectedObject;
+					db.Db.Session.ExecTransactionally(delegate { Assert.Equal(new[] { "Widget 10 x 50 Normal" }, Lines(order)); });
 
 					DocumentsWindow.Click(DocumentsWindow.Tool(orderView, "CreateDeliveryNote"));
 					DocumentsWindow.WaitFor(() => window.Documents.DeliveryNoteController.SelectedObject != null, 5000);

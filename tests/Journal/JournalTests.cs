@@ -120,7 +120,7 @@ namespace Alrato.Tests.Journal
 					Assert.Equal(total - 40m, prefilled);
 					Assert.Equal(AccountEntryStatus.Closed, invoice.AccountStatus);
 					Assert.All(All<Payment>(db), p => Assert.Equal(AccountEntryStatus.Closed, p.AccountStatus));
-					Assert.Equal(new[] { -40m, 40m - total }, All<Payment>(db).Select(p => p.AccountAmount).OrderBy(a => a));
+					Assert.Equal(new[] { 40m - total, -40m }, All<Payment>(db).Select(p => p.AccountAmount).OrderBy(a => a));
 				}
 			}
 		}
@@ -224,7 +224,6 @@ namespace Alrato.Tests.Journal
 						picker.Value = pair.Item2;
 					}
 					JournalsWindow.Wait(300);
-					JournalsWindow.Log("period set");
 
 					var grid = JournalsWindow.Descendants(documents).OfType<DataGridView>().Single();
 					Assert.Equal(new long[] { first.ID, second.ID }, Enumerable.Range(0, grid.RowCount).Select(i => (long) grid.Rows[i].Cells["ID"].Value).OrderBy(id => id));
@@ -237,9 +236,7 @@ namespace Alrato.Tests.Journal
 					};
 					JournalsWindow.Tool(documents, "ExportToExcel");
 					WaitFor(() => File.Exists(file));
-					JournalsWindow.Log("exported");
 				}
-				JournalsWindow.Log("window closed");
 
 				using (var stream = File.OpenRead(file)) {
 					ISheet sheet = new HSSFWorkbook(stream).GetSheetAt(0);

@@ -24,26 +24,22 @@ namespace Alrato.Tests.Journal
 
 		public JournalsWindow(FfDatabase db)
 		{
-			Log("start");
 			ProgramContext.Use(db);
 			ControllerBase.IsActive = true;
 			BootStrapper = new BootStrapper(new string[0], new[] { typeof(ShellForm).Assembly });
 			Shell = (ShellForm) BootStrapper.CreateView<IShellView>();
 			typeof(BootStrapper).GetField("shell", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(BootStrapper, Shell);
-			threadException = (s, e) => { Log("error " + e.Exception); BootStrapper.HandleException(null, new Alrato.Data.Exceptions.ExceptionEventArgs(e.Exception)); };
+			threadException = (s, e) => BootStrapper.HandleException(null, new Alrato.Data.Exceptions.ExceptionEventArgs(e.Exception));
 			Application.ThreadException += threadException;
 			Shell.Width = 1200;
 			Shell.Height = 800;
-			Log("shell made");
 			Shell.Show();
-			Log("shell shown");
 			Wait(300);
 			Journals = (JournalsControl) Shell.JournalsController.View;
 			Shell.Activate(Journals);
 			timer.Tick += delegate { AnswerWindows(); };
 			timer.Start();
 			Wait(200);
-			Log("window ready");
 		}
 
 		public BootStrapper BootStrapper { get; private set; }
@@ -64,12 +60,8 @@ namespace Alrato.Tests.Journal
 			return journal;
 		}
 
-		internal static void Log(string s) { System.IO.File.AppendAllText("/tmp/journal-test.log", DateTime.Now.ToString("HH:mm:ss.fff ") + s + "\n"); }
-
 		void AnswerWindows()
 		{
-			foreach (Form f in Application.OpenForms.Cast<Form>().ToList())
-				if (f != Shell && f.Visible && !seen.Contains(f)) Log("window " + f.GetType().Name + " " + f.Text + " " + (ViewOf<Control>(f) == null ? "" : ViewOf<Control>(f).GetType().Name));
 			foreach (Form form in Application.OpenForms.Cast<Form>().ToList())
 				if (form != Shell && form.Visible && !form.IsDisposed && !seen.Contains(form) && Answer != null) {
 					seen.Add(form);
@@ -137,18 +129,14 @@ namespace Alrato.Tests.Journal
 			timer.Stop();
 			timer.Dispose();
 			foreach (Form form in Application.OpenForms.Cast<Form>().ToList())
-				if (form != Shell && form.Visible) {
-					Log("closing " + form.Text);
+				if (form != Shell && form.Visible)
 					form.Close();
-				}
 			Application.ThreadException -= threadException;
 			Shell.Controller.AskForExit = false;
-			Log("closing shell");
 			Shell.Close();
 			Shell.Dispose();
 			Application.DoEvents();
 			ControllerBase.IsActive = false;
-			Log("closed");
 		}
 	}
 }

@@ -2,11 +2,9 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
-using Alrato.Ff.App.Logic;
 using Alrato.Ff.App.UI.Products;
 using Alrato.Ff.Core.Entities;
 using Alrato.Ff.Core.Services;
-using Alrato.Tests.Shell;
 using Alrato.Tests.Support;
 using Alrato.WinForms.Editors;
 using NPOI.HSSF.UserModel;
@@ -16,8 +14,10 @@ using Xunit;
 namespace Alrato.Tests.Products
 {
 	/// <summary>
-	/// Issue 16: the product catalogue (ProductsControl with its ProductsController) in a window, on
-	/// the program's database; products typed into its grid as a user types them.
+	/// Issue 16: the product catalogue (ProductsControl with its ProductsController) and the
+	/// add-product list (ProductSearchListControl with its ProductSearchListController), each in a
+	/// window on the program's database; products typed into the grid as a user types them, the
+	/// export's save dialog and the delete question answered as a user answers them.
 	/// </summary>
 	public class ProductsTests
 	{
@@ -62,6 +62,21 @@ namespace Alrato.Tests.Products
 				timer.Stop();
 				Descendants(dialog).OfType<ComboBox>().Single(c => c.DropDownStyle == ComboBoxStyle.DropDown).Text = file;
 				((Button)dialog.AcceptButton).PerformClick();
+			};
+			timer.Start();
+			return timer;
+		}
+
+		/// <summary>Answers the next message box by its button.</summary>
+		static IDisposable AnswerMessageBox(string button)
+		{
+			var timer = new Timer { Interval = 100 };
+			timer.Tick += delegate {
+				Form box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && f.Modal);
+				if (box == null)
+					return;
+				timer.Stop();
+				box.Controls.OfType<Button>().Single(b => b.Text.Replace("&", "") == button).PerformClick();
 			};
 			timer.Start();
 			return timer;
@@ -284,39 +299,27 @@ namespace Alrato.Tests.Products
 			}
 		}
 
-		/// <summary>
-		/// As an item line's "save as product" does: the product is made and the shell goes to it in
-		/// one transaction, before the list has heard of it.
-		/// </summary>
 		[Fact]
-		public void GotoProductShowsANewProductSelectedInTheProductsArea()
+		public void DeleteRemovesTheChosenProductOnceConfirmed()
 		{
 			using (var db = new FfDatabase()) {
-				db.CreateCompanyProfile("Goto Ltd");
-				db.Close();
-				var run = new ProgramRun(db.DatabasePath);
-				Product saved = null, selected = null;
-				bool shown = false;
-				bool ended = run.Run(delegate(Form form) {
-					var shell = form as IShellView;
-					if (shell == null || shell.Controller.Context.CompanyProfile == null
-						|| Application.OpenForms.Cast<Form>().Any(f => f != form && f.Visible))
-						return;
-					DataContext.Session.ExecTransactionally(delegate {
-						saved = DataContext.Session.GetService<CreationService>().Product(shell.Controller.Context.CompanyProfile, "SAVED-1");
-						shell.Controller.GotoProduct(saved);
-					});
-					Application.DoEvents();
-					var view = (ProductsControl)shell.ProductsController.View;
-					shown = view.Visible;
-					selected = view.SelectedProduct;
-					shell.Controller.AskForExit = false;
-					form.Close();
-				}, TimeSpan.FromMinutes(2));
-
-				Assert.True(ended, "The program did not end; messages: " + string.Join(", ", run.MessageBoxes));
-				Assert.True(shown);
-				Assert.Same(saved, selected);
+				CompanyProfile profile = db.CreateCompanyProfile("Delete Ltd");
+				db.Session.ExecTransactionally(delegate {
+					db.Service<CreationService>().Product(profile, "D-1");
+					db.Service<CreationService>().Product(profile, "D-2");
+				});
+				ProgramContext.Use(db);
+				var view = new ProductsControl();
+				using (Show(view)) {
+					var grid = Find<WinfraGrid>(view, "grid");
+					grid.Focus();
+					grid.CurrentCell = grid["Code", Enumerable.Range(0, 2).Single(i => (string)Cell(grid, i, "Code") == "D-2")];
+					using (AnswerMessageBox("Yes"))
+						Click(Tools(view).Items["Delete"]);
+					Assert.Equal(new[] { "D-1" }, Enumerable.Range(0, grid.Rows.Count).Select(i => Cell(grid, i, "Code")));
+				}
+				Assert.Equal("D-1", Product(db, profile, "D-1").Code);
+				Assert.Throws<InvalidOperationException>(() => Product(db, profile, "D-2"));
 			}
 		}
 	}

@@ -18,13 +18,14 @@ namespace Alrato.Tests.Shared
 	/// makes it (errors of the message loop go to the boot strapper's HandleException). A timer stands
 	/// in for the user at the dialogs that open: a file dialog gets the path SaveAs (typed into its
 	/// file name and Save pressed), a message box the button Answer gives for its text (none: closed),
-	/// a control view's window goes once to OnWindow. Message boxes and windows are recorded.
+	/// a control view's window goes once to OnWindow; a modal window still open after 20 s is closed.
+	/// Message boxes and windows are recorded.
 	/// </summary>
 	public sealed class OutputWindow : IDisposable
 	{
 		readonly System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 100 };
 		readonly ThreadExceptionEventHandler threadException;
-		readonly HashSet<Form> seen = new HashSet<Form>();
+		readonly Dictionary<Form, DateTime> seen = new Dictionary<Form, DateTime>();
 
 		public OutputWindow(FfDatabase db)
 		{
@@ -72,9 +73,15 @@ namespace Alrato.Tests.Shared
 		void AnswerDialogs()
 		{
 			foreach (Form form in Application.OpenForms.Cast<Form>().ToList()) {
-				if (!form.Visible || form.IsDisposed || form == Shell || seen.Contains(form))
+				if (!form.Visible || form.IsDisposed || form == Shell)
 					continue;
-				seen.Add(form);
+				if (seen.ContainsKey(form)) {
+					// A modal window nobody answers would hold the test in its loop: given up after a while.
+					if (form.Modal && DateTime.Now - seen[form] > TimeSpan.FromSeconds(20))
+						form.BeginInvoke((MethodInvoker) form.Close);
+					continue;
+				}
+				seen.Add(form, DateTime.Now);
 				var window = form as IControlFormView;
 				if (window != null) {
 					Windows.Add((Control) window.Control);

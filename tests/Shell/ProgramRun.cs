@@ -44,6 +44,9 @@ namespace Alrato.Tests.Shell
             {
                 try
                 {
+                    // The thread's own message loop gets what is posted to it (the boot strapper's
+                    // background start), not the test runner's context, which a new thread inherits.
+                    SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
                     ResetDataContext();
                     Application.ThreadException += (sender, e) => Errors.Add(e.Exception);
                     BootStrapper = new BootStrapper(arguments, new[] { typeof(ShellForm).Assembly });

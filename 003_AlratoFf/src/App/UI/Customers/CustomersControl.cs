@@ -27,6 +27,9 @@ namespace Alrato.Ff.App.UI.Customers
         private TabPage turnoverPage;
         private TabPage accountPage;
         private TabPage journalPage;
+        private Alrato.Ff.App.UI.Journal.TurnoverJournalControl turnoverJournal;
+        private Alrato.Ff.App.UI.Journal.AccountEntriesControl accountEntries;
+        private Alrato.Ff.App.UI.Journal.DocumentsJournalControl documentsJournal;
         private bool isEditable;
 
         public CustomersControl()
@@ -53,21 +56,20 @@ namespace Alrato.Ff.App.UI.Customers
 
         #region ICustomersView
 
-        // The pages of the customer's turnover, account and journal (turnoverPage, accountPage,
-        // journalPage) hold no view yet: these give null until the journal views are placed on them.
+        // The pages of the customer's turnover, account and journal hold the journal views.
         public TurnoverJournalController Turnover
         {
-            get { return null; }
+            get { return turnoverJournal.Controller; }
         }
 
         public AccountEntriesController Account
         {
-            get { return null; }
+            get { return accountEntries.Controller; }
         }
 
         public DocumentsJournalController Journal
         {
-            get { return null; }
+            get { return documentsJournal.Controller; }
         }
 
         public CustomerSearchListController SearchList
@@ -173,9 +175,12 @@ namespace Alrato.Ff.App.UI.Customers
             this.tabs.Dock = DockStyle.Fill;
             AddPage("details", "Details", this.customerDetails);
             AddPage("defaults", "Defaults", this.customerDefaults);
-            this.turnoverPage = AddPage("turnover", "Turnover", null);
-            this.accountPage = AddPage("account", "Account", null);
-            this.journalPage = AddPage("journal", "Journal", null);
+            this.turnoverJournal = new Alrato.Ff.App.UI.Journal.TurnoverJournalControl { Name = "turnoverJournal", ShowCustomerFilter = false };
+            this.accountEntries = new Alrato.Ff.App.UI.Journal.AccountEntriesControl { Name = "accountEntries", ShowCustomerFilter = false };
+            this.documentsJournal = new Alrato.Ff.App.UI.Journal.DocumentsJournalControl { Name = "documentsJournal", ShowCustomerFilter = false };
+            this.turnoverPage = AddPage("turnover", "Turnover", this.turnoverJournal);
+            this.accountPage = AddPage("account", "Account", this.accountEntries);
+            this.journalPage = AddPage("journal", "Journal", this.documentsJournal);
             this.split.Name = "split";
             this.split.Dock = DockStyle.Fill;
             this.split.Panel1.Controls.Add(this.searchList);

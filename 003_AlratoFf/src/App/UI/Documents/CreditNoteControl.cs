@@ -9,6 +9,11 @@ namespace Alrato.Ff.App.UI.Documents
     /// </summary>
     public class CreditNoteControl : SalesDocumentControl, ICreditNoteView
     {
+        public CreditNoteControl()
+        {
+            FieldTable.AddFiller(this.fields);
+        }
+
         #region Controller
 
         protected override ControlControllerBase CreateController()

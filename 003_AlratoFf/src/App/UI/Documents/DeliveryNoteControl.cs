@@ -63,6 +63,7 @@ namespace Alrato.Ff.App.UI.Documents
             AddTool("CreateInvoice", "Invoice");
             this.billingAddressChooser.Name = "billingAddressChooser";
             AddHeader(this.billingAddressChooser);
+            FieldTable.AddFiller(this.fields);
         }
     }
 }

@@ -127,6 +127,7 @@ namespace Alrato.Ff.App.UI.Documents
             this.paymentTerms.Name = "paymentTerms";
             this.paymentTerms.Chosen += (s, e) => Controller.PaymentTermsSelected((PaymentTerms) paymentTerms.SelectedItem);
             AddField(this.fields, "Payment terms", this.paymentTerms);
+            FieldTable.AddFiller(this.fields);
         }
     }
 }

@@ -113,6 +113,7 @@ namespace Alrato.Ff.App.UI.Documents
                     Controller.ReminderTermsSelected((ReminderTerms) terms.SelectedItem);
             };
             AddField(this.fields, "Reminder terms", this.terms);
+            FieldTable.AddFiller(this.fields);
             this.totals.Name = "totals";
             this.totals.Dock = DockStyle.Right;
             this.totals.AutoSize = false;
@@ -126,6 +127,7 @@ namespace Alrato.Ff.App.UI.Documents
             AddField(this.totals, "Fees", this.fees);
             AddField(this.totals, "Interest", this.interest);
             AddField(this.totals, "Total", this.total);
+            FieldTable.AddFiller(this.totals);
             this.items.Name = "items";
             this.items.Dock = DockStyle.Fill;
             this.body.Controls.Add(this.items);

@@ -247,13 +247,17 @@ namespace Alrato.Ff.App.UI.Journal
             }
         }
 
-        private void date_ValueChanged(object sender, EventArgs e)
+        /// <summary>
+        /// A changed date, or a date's box checked or cleared (which raises no ValueChanged here),
+        /// goes to the controller.
+        /// </summary>
+        private void date_Changed(object sender, EventArgs e)
         {
             if (loading != 0)
                 return;
-            if (sender == from)
+            if (sender == from && From != Journal.From)
                 Journal.From = From;
-            else
+            else if (sender == to && To != Journal.To)
                 Journal.To = To;
         }
 
@@ -368,13 +372,17 @@ namespace Alrato.Ff.App.UI.Journal
             this.from.ShowCheckBox = true;
             this.from.Checked = false;
             this.from.Width = 130;
-            this.from.ValueChanged += date_ValueChanged;
+            this.from.ValueChanged += date_Changed;
+            this.from.MouseUp += date_Changed;
+            this.from.KeyUp += date_Changed;
             this.to.Name = "to";
             this.to.Format = DateTimePickerFormat.Short;
             this.to.ShowCheckBox = true;
             this.to.Checked = false;
             this.to.Width = 130;
-            this.to.ValueChanged += date_ValueChanged;
+            this.to.ValueChanged += date_Changed;
+            this.to.MouseUp += date_Changed;
+            this.to.KeyUp += date_Changed;
             this.customer.Name = "customer";
             this.customer.DropDownStyle = ComboBoxStyle.DropDownList;
             this.customer.Width = 200;

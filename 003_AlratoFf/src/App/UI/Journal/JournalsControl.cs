@@ -56,11 +56,6 @@ namespace Alrato.Ff.App.UI.Journal
             get { return documentsJournalControl.Controller; }
         }
 
-        public QuotesController QuotesController
-        {
-            get { return quotesControl.Controller; }
-        }
-
         private void AddPage(Control view, string text)
         {
             var page = new TabPage(text);

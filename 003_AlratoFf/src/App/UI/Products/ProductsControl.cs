@@ -7,7 +7,6 @@ using Alrato.Ff.App.Logic.Products;
 using Alrato.Ff.Core.Entities;
 using Alrato.Ff.Localization;
 using Alrato.WinForms.Data;
-using Infragistics.Win.UltraWinGrid;
 
 namespace Alrato.Ff.App.UI.Products
 {
@@ -218,7 +217,7 @@ namespace Alrato.Ff.App.UI.Products
 
         /// <summary>
         /// The grid hands on what was typed as text: amounts (shown in the currency's format) are
-        /// read without their sign.
+        /// read without their sign; text that is no amount is left for the save to refuse.
         /// </summary>
         private void grid_CellValuePushed(object sender, DataGridViewCellValueEventArgs e)
         {
@@ -230,7 +229,11 @@ namespace Alrato.Ff.App.UI.Products
                 foreach (char c in text)
                     if (char.IsDigit(c) || c == '-' || c == '.' || c == ',')
                         digits += c;
-                e.Value = digits.Length == 0 ? null : (object) decimal.Parse(digits, NumberStyles.Number, CultureInfo.CurrentCulture);
+                decimal value;
+                if (digits.Length == 0)
+                    e.Value = null;
+                else if (decimal.TryParse(digits, NumberStyles.Number, CultureInfo.CurrentCulture, out value))
+                    e.Value = value;
             }
         }
 

@@ -112,7 +112,6 @@ namespace Alrato.Ff.App.UI.Shared
             this.SuspendLayout();
             this.body.Name = "body";
             this.body.Dock = DockStyle.Fill;
-            this.body.Padding = new Padding(10);
             this.body.BackColor = SystemColors.Window;
             this.body.LinkClicked += body_LinkClicked;
             this.close.Name = "close";
@@ -124,6 +123,8 @@ namespace Alrato.Ff.App.UI.Shared
             this.buttons.Controls.Add(this.close);
             this.Controls.Add(this.body);
             this.Controls.Add(this.buttons);
+            this.Padding = new Padding(10);
+            this.BackColor = SystemColors.Window;
             this.Size = new Size(460, 280);
             this.ResumeLayout(false);
         }

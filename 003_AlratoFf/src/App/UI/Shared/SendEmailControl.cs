@@ -164,7 +164,7 @@ namespace Alrato.Ff.App.UI.Shared
             AddField(this.fields, null, this.sendBlindCopyToSender);
             this.ok.Name = "ok";
             this.ok.Text = "Send";
-            this.ok.Click += (s, e) => { };
+            this.ok.Click += (s, e) => Controller.OnOk();
             this.cancel.Name = "cancel";
             this.cancel.Text = "Cancel";
             this.cancel.Click += (s, e) => Controller.OnCancel();

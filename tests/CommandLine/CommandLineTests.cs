@@ -91,9 +91,13 @@ namespace Alrato.Tests.CommandLine
 			return typeof(BootStrapper).GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic);
 		}
 
-		static string BackupFolder(string databasePath)
+		/// <summary>
+		/// The backups beside the database or in a folder below it: the program's process reads its
+		/// own setting BackupDirectory.
+		/// </summary>
+		static string[] Backups(string databasePath)
 		{
-			return Path.Combine(Path.GetDirectoryName(databasePath), UserSettings.Default.BackupDirectory);
+			return Directory.GetFiles(Path.GetDirectoryName(databasePath), "*.fbk", SearchOption.AllDirectories);
 		}
 
 		[Fact]
@@ -109,7 +113,7 @@ namespace Alrato.Tests.CommandLine
 				ReleaseFile(db);
 
 				RunProgram("-backup", db.DatabasePath);
-				string backup = Directory.GetFiles(BackupFolder(db.DatabasePath), "*.fbk").Single();
+				string backup = Backups(db.DatabasePath).Single();
 				RunProgram("-restore", backup);
 
 				string restored = Path.ChangeExtension(backup, FirebirdDataConnection.FILE_EXTENSION);
@@ -132,8 +136,9 @@ namespace Alrato.Tests.CommandLine
 			using (var db = new FfDatabase())
 			{
 				ReleaseFile(db);
-				string folder = BackupFolder(db.DatabasePath);
-				Directory.CreateDirectory(folder);
+				RunProgram("-backup", db.DatabasePath);
+				string first = Backups(db.DatabasePath).Single();
+				string folder = Path.GetDirectoryName(first);
 				int keep = UserSettings.Default.BackupVersionsToKeep;
 				// Older backups, a day apart (Mono takes the earlier of a file's write and change
 				// times as its creation time).
@@ -147,11 +152,14 @@ namespace Alrato.Tests.CommandLine
 					older.Add(file);
 				}
 
+				Thread.Sleep(1100); // backups are named by the second
 				RunProgram("-backup", db.DatabasePath);
 
 				string[] kept = Directory.GetFiles(folder, "*.fbk");
 				Assert.Equal(keep, kept.Length);
-				Assert.Single(kept.Except(older));
+				Assert.Equal(2, kept.Except(older).Count());
+				Assert.Contains(first, kept);
+				Assert.DoesNotContain(older[keep - 2], kept);
 				Assert.DoesNotContain(older.Last(), kept);
 			}
 		}

@@ -46,6 +46,7 @@ namespace Alrato.Tests.Shell
                 {
                     // The thread's own message loop gets what is posted to it (the boot strapper's
                     // background start), not the test runner's context, which a new thread inherits.
+                    PostToThisThread();
                     SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
                     ResetDataContext();
                     Application.ThreadException += (sender, e) => Errors.Add(e.Exception);
@@ -116,6 +117,21 @@ namespace Alrato.Tests.Shell
             if (failure != null)
                 throw new Exception("The run failed: " + failure.Message, failure);
             return ended && !timedOut;
+        }
+
+        /// <summary>
+        /// Mono's WindowsFormsSynchronizationContext posts everything to one control of the process,
+        /// made on the process's first window thread (an earlier test's, which no longer runs its
+        /// message loop): that control is made anew on this run's thread, as in the program, whose
+        /// one window thread is its first.
+        /// </summary>
+        static void PostToThisThread()
+        {
+            var control = new Control();
+            control.CreateControl();
+            IntPtr handle = control.Handle;
+            typeof(WindowsFormsSynchronizationContext).GetField("invoke_control", BindingFlags.Static | BindingFlags.NonPublic)
+                .SetValue(null, control);
         }
 
         /// <summary>Ends the run without asking: closes every window.</summary>

@@ -17,7 +17,7 @@ namespace Alrato.Tests.Shell
     [Collection("Online")]
     public class ShellTests
     {
-        static readonly TimeSpan Timeout = TimeSpan.FromMinutes(8);
+        static readonly TimeSpan Timeout = TimeSpan.FromMinutes(4);
 
         /// <summary>
         /// The step for the database dialog: create the database at path (without its extension, as the

@@ -102,7 +102,14 @@ namespace Alrato.Tests.Shell
                         }
                     };
                     timer.Start();
-                    BootStrapper.Run();
+                    try
+                    {
+                        BootStrapper.Run();
+                    }
+                    finally
+                    {
+                        Unhook();
+                    }
                     timer.Stop();
                 }
                 catch (Exception e)
@@ -132,6 +139,18 @@ namespace Alrato.Tests.Shell
             IntPtr handle = control.Handle;
             typeof(WindowsFormsSynchronizationContext).GetField("invoke_control", BindingFlags.Static | BindingFlags.NonPublic)
                 .SetValue(null, control);
+        }
+
+        /// <summary>
+        /// Run hooks the boot strapper's error handling to the process's events; the run's windows
+        /// are gone afterwards, so later tests' errors must not reach it.
+        /// </summary>
+        void Unhook()
+        {
+            Application.ThreadException -= (ThreadExceptionEventHandler) Delegate.CreateDelegate(
+                typeof(ThreadExceptionEventHandler), BootStrapper, "Application_ThreadException");
+            AppDomain.CurrentDomain.UnhandledException -= (UnhandledExceptionEventHandler) Delegate.CreateDelegate(
+                typeof(UnhandledExceptionEventHandler), BootStrapper, "CurrentDomain_UnhandledException");
         }
 
         /// <summary>Ends the run without asking: closes every window.</summary>

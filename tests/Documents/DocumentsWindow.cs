@@ -151,13 +151,14 @@ namespace Alrato.Tests.Documents
 
 		public void Dispose()
 		{
-			timer.Stop();
-			timer.Dispose();
 			Application.ThreadException -= threadException;
 			Shell.Controller.AskForExit = false;
+			// The timer still answers what closing shows (a field saved as it loses the focus).
 			Shell.Close();
 			Shell.Dispose();
 			Application.DoEvents();
+			timer.Stop();
+			timer.Dispose();
 		}
 	}
 }

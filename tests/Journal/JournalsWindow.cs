@@ -126,8 +126,6 @@ namespace Alrato.Tests.Journal
 
 		public void Dispose()
 		{
-			timer.Stop();
-			timer.Dispose();
 			foreach (Form form in Application.OpenForms.Cast<Form>().ToList())
 				if (form != Shell && form.Visible)
 					form.Close();
@@ -136,6 +134,8 @@ namespace Alrato.Tests.Journal
 			Shell.Close();
 			Shell.Dispose();
 			Application.DoEvents();
+			timer.Stop();
+			timer.Dispose();
 			ControllerBase.IsActive = false;
 		}
 	}

@@ -142,8 +142,6 @@ namespace Alrato.Tests.Shared
 
 		public void Dispose()
 		{
-			timer.Stop();
-			timer.Dispose();
 			Application.ThreadException -= threadException;
 			foreach (Form form in Application.OpenForms.Cast<Form>().ToList())
 				if (form != Shell && form is IControlFormView)
@@ -152,6 +150,8 @@ namespace Alrato.Tests.Shared
 			Shell.Close();
 			Shell.Dispose();
 			Application.DoEvents();
+			timer.Stop();
+			timer.Dispose();
 		}
 	}
 }

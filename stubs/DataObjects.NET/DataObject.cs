@@ -149,7 +149,8 @@ namespace DataObjects.NET
 				value = decoded;
 			}
 			if (value is DataObject && ((DataObject)value).StoredState == DataObjectState.Removed) value = null;
-			// a [Nullable] plain value field keeps null
+			// a [Nullable] plain value field keeps null; a string field without [Nullable] is never null
+			if (value == null && field.SourceType == typeof(string)) return field.Nullable ? null : string.Empty;
 			return value == null && field.Nullable ? null : Coerce(value, field.SourceType);
 		}
 
@@ -244,6 +245,7 @@ namespace DataObjects.NET
 			if (state == DataObjectState.Removed)
 				throw new InvalidOperationException("Object " + id + " is removed.");
 			if (value != null || !field.Nullable) value = Coerce(value, field.SourceType);
+			if (value == null && field.SourceType == typeof(string) && !field.Nullable) value = string.Empty;
 			session.InTransaction(() =>
 			{
 				object old = GetValue(field, culture);

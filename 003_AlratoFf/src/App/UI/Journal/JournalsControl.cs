@@ -11,10 +11,8 @@ namespace Alrato.Ff.App.UI.Journal
     /// The Journals area: the journals of documents, of the customers' accounts, of turnover and of
     /// quotes on tabs.
     /// </summary>
-    public class JournalsControl : ControlBase, IJournalsView
+    public class JournalsControl : TabsControlBase, IJournalsView
     {
-        private readonly List<TabPage> pages = new List<TabPage>();
-        private TabControl tabControl;
         private DocumentsJournalControl documentsJournalControl;
         private AccountEntriesControl accountEntriesControl;
         private TurnoverJournalControl turnoverJournalControl;
@@ -56,64 +54,6 @@ namespace Alrato.Ff.App.UI.Journal
             get { return documentsJournalControl.Controller; }
         }
 
-        private void AddPage(Control view, string text)
-        {
-            var page = new TabPage(text);
-            page.Name = view.Name;
-            view.Dock = DockStyle.Fill;
-            page.Controls.Add(view);
-            pages.Add(page);
-            tabControl.TabPages.Add(page);
-        }
-
-        private TabPage GetPage(IControlView view)
-        {
-            foreach (TabPage page in pages)
-                if (view != null && page.Controls.Contains((Control) view))
-                    return page;
-            throw new ArgumentException("Not a valid view", "view");
-        }
-
-        #endregion
-
-        #region ICompositeView
-
-        public void Activate(IControlView view)
-        {
-            TabPage page = GetPage(view);
-            if (!tabControl.TabPages.Contains(page))
-                SetVisible(view, true);
-            tabControl.SelectedTab = page;
-        }
-
-        public bool IsVisible(IControlView view)
-        {
-            return tabControl.TabPages.Contains(GetPage(view));
-        }
-
-        /// <summary>
-        /// Hides or shows the page's tab, in its place among the others.
-        /// </summary>
-        public void SetVisible(IControlView view, bool visible)
-        {
-            TabPage page = GetPage(view);
-            if (visible == tabControl.TabPages.Contains(page))
-                return;
-            if (!visible)
-            {
-                tabControl.TabPages.Remove(page);
-                return;
-            }
-            int index = 0;
-            foreach (TabPage other in pages)
-            {
-                if (other == page)
-                    break;
-                if (tabControl.TabPages.Contains(other))
-                    index++;
-            }
-            tabControl.TabPages.Insert(index, page);
-        }
 
         #endregion
 

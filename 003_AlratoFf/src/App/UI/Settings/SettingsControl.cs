@@ -12,10 +12,8 @@ namespace Alrato.Ff.App.UI.Settings
     /// an AddPage line in InitializeComponent and its controller in the matching property; the
     /// properties of pages not added yet give null.
     /// </summary>
-    public class SettingsControl : ControlBase, ISettingsView
+    public class SettingsControl : TabsControlBase, ISettingsView
     {
-        private readonly List<TabPage> pages = new List<TabPage>();
-        private TabControl tabControl;
         private CompanyInfoControl companyInfoControl;
         private NumberSeriesControl numberSeriesControl;
         private DocumentLayoutControl documentLayoutControl;
@@ -80,64 +78,6 @@ namespace Alrato.Ff.App.UI.Settings
             get { return generalControl.Controller; }
         }
 
-        private void AddPage(Control view, string text)
-        {
-            var page = new TabPage(text);
-            page.Name = view.Name;
-            view.Dock = DockStyle.Fill;
-            page.Controls.Add(view);
-            pages.Add(page);
-            tabControl.TabPages.Add(page);
-        }
-
-        private TabPage GetPage(IControlView view)
-        {
-            foreach (TabPage page in pages)
-                if (view != null && page.Controls.Contains((Control) view))
-                    return page;
-            throw new ArgumentException("Not a valid view", "view");
-        }
-
-        #endregion
-
-        #region ICompositeView
-
-        public void Activate(IControlView view)
-        {
-            TabPage page = GetPage(view);
-            if (!tabControl.TabPages.Contains(page))
-                SetVisible(view, true);
-            tabControl.SelectedTab = page;
-        }
-
-        public bool IsVisible(IControlView view)
-        {
-            return tabControl.TabPages.Contains(GetPage(view));
-        }
-
-        /// <summary>
-        /// Hides or shows the page's tab, in its place among the others.
-        /// </summary>
-        public void SetVisible(IControlView view, bool visible)
-        {
-            TabPage page = GetPage(view);
-            if (visible == tabControl.TabPages.Contains(page))
-                return;
-            if (!visible)
-            {
-                tabControl.TabPages.Remove(page);
-                return;
-            }
-            int index = 0;
-            foreach (TabPage other in pages)
-            {
-                if (other == page)
-                    break;
-                if (tabControl.TabPages.Contains(other))
-                    index++;
-            }
-            tabControl.TabPages.Insert(index, page);
-        }
 
         #endregion
 

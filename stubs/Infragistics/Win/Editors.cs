@@ -20,6 +20,15 @@ namespace Infragistics.Win.UltraWinEditors
 			if (ValueChanged != null) ValueChanged(this, EventArgs.Empty);
 		}
 
+		/// <summary>
+		/// Mono's TextBox sets its own Undo/Cut/Paste ContextMenu, which it shows before a ContextMenuStrip.
+		/// </summary>
+		protected override void OnContextMenuStripChanged(EventArgs e)
+		{
+			base.OnContextMenuStripChanged(e);
+			if (ContextMenuStrip != null) ContextMenu = null;
+		}
+
 		public void BeginInit()
 		{
 		}

@@ -5,6 +5,7 @@ using Alrato.Ff.App.Logic.Settings;
 using Alrato.Ff.App.UI.Settings;
 using Alrato.Ff.App.UI.Shared;
 using Alrato.Ff.Core.Entities;
+using Alrato.Ff.Core.Reporting;
 using Alrato.Ff.Core.Services;
 using Alrato.Tests.Support;
 using Alrato.WinForms.Editors;
@@ -59,6 +60,29 @@ namespace Alrato.Tests.Settings
 				Assert.Equal(terms.Name, invoice.PaymentTerms.Name);
 				Assert.Equal(14, invoice.PaymentTerms.DaysCredit);
 				Assert.Equal(invoice.Date.AddDays(14), invoice.DateDue);
+			}
+		}
+
+		/// <summary>Issue 28: a function inserted into the payment terms text is stored without the text box being left.</summary>
+		[Fact]
+		public void FunctionInsertedIntoPaymentTermsTextIsStored()
+		{
+			using (var db = new FfDatabase())
+			{
+				db.CreateCompanyProfile("Functions Ltd");
+				ProgramContext.Use(db);
+				using (Form form = Show(new DocumentOptionsControl()))
+				{
+					var page = Find<DocumentOptionsControl>(form);
+					page.ActivatePaymentTerms();
+					Application.DoEvents();
+					var termsPage = Find<PaymentTermsControl>(page);
+					termsPage.List.OnToolClick("New");
+					Application.DoEvents();
+					var editor = Find<EditPaymentTermsControl>(termsPage);
+					Find<Button>(editor, "insertFunction").PerformClick();
+					Assert.Contains("[" + DocumentReportContext.GetPaymentTermsFunctions()[0] + "]", ((PaymentTerms) editor.EditingObject).Text);
+				}
 			}
 		}
 

@@ -68,7 +68,10 @@ namespace Alrato.Ff.App.UI.Settings
                 bm.Save(this);
         }
 
-        private void SaveChange()
+        /// <summary>
+        /// Saves the edited object after a change by the user; also used when TemplateFunctionsBox inserts a function.
+        /// </summary>
+        internal void SaveChange()
         {
             if (busy > 0 || EditingObject == null)
                 return;

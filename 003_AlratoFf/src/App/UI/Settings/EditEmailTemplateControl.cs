@@ -10,7 +10,7 @@ namespace Alrato.Ff.App.UI.Settings
 {
     /// <summary>
     /// The editor of one e-mail template: name, subject and body, each saved when it is left.
-    /// Template functions are inserted into subject and body from their context menu.
+    /// Template functions are inserted into subject and body from their context menu, and saved at once.
     /// </summary>
     public class EditEmailTemplateControl : ControlBase, IEditEmailTemplateView
     {
@@ -76,7 +76,10 @@ namespace Alrato.Ff.App.UI.Settings
         {
             var editor = functionsMenu.SourceControl as TextBoxBase;
             if (editor != null)
+            {
                 editor.SelectedText = "[" + e.ClickedItem.Tag + "]";
+                editor_Validated(editor, e);
+            }
         }
 
         #region IView Members

@@ -5,7 +5,8 @@ namespace Alrato.Ff.App.UI.Settings
 {
     /// <summary>
     /// The template functions an editor registers, offered in a list; Insert puts the chosen one,
-    /// as "[Function]", into the text box of the attached ones that had the focus last.
+    /// as "[Function]", into the text box of the attached ones that had the focus last, and saves it
+    /// at once, as leaving the text box does (the next click may go to the toolbar, which leaves it not).
     /// </summary>
     public class TemplateFunctionsBox : FlowLayoutPanel
     {
@@ -49,7 +50,10 @@ namespace Alrato.Ff.App.UI.Settings
             if (function == null || target == null || !target.Enabled)
                 return;
             target.SelectedText = "[" + function.Value + "]";
+            int caret = target.SelectionStart;
+            ((BoundControlBase) target.GetContainerControl()).SaveChange();
             target.Focus();
+            target.Select(caret, 0);
         }
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Windows.Forms;
+using Alrato.Ff.App.UI.General;
 using Alrato.Ff.App.UI.Settings;
 using Alrato.Ff.App.UI.Shared;
 using Alrato.Ff.Core.Entities;
@@ -8,6 +9,7 @@ using Alrato.Ff.Core.Reporting;
 using Alrato.Ff.Core.Services;
 using Alrato.Tests.Support;
 using Alrato.WinForms.Editors;
+using Infragistics.Win.Misc;
 using UglyToad.PdfPig;
 using Xunit;
 
@@ -142,6 +144,42 @@ namespace Alrato.Tests.Settings
 				using (PdfDocument document = PdfDocument.Open(pdf))
 					Assert.Contains("Chosen footer of the new layout",
 						string.Join(" ", document.GetPages().SelectMany(p => p.GetWords()).Select(w => w.Text)));
+			}
+		}
+
+		/// <summary>
+		/// Issue 26: the opened Phone numbers group of Company info shows its list under its header, and a number
+		/// added there is stored with the company.
+		/// </summary>
+		[Fact]
+		public void PhoneNumberAddedInCompanyInfoIsStoredWithTheCompany()
+		{
+			using (var db = new FfDatabase()) {
+				db.CreateCompanyProfile("Phones Ltd");
+				ProgramContext.Use(db);
+				var page = new CompanyInfoControl();
+				using (Show(page)) {
+					var group = Find<UltraExpandableGroupBox>(page, "groupPhoneNumbers");
+					group.Expanded = true;
+					Application.DoEvents();
+					var list = Find<ListEditor>(group);
+					Assert.True(group.ClientRectangle.Contains(group.RectangleToClient(list.RectangleToScreen(list.ClientRectangle))));
+					Find<ToolStrip>(list).Items["Add"].PerformClick();
+					DataGridView grid = list.Grid;
+					grid.EditingControl.Text = "Sales";
+					grid.EndEdit();
+					grid.CurrentCell = grid.CurrentRow.Cells["Number"];
+					grid.BeginEdit(true);
+					grid.EditingControl.Text = "020 7946 0101";
+					grid.EndEdit();
+				}
+
+				db.Close();
+				db.Open();
+				var profile = db.Session.CreateQuery("Select CompanyProfile").Execute().Cast<CompanyProfile>().Single();
+				PhoneNumber number = profile.PhoneNumbers.Cast<PhoneNumber>().Single();
+				Assert.Equal("Sales", number.Name);
+				Assert.Equal("020 7946 0101", number.Number);
 			}
 		}
 

@@ -116,8 +116,9 @@ namespace Infragistics.Win.Misc
 	}
 
 	/// <summary>
-	/// Group box that collapses to its caption and expands to ExpandedSize; a click on the caption toggles it.
-	/// ExpandedStateChanging comes before each change and can cancel it.
+	/// Group box that collapses to its caption and expands to ExpandedSize, or taller where its panel's content
+	/// needs more; a click on the caption toggles it. The box lays its panel out in the area under the caption,
+	/// wherever the designer left it. ExpandedStateChanging comes before each change and can cancel it.
 	/// </summary>
 	public class UltraExpandableGroupBox : GroupBox, ISupportInitialize
 	{
@@ -141,7 +142,7 @@ namespace Infragistics.Win.Misc
 					if (args.Cancel) return;
 				}
 				expanded = value;
-				if (!initializing) ApplyExpandedState(true);
+				if (!initializing) ApplyExpandedState();
 			}
 		}
 
@@ -151,7 +152,19 @@ namespace Infragistics.Win.Misc
 			set
 			{
 				expandedSize = value;
-				if (expanded && !initializing) Size = value;
+				if (expanded && !initializing) Size = new Size(value.Width, ExpandedHeight);
+			}
+		}
+
+		/// <summary>
+		/// The height when expanded: ExpandedSize's, or the caption's and the panel content's when that is more.
+		/// </summary>
+		private int ExpandedHeight
+		{
+			get
+			{
+				Rectangle area = DisplayRectangle;
+				return Math.Max(expandedSize.Height, Height - area.Height + Panel.GetPreferredSize(new Size(area.Width, 0)).Height);
 			}
 		}
 
@@ -167,7 +180,6 @@ namespace Infragistics.Win.Misc
 					if (c is UltraExpandableGroupBoxPanel)
 						return (UltraExpandableGroupBoxPanel)c;
 				UltraExpandableGroupBoxPanel panel = new UltraExpandableGroupBoxPanel();
-				panel.Dock = DockStyle.Fill;
 				panel.Visible = expanded;
 				Controls.Add(panel);
 				return panel;
@@ -179,13 +191,30 @@ namespace Infragistics.Win.Misc
 			get { return Font.Height + 6; }
 		}
 
-		private void ApplyExpandedState(bool resize)
+		private void ApplyExpandedState()
 		{
 			Panel.Visible = expanded;
-			if (!expanded)
-				Height = CaptionHeight;
-			else if (resize && expandedSize.Height > 0)
-				Height = expandedSize.Height;
+			Height = expanded ? ExpandedHeight : CaptionHeight;
+		}
+
+		/// <summary>
+		/// The panel fills the area under the caption (a designer leaves it undocked, far off when collapsed).
+		/// </summary>
+		protected override void OnControlAdded(ControlEventArgs e)
+		{
+			base.OnControlAdded(e);
+			if (e.Control is UltraExpandableGroupBoxPanel)
+				e.Control.Dock = DockStyle.Fill;
+		}
+
+		/// <summary>
+		/// ExpandedSize is scaled with the box; the collapsed box keeps its caption's height.
+		/// </summary>
+		protected override void ScaleControl(SizeF factor, BoundsSpecified specified)
+		{
+			base.ScaleControl(factor, specified);
+			expandedSize = new Size((int) Math.Round(expandedSize.Width * factor.Width), (int) Math.Round(expandedSize.Height * factor.Height));
+			ApplyExpandedState();
 		}
 
 		protected override void OnMouseClick(MouseEventArgs e)
@@ -203,7 +232,7 @@ namespace Infragistics.Win.Misc
 		public void EndInit()
 		{
 			initializing = false;
-			ApplyExpandedState(false);
+			ApplyExpandedState();
 		}
 	}
 

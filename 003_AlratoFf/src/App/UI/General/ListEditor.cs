@@ -70,6 +70,15 @@ namespace Alrato.Ff.App.UI.General
             deleteButton.Enabled = grid.Rows.Count > 0;
         }
 
+        /// <summary>
+        /// Tall enough for the tool strip, the column headers and the rows, at least three.
+        /// </summary>
+        public override Size GetPreferredSize(Size proposedSize)
+        {
+            int rows = Math.Max(grid.Rows.Count, 3);
+            return new Size(Width, toolStrip.Height + grid.ColumnHeadersHeight + rows * grid.RowTemplate.Height + 2);
+        }
+
         private void Add()
         {
             object created = null;
@@ -129,6 +138,7 @@ namespace Alrato.Ff.App.UI.General
             this.Controls.Add(this.grid);
             this.Controls.Add(this.toolStrip);
             this.Size = new Size(400, 150);
+            this.AutoSize = true;
             ((System.ComponentModel.ISupportInitialize) this.grid).EndInit();
             this.ResumeLayout(false);
         }

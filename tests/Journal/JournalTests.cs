@@ -203,6 +203,26 @@ namespace Alrato.Tests.Journal
 			}
 		}
 
+		/// <summary>Issue 30: an empty journal's tools are off; they are on once a row is there and selected.</summary>
+		[Fact]
+		public void EmptyJournalsToolsAreOffUntilARowIsSelected()
+		{
+			using (var db = new FfDatabase()) {
+				CompanyProfile profile = db.CreateCompanyProfile("Empty Ltd");
+				db.StoreLicense(profile);
+				using (var window = new JournalsWindow(db)) {
+					var account = window.Show<AccountEntriesControl>();
+					ToolStripItemCollection tools = account.Controls.OfType<ToolStrip>().Single().Items;
+					Assert.False(tools["CloseSelectedItems"].Enabled || tools["PrintPreviewJournal"].Enabled);
+
+					Invoice invoice = StoreInvoice(db, profile, CreateCustomer(db, profile, "Buyer"), DateTime.Today, 10m);
+					WaitFor(() => account.AllItems.Count == 1);
+					JournalsWindow.Select(account, invoice);
+					Assert.True(tools["CloseSelectedItems"].Enabled && tools["PrintPreviewJournal"].Enabled);
+				}
+			}
+		}
+
 		[Fact]
 		public void DocumentsJournalOfAPeriodListsOnlyItsInvoicesAndExportsThemToExcel()
 		{

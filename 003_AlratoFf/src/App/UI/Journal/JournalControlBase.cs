@@ -19,7 +19,9 @@ namespace Alrato.Ff.App.UI.Journal
     /// and, where the journal has one, the status above a read-only grid of the vouchers the
     /// controller's query gives (several may be selected), with a tool strip whose clicks go to the
     /// controller by the item's name; a double click opens the voucher. The customer's columns are
-    /// hidden while the journal is of one customer.
+    /// hidden while the journal is of one customer. The journal's print, preview and export are
+    /// enabled while the list has rows, the other tools (they act on the selected vouchers) while
+    /// some are selected.
     /// </summary>
     public class JournalControlBase : ControlBase, IJournalView
     {
@@ -34,11 +36,13 @@ namespace Alrato.Ff.App.UI.Journal
         private ComboBox customer;
         private Label statusLabel;
         private string[] customerColumns = new string[0];
+        private readonly List<ToolStripItem> journalTools = new List<ToolStripItem>();
         private int loading;
 
         public JournalControlBase()
         {
             InitializeComponent();
+            SelectedItemsChanged += (s, e) => UpdateTools();
         }
 
         protected JournalController Journal
@@ -175,6 +179,7 @@ namespace Alrato.Ff.App.UI.Journal
         {
             var button = new ToolStripButton(caption) { Name = key };
             toolStrip.Items.Add(button);
+            UpdateTools();
             return button;
         }
 
@@ -183,10 +188,11 @@ namespace Alrato.Ff.App.UI.Journal
         /// </summary>
         protected void AddJournalTools()
         {
-            AddTool("PrintJournal", "Print journal");
-            AddTool("PrintPreviewJournal", "Preview journal");
-            AddTool("ExportToExcel", "Export to Excel");
+            journalTools.Add(AddTool("PrintJournal", "Print journal"));
+            journalTools.Add(AddTool("PrintPreviewJournal", "Preview journal"));
+            journalTools.Add(AddTool("ExportToExcel", "Export to Excel"));
             AddTool("Delete", "Delete");
+            UpdateTools();
         }
 
         /// <summary>
@@ -219,6 +225,14 @@ namespace Alrato.Ff.App.UI.Journal
         protected virtual void OnToolClick(string key)
         {
             Journal.OnToolClick(key);
+        }
+
+        private void UpdateTools()
+        {
+            bool rows = dataSource.Rows.Count > 0;
+            bool selected = rows && SelectedItems.Count > 0;
+            foreach (ToolStripItem item in toolStrip.Items)
+                item.Enabled = journalTools.Contains(item) ? rows : selected;
         }
 
         private void OnSelectedItemsChanged()
@@ -425,7 +439,7 @@ namespace Alrato.Ff.App.UI.Journal
             this.grid.SelectionChanged += (s, e) => OnSelectedItemsChanged();
             this.grid.CellFormatting += grid_CellFormatting;
             this.grid.CellDoubleClick += grid_CellDoubleClick;
-            this.dataSource.AfterReload += (s, e) => OnItemsLoaded();
+            this.dataSource.AfterReload += (s, e) => { UpdateTools(); OnItemsLoaded(); };
             this.Controls.Add(this.grid);
             this.Controls.Add(this.filters);
             this.Controls.Add(this.toolStrip);

@@ -187,8 +187,8 @@ namespace Alrato.Tests.Customers
 			using (var db = new FfDatabase()) {
 				db.CreateCompanyProfile("Customers Ltd");
 				using (var area = new Area(db)) {
-					area.CreateCustomer("Alpha Trading", "1 High Street", "LS1 4AB", "Leeds");
 					area.CreateCustomer("Beta Supplies", "2 Low Road", "M1 1AA", "Manchester");
+					area.CreateCustomer("Alpha Trading", "1 High Street", "LS1 4AB", "Leeds");
 
 					WinfraGrid grid = area.Search("Alpha");
 					Assert.Equal(new[] { "Alpha Trading" }, Names(grid));
@@ -197,6 +197,28 @@ namespace Alrato.Tests.Customers
 					string billing = Child(area.Find<AddressChooserControl>("billingAddress"), "current").Text;
 					Assert.Contains("1 High Street", billing);
 					Assert.Contains("LS1 4AB Leeds", billing);
+				}
+			}
+		}
+
+		/// <summary>Issue 31: the customer just created is the one selected and shown; a search of none shows no customer.</summary>
+		[Fact]
+		public void CustomerJustCreatedIsSelectedAndShown()
+		{
+			using (var db = new FfDatabase()) {
+				db.CreateCompanyProfile("Customers Ltd");
+				using (var area = new Area(db)) {
+					area.CreateCustomer("Alpha Trading", "1 High Street", "LS1 4AB", "Leeds");
+					area.CreateCustomer("Beta Supplies", "2 Low Road", "M1 1AA", "Manchester");
+					Wait(300);
+
+					var grid = (WinfraGrid) Child(area.Find<CustomerSearchListControl>("searchList"), "grid");
+					Assert.Equal("Beta Supplies", ((Customer) grid.SelectedObject).Name);
+					var details = area.Find<CustomerDetailsControl>("customerDetails");
+					Assert.Equal("Beta Supplies", Child(details, "name").Text);
+
+					area.Search("Nobody");
+					Assert.Equal(string.Empty, Child(details, "name").Text);
 				}
 			}
 		}
@@ -241,8 +263,8 @@ namespace Alrato.Tests.Customers
 			using (var db = new FfDatabase()) {
 				CompanyProfile profile = db.CreateCompanyProfile("Customers Ltd");
 				using (var area = new Area(db)) {
-					area.CreateCustomer("Delta Goods", "4 Bridge Street", "CB1 1AA", "Cambridge");
 					area.CreateCustomer("Epsilon Parts", "5 Quay Side", "NE1 3AB", "Newcastle");
+					area.CreateCustomer("Delta Goods", "4 Bridge Street", "CB1 1AA", "Cambridge");
 					area.Search("Delta");
 
 					List<string> asked = Answering(area.Window, box => PressButton(box, DialogResult.Yes), () => area.Tool("Delete"));

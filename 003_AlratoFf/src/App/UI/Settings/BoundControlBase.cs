@@ -55,11 +55,29 @@ namespace Alrato.Ff.App.UI.Settings
                     control.Enabled = EditingObject != null;
                 if (EditingObject != null)
                     bm.Fill(this, EditingObject);
+                else
+                    foreach (Control control in boundControls)
+                        Clear(control);
             }
             finally
             {
                 busy--;
             }
+        }
+
+        /// <summary>
+        /// Empties a bound control while no object is edited.
+        /// </summary>
+        private static void Clear(Control control)
+        {
+            if (control is WinfraComboEditor)
+                ((WinfraComboEditor) control).Value = null;
+            else if (control is WinfraNumericEditor)
+                ((WinfraNumericEditor) control).Value = null;
+            else if (control is WinfraCheckEditor)
+                ((WinfraCheckEditor) control).Checked = false;
+            else
+                control.Text = string.Empty;
         }
 
         public override void OnSave(Control singleControl)

@@ -81,6 +81,10 @@ namespace Alrato.Ff.App.UI.Shared
 
         public void SelectCustomer(Customer customer)
         {
+            // A customer just created (its transaction still open) has no row until the reload
+            // after the commit, which selects it; until then the selection stays.
+            if (customer != null && customer.Session.Transaction != null && dataSource.GetDataRowByObjectId(customer.ID, dataSource.Rows) == null)
+                return;
             loading++;
             try
             {

@@ -61,7 +61,15 @@ namespace Alrato.Ff.App.UI
         {
             base.OnLoad(e);
             if (Controller != null && !DesignMode)
-                Controller.OnLoad(e);
+                LoadController(e);
+        }
+
+        /// <summary>
+        /// Hands the load of the view on to its controller.
+        /// </summary>
+        protected virtual void LoadController(EventArgs e)
+        {
+            Controller.OnLoad(e);
         }
 
         protected override void OnVisibleChanged(EventArgs e)

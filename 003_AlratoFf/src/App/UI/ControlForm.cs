@@ -23,9 +23,6 @@ namespace Alrato.Ff.App.UI
             control = (Control) view;
             InitializeComponent();
             FixedSize = true;
-            // The view is loaded now, so that its controller is set up before the caller uses it
-            // (e.g. the licence wizard is turned to its offline page before it is shown).
-            CreateControl();
         }
 
         #region IControlFormView

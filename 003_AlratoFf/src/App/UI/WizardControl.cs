@@ -128,6 +128,16 @@ namespace Alrato.Ff.App.UI
             MakeDefault(nextButton.Enabled ? nextButton : finishButton);
         }
 
+        /// <summary>
+        /// A page the caller chose before the window opened (the licence wizard's key page) stays: the
+        /// controller's load, which chooses the first page, runs only when no page has been chosen yet.
+        /// </summary>
+        protected override void LoadController(EventArgs e)
+        {
+            if (Controller.CurrentView == null)
+                base.LoadController(e);
+        }
+
         private void InitializeComponent()
         {
             this.pagePanel = new Panel();

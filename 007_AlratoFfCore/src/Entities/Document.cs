@@ -140,9 +140,9 @@ namespace Alrato.Ff.Core.Entities
 		/// <returns><c>true</c> if the field cannot be modified; otherwise, <c>false</c>.</returns>
 		protected override bool IsFieldLocked(string name)
 		{
-			// Status must stay writable on locked documents, otherwise a sent document could never
+			// Status and DateLocked must stay writable on locked documents, otherwise a sent document could never
 			// be returned to draft or cancelled.
-			return base.IsFieldLocked(name) && name != "Status";
+			return base.IsFieldLocked(name) && name != "Status" && name != "DateLocked";
 		}
 
 

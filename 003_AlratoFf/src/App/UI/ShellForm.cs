@@ -193,7 +193,7 @@ namespace Alrato.Ff.App.UI
             if (message.Contains(Resources.WarningMessageUnpaidInvoices))
                 text = AddLink(text, "Show unpaid invoices", "ShowUnpaidInvoices");
             warningLabel.Text = text;
-            warningBar.Height = (text.Split('\n').Length + 1) * warningLabel.Font.Height;
+            warningBar.Height = warningLabel.PreferredHeight + warningBar.Padding.Vertical;
             warningBar.Visible = true;
         }
 
@@ -297,12 +297,15 @@ namespace Alrato.Ff.App.UI
             this.warningIcon.Dock = DockStyle.Left;
             this.warningIcon.Width = 40;
             this.warningLabel.Dock = DockStyle.Fill;
-            this.warningLabel.TextAlign = ContentAlignment.MiddleLeft;
+            // Mono's LinkLabel clips its text where a top-aligned layout puts it: a text centred
+            // in a taller label loses the top of its first line. The bar's padding gives the margin.
+            this.warningLabel.TextAlign = ContentAlignment.TopLeft;
             this.warningLabel.Name = "warningLabel";
             this.warningLabel.LinkClicked += new LinkLabelLinkClickedEventHandler(this.warningLabel_LinkClicked);
             this.warningBar.BackColor = Color.FromArgb(255, 244, 196);
             this.warningBar.Dock = DockStyle.Top;
             this.warningBar.Height = 48;
+            this.warningBar.Padding = new Padding(0, 6, 0, 6);
             this.warningBar.Visible = false;
             this.warningBar.Controls.Add(this.warningLabel);
             this.warningBar.Controls.Add(this.warningIcon);
@@ -319,7 +322,7 @@ namespace Alrato.Ff.App.UI
             this.Controls.Add(this.navigation);
             this.Controls.Add(this.menuStrip);
             this.MainMenuStrip = this.menuStrip;
-            this.ClientSize = new Size(1100, 760);
+            this.ClientSize = new Size(1100, 980);
             this.StartPosition = FormStartPosition.CenterScreen;
             this.Name = "ShellForm";
             this.ResumeLayout(false);

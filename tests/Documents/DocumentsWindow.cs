@@ -36,8 +36,6 @@ namespace Alrato.Tests.Documents
 			typeof(BootStrapper).GetField("shell", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(BootStrapper, Shell);
 			timer.Tick += delegate { AnswerDialogs(); };
 			timer.Start();
-			Shell.Width = 1280;
-			Shell.Height = 1000;
 			Shell.Show();
 			Wait(500);
 			Shell.Activate(Shell.DocumentsController.View);

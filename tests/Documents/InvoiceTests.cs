@@ -160,19 +160,22 @@ namespace Alrato.Tests.Documents
 		}
 
 		[Fact]
-		public void SentInvoiceIsLockedAndRefusesEdits()
+		public void SentInvoiceIsLockedAndRefusesEditsButIsCancelled()
 		{
 			using (var db = new FfDatabase()) {
 				var company = new Company(db, true);
 				using (var window = new DocumentsWindow(db)) {
 					Invoice invoice = MakeInvoice(window, company);
 					InvoiceControl view = window.Invoice;
-					// Status Sent, confirmed as the controller asks.
-					window.Answer = text => "Yes";
+					// A status chosen, confirmed as the controller asks.
 					var status = DocumentsWindow.Find<ComboBox>(view, "status");
-					status.SelectedItem = status.Items.Cast<Alrato.Ff.App.UI.Settings.BoundControlBase.Choice>().Single(c => Equals(c.Value, DocumentStatus.Sent));
-					DocumentsWindow.Wait(300);
-					window.Answer = null;
+					Action<DocumentStatus> setStatus = value => {
+						window.Answer = text => "Yes";
+						status.SelectedItem = status.Items.Cast<Alrato.Ff.App.UI.Settings.BoundControlBase.Choice>().Single(c => Equals(c.Value, value));
+						DocumentsWindow.Wait(300);
+						window.Answer = null;
+					};
+					setStatus(DocumentStatus.Sent);
 					db.Session.ExecTransactionally(delegate { Assert.True(invoice.IsLocked); });
 					Assert.True(DocumentsWindow.Find<Label>(view, "infoBar").Visible);
 					Assert.False(DocumentsWindow.Find<Control>(view, "customerReference").Enabled);
@@ -186,6 +189,13 @@ namespace Alrato.Tests.Documents
 					db.Session.ExecTransactionally(delegate {
 						Assert.Equal(2m, invoice.SortedItems.Cast<SalesItem>().First().Quantity);
 						Assert.Equal(2, invoice.Items.Count);
+					});
+
+					// Cancelled: its account entry is cancelled with it.
+					setStatus(DocumentStatus.Cancelled);
+					db.Session.ExecTransactionally(delegate {
+						Assert.Equal(DocumentStatus.Cancelled, invoice.Status);
+						Assert.Equal(AccountEntryStatus.Cancelled, invoice.AccountStatus);
 					});
 				}
 			}

@@ -1,9 +1,10 @@
 // Stand-in for Infragistics.Win.UltraWinGrid, written from WinfraGrid and WinfraDataSource (013): UltraGrid is
 // a DataGridView. Bound to an UltraDataSource it runs in virtual mode over the source's root band (child bands
 // are not shown): one grid column per data column, cell values asked for from the source's rows, edits
-// written to them and the row edit ended when the grid leaves the row (Esc cancels it), an add row at the
-// bottom, deletes asked of the source, and header clicks turned into BeforeSortChange when HeaderClickAction
-// is ExternalSortMulti. Any other DataSource (a DataTable or DataSet: its first table) is bound as usual.
+// written to them in the column's data type and the row edit ended when the grid leaves the row (Esc cancels
+// it), an add row at the bottom, deletes asked of the source, and header clicks turned into BeforeSortChange
+// when HeaderClickAction is ExternalSortMulti. Any other DataSource (a DataTable or DataSet: its first table)
+// is bound as usual.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -11,6 +12,7 @@ using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Data;
 using System.Drawing;
+using System.Reflection;
 using System.Windows.Forms;
 using Infragistics.Win;
 using Infragistics.Win.UltraWinDataSource;
@@ -829,9 +831,25 @@ namespace Infragistics.Win.UltraWinGrid
 				base.Rows[rowIndex].Cells[column.Index].Value = value;
 				return;
 			}
+			UltraDataColumn dataColumn = source.Band.Columns[column.Name];
+			value = ToDataType(value, dataColumn.DataType);
+			// Nothing typed into the add row starts no row.
+			if (rowIndex == source.Rows.Count && (value == null || value == DBNull.Value || "".Equals(value))) return;
 			UltraDataRow row = rowIndex == source.Rows.Count ? source.Rows.AddNew() : source.Rows[rowIndex];
-			row.SetCellValue(source.Band.Columns[column.Name], value);
+			row.SetCellValue(dataColumn, value);
 			if (rowIndex < RowCount) InvalidateCell(column.Index, rowIndex);
+		}
+
+		/// <summary>
+		/// Typed text as a value of the column's data type (empty text: null); text that does not parse throws.
+		/// </summary>
+		private static object ToDataType(object value, Type dataType)
+		{
+			string text = value as string;
+			if (text == null || dataType == typeof(string) || dataType == typeof(object)) return value;
+			if (text.Trim().Length == 0) return null;
+			Type type = Nullable.GetUnderlyingType(dataType) ?? dataType;
+			return TypeDescriptor.GetConverter(type).ConvertFromString(text.Trim());
 		}
 
 		/// <summary>
@@ -887,6 +905,7 @@ namespace Infragistics.Win.UltraWinGrid
 		protected override void OnCellValuePushed(DataGridViewCellValueEventArgs e)
 		{
 			base.OnCellValuePushed(e);
+			// Text that does not parse throws, and the grid shows the error (OnDataError).
 			if (source != null) SetValue(e.RowIndex, Columns[e.ColumnIndex], e.Value);
 		}
 
@@ -956,6 +975,33 @@ namespace Infragistics.Win.UltraWinGrid
 			foreach (DataGridViewColumn other in Columns)
 				ColumnOf(other).SortIndicator = SortIndicator.None;
 			column.SortIndicator = indicator;
+		}
+
+		// Mono's DataGridView hides the tool tip of a row's error icon only while the mouse is over the header of
+		// a row with an error, so the grid hides it when the mouse moves elsewhere or leaves the grid.
+		private static readonly MethodInfo mouseLeftErrorIcon = typeof(DataGridView).GetMethod("MouseLeftErrorIcon", BindingFlags.Instance | BindingFlags.NonPublic);
+		private bool overError;
+
+		protected override void OnMouseMove(MouseEventArgs e)
+		{
+			base.OnMouseMove(e);
+			HitTestInfo hit = HitTest(e.X, e.Y);
+			bool over = hit.Type == DataGridViewHitTestType.RowHeader && hit.RowIndex >= 0 && hit.RowIndex < RowCount
+				&& !string.IsNullOrEmpty(base.Rows[hit.RowIndex].ErrorText);
+			if (overError && !over) HideErrorToolTip();
+			overError = over;
+		}
+
+		protected override void OnMouseLeave(EventArgs e)
+		{
+			base.OnMouseLeave(e);
+			if (overError) HideErrorToolTip();
+			overError = false;
+		}
+
+		private void HideErrorToolTip()
+		{
+			if (mouseLeftErrorIcon != null) mouseLeftErrorIcon.Invoke(this, new object[] { null });
 		}
 
 		protected override void OnDataError(bool displayErrorDialogIfNoHandler, DataGridViewDataErrorEventArgs e)

@@ -151,7 +151,7 @@ namespace Infragistics.Win.UltraWinEditors
 	}
 
 	/// <summary>
-	/// Numeric editor whose Value is an int, double or decimal after NumericType, or null when Nullable and
+	/// Numeric editor whose Value is an int, double or decimal after NumericType, or DBNull when Nullable and
 	/// the text is cleared.
 	/// </summary>
 	public class UltraNumericEditor : NumericUpDown
@@ -201,7 +201,7 @@ namespace Infragistics.Win.UltraWinEditors
 		{
 			get
 			{
-				if (isNull) return null;
+				if (isNull) return DBNull.Value;
 				decimal v = base.Value;
 				switch (numericType)
 				{
@@ -266,6 +266,14 @@ namespace Infragistics.Win.UltraWinEditors
 			base.OnValueChanged(e);
 		}
 
+		protected override void OnLeave(EventArgs e)
+		{
+			// Mono's NumericUpDown takes typed text only when Value is read or Enter is pressed; leaving the
+			// editor takes it, as the real control does.
+			if (UserEdit) ValidateEditText();
+			base.OnLeave(e);
+		}
+
 		protected override void UpdateEditText()
 		{
 			if (isNull)
@@ -276,7 +284,12 @@ namespace Infragistics.Win.UltraWinEditors
 				UserEdit = false;
 			}
 			else
+			{
 				base.UpdateEditText();
+				// Text that stays the same raises no TextChanged to clear the flag, and Mono would take the
+				// next key typed for its own change; the real control clears it here.
+				ChangingText = false;
+			}
 		}
 	}
 

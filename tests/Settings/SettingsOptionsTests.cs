@@ -63,6 +63,28 @@ namespace Alrato.Tests.Settings
 		}
 
 		[Fact]
+		public void EmptyDaysOfCreditStayEmptyWhenTheTermsAreSaved()
+		{
+			using (var db = new FfDatabase())
+			{
+				CompanyProfile profile = db.CreateCompanyProfile("Reminders Ltd");
+				ProgramContext.Use(db);
+				ReminderTerms terms;
+				using (Form form = Show(new ReminderTermsControl()))
+				{
+					Find<ReminderTermsControl>(form).List.OnToolClick("New");
+					Application.DoEvents();
+					var editor = Find<EditReminderTermsControl>(form);
+					terms = (ReminderTerms) editor.EditingObject;
+					Assert.Null(terms.DaysCredit);
+					Find<WinfraNumericEditor>(editor, "fee").Value = 5m;
+				}
+				Assert.Equal(5m, terms.Fee);
+				Assert.Null(terms.DaysCredit);
+			}
+		}
+
+		[Fact]
 		public void ChangedVatCodeRateIsTheRateOfTheNextItemLine()
 		{
 			using (var db = new FfDatabase())
@@ -96,6 +118,34 @@ namespace Alrato.Tests.Settings
 				});
 				Assert.Equal(0.21m, item.VatCode.Rate);
 				Assert.Equal(21m, invoice.VatTotal);
+			}
+		}
+
+		[Fact]
+		public void VatCodeTypedWithItsRateInTheAddRowIsStoredWithThatRate()
+		{
+			using (var db = new FfDatabase())
+			{
+				CompanyProfile profile = db.CreateCompanyProfile("Codes Ltd");
+				ProgramContext.Use(db);
+				using (Form form = Show(new VatControl()))
+				{
+					DataGridView grid = Find<WinfraGrid>(Find<VatCodesControl>(form));
+					int addRow = grid.RowCount - 1;
+					grid.Focus();
+					foreach (var typed in new[] { new[] { "Name", "Reduced" }, new[] { "RatePercent", "5" } })
+					{
+						grid.CurrentCell = grid.Rows[addRow].Cells[typed[0]];
+						grid.BeginEdit(true);
+						grid.EditingControl.Text = typed[1];
+						grid.EndEdit();
+					}
+					// Leaving the row saves it.
+					grid.CurrentCell = grid.Rows[0].Cells["Name"];
+					Application.DoEvents();
+				}
+				VatCode code = db.Session.CreateQuery("Select VatCode Where {Name} = 'Reduced'").Execute().Cast<VatCode>().Single();
+				Assert.Equal(0.05m, code.Rate);
 			}
 		}
 

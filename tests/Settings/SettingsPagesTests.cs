@@ -148,6 +148,44 @@ namespace Alrato.Tests.Settings
 		}
 
 		/// <summary>
+		/// Issue 28: every column option of an items layout is on the Columns group, and what is ticked
+		/// there is stored with the layout and shown again after the database is reopened.
+		/// </summary>
+		[Fact]
+		public void ColumnOptionsOfALayoutAreKeptAfterReopen()
+		{
+			using (var db = new FfDatabase()) {
+				db.CreateCompanyProfile("Columns Ltd");
+				ProgramContext.Use(db);
+				var page = new DocumentLayoutControl();
+				using (Show(page)) {
+					((ToolStripDropDownButton)Find<ToolStrip>(page).Items["New"]).DropDownItems["NewInvoiceLayout"].PerformClick();
+					var columns = Find<UltraExpandableGroupBox>(Find<EditDocumentLayoutControl>(page)).Panel.Controls.Cast<CheckBox>().ToList();
+					Assert.Equal(12, columns.Count);
+					columns.Single(c => c.Text == "Print VAT").CheckState = CheckState.Checked;
+					columns.Single(c => c.Text == "Handle discount").CheckState = CheckState.Unchecked;
+					Find<EditDocumentLayoutControl>(page).Save();
+				}
+
+				db.Close();
+				db.Open();
+				ProgramContext.Use(db);
+				var layout = db.Session.CreateQuery("Select InvoiceLayout").Execute().Cast<ItemsDocumentLayout>().Single(l => l.PrintVat != null);
+				Assert.Equal(true, layout.PrintVat);
+				Assert.Equal(false, layout.HandleDiscount);
+				Assert.Null(layout.PrintProductCode);
+				var reopened = new DocumentLayoutControl();
+				using (Show(reopened)) {
+					Find<ListBox>(reopened).SelectedItem = layout;
+					Application.DoEvents();
+					var columns = Find<UltraExpandableGroupBox>(Find<EditDocumentLayoutControl>(reopened)).Panel.Controls.Cast<CheckBox>();
+					Assert.Equal(CheckState.Checked, columns.Single(c => c.Text == "Print VAT").CheckState);
+					Assert.Equal(CheckState.Indeterminate, columns.Single(c => c.Text == "Print total").CheckState);
+				}
+			}
+		}
+
+		/// <summary>
 		/// Issue 26: the opened Phone numbers group of Company info shows its list under its header, and a number
 		/// added there is stored with the company.
 		/// </summary>

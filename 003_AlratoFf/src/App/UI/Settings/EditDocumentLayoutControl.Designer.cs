@@ -15,7 +15,7 @@ namespace Alrato.Ff.App.UI.Settings
     /// The editor of one document layout: name, base layout, theme, header theme and style as the
     /// report template source lists them, logo and its alignment, the four footers (template
     /// functions are inserted from their context menu) and, for layouts with line items, the
-    /// product code column. Each change is saved when its editor is left or chosen.
+    /// columns. Each change is saved when its editor is left or chosen.
     /// </summary>
     public partial class EditDocumentLayoutControl
     {
@@ -63,8 +63,8 @@ namespace Alrato.Ff.App.UI.Settings
         private ContextMenuStrip functionsMenu;
         private UltraExpandableGroupBox groupColumns;
         private UltraCheckEditor chkPrintProductCode;
-        // Columns and spacing of a later version's ItemsDocumentLayout, which this version's entity
-        // has no properties for: made, so ShowLayot finds them, but placed on no panel.
+        // Spacing settings of a later version, which this version's entity has no properties for:
+        // made, so ShowLayot finds it, but placed on no panel.
         private UltraExpandableGroupBox groupMiscSpace;
         private UltraCheckEditor chkPrintProductPosition;
         private UltraCheckEditor chkPrintProductQuantity;
@@ -77,6 +77,8 @@ namespace Alrato.Ff.App.UI.Settings
         private UltraCheckEditor chkPrintDiscount;
         private UltraCheckEditor chkPrintDate;
         private UltraCheckEditor chkHandleDate;
+        // The column check boxes, each with the name of its ItemsDocumentLayout property as Tag.
+        private UltraCheckEditor[] columns;
 
         /// <summary>
         /// Set while the editors are filled, so filling is not taken for a change of the user.
@@ -164,8 +166,9 @@ namespace Alrato.Ff.App.UI.Settings
 
         /// <summary>
         /// Fills the choice lists, whose first entry shows what the layout takes from its base
-        /// layout (or the default) while it sets no value of its own, and shows the logo and the
-        /// product code column as they resolve.
+        /// layout (or the default) while it sets no value of its own, shows the logo as it resolves
+        /// and each column setting of the layout itself, a grey tick where it takes the base
+        /// layout's.
         /// </summary>
         private void UpdateInheriting(DocumentLayout layout)
         {
@@ -182,8 +185,17 @@ namespace Alrato.Ff.App.UI.Settings
 
             picLogo.Image = layout == null ? null : layout.LogoResolved;
             var items = layout as ItemsDocumentLayout;
-            chkPrintProductCode.CheckState = items == null || items.PrintProductCode == null ? CheckState.Indeterminate
-                : items.PrintProductCode.Value ? CheckState.Checked : CheckState.Unchecked;
+            foreach (UltraCheckEditor column in columns)
+            {
+                bool? value = items == null ? null : (bool?) ColumnProperty(column).GetValue(items, null);
+                column.CheckState = value == null ? CheckState.Indeterminate
+                    : value.Value ? CheckState.Checked : CheckState.Unchecked;
+            }
+        }
+
+        private static System.Reflection.PropertyInfo ColumnProperty(UltraCheckEditor column)
+        {
+            return typeof(ItemsDocumentLayout).GetProperty((string) column.Tag);
         }
 
         private static string Inherited(string value)
@@ -234,8 +246,9 @@ namespace Alrato.Ff.App.UI.Settings
             bm.Save(this);
             var items = EditingObject as ItemsDocumentLayout;
             if (items != null && groupColumns.Panel.Controls.Contains(chkPrintProductCode))
-                items.PrintProductCode = chkPrintProductCode.CheckState == CheckState.Indeterminate
-                    ? (bool?) null : chkPrintProductCode.Checked;
+                foreach (UltraCheckEditor column in columns)
+                    ColumnProperty(column).SetValue(items, column.CheckState == CheckState.Indeterminate
+                        ? (bool?) null : column.Checked, null);
         }
 
         /// <summary>
@@ -286,9 +299,11 @@ namespace Alrato.Ff.App.UI.Settings
             return new UltraLabel { Text = text, AutoSize = true, Anchor = AnchorStyles.Left };
         }
 
-        private UltraCheckEditor Column(string text)
+        private UltraCheckEditor Column(string text, string property)
         {
-            return new UltraCheckEditor { Text = text, AutoSize = true };
+            var column = new UltraCheckEditor { Text = text, AutoSize = true, ThreeState = true, Tag = property };
+            column.Click += new EventHandler(this.editor_Validated);
+            return column;
         }
 
         private WinfraComboEditor Choices(string expression)
@@ -421,25 +436,29 @@ namespace Alrato.Ff.App.UI.Settings
             this.groupColumns = new Infragistics.Win.Misc.UltraExpandableGroupBox();
             this.groupColumns.Text = "Columns";
             this.groupColumns.Dock = System.Windows.Forms.DockStyle.Top;
-            this.groupColumns.ExpandedSize = new System.Drawing.Size(400, 50);
+            this.groupColumns.ExpandedSize = new System.Drawing.Size(400, 120);
             this.groupColumns.Size = this.groupColumns.ExpandedSize;
-            this.chkPrintProductCode = Column("Print product code");
-            this.chkPrintProductCode.ThreeState = true;
-            this.chkPrintProductCode.Dock = System.Windows.Forms.DockStyle.Fill;
-            this.chkPrintProductCode.Click += new System.EventHandler(this.editor_Validated);
-            this.groupColumns.Panel.Controls.Add(this.chkPrintProductCode);
+            this.chkPrintProductCode = Column("Print product code", "PrintProductCode");
+            this.chkPrintProductPosition = Column("Print position", "PrintProductPosition");
+            this.chkPrintProductQuantity = Column("Print quantity", "PrintProductQuantity");
+            this.chkPrintUnit = Column("Print unit", "PrintProductUnit");
+            this.chkHandleUnit = Column("Handle unit", "HandleUnit");
+            this.chkPrintTotal = Column("Print total", "PrintTotal");
+            this.chkHandleVat = Column("Handle VAT", "HandleVat");
+            this.chkPrintVat = Column("Print VAT", "PrintVat");
+            this.chkHandleDiscount = Column("Handle discount", "HandleDiscount");
+            this.chkPrintDiscount = Column("Print discount", "PrintDiscount");
+            this.chkPrintDate = Column("Print date", "PrintDate");
+            this.chkHandleDate = Column("Handle date", "HandleDate");
+            this.columns = new[] { this.chkPrintProductCode, this.chkPrintProductPosition, this.chkPrintProductQuantity,
+                this.chkPrintUnit, this.chkHandleUnit, this.chkPrintTotal, this.chkHandleVat, this.chkPrintVat,
+                this.chkHandleDiscount, this.chkPrintDiscount, this.chkPrintDate, this.chkHandleDate };
+            for (int i = 0; i < this.columns.Length; i++)
+            {
+                this.columns[i].Location = new System.Drawing.Point(8 + i % 3 * 180, 4 + i / 3 * 24);
+                this.groupColumns.Panel.Controls.Add(this.columns[i]);
+            }
             this.groupMiscSpace = new Infragistics.Win.Misc.UltraExpandableGroupBox();
-            this.chkPrintProductPosition = Column("Print position");
-            this.chkPrintProductQuantity = Column("Print quantity");
-            this.chkPrintUnit = Column("Print unit");
-            this.chkHandleUnit = Column("Unit");
-            this.chkPrintTotal = Column("Print total");
-            this.chkHandleVat = Column("VAT");
-            this.chkPrintVat = Column("Print VAT");
-            this.chkHandleDiscount = Column("Discount");
-            this.chkPrintDiscount = Column("Print discount");
-            this.chkPrintDate = Column("Print date");
-            this.chkHandleDate = Column("Date");
             // 
             // fillPanel
             // 

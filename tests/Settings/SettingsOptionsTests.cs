@@ -108,6 +108,32 @@ namespace Alrato.Tests.Settings
 			}
 		}
 
+		/// <summary>
+		/// Deleted terms leave the list and the editor, so nothing more is written to them.
+		/// </summary>
+		[Fact]
+		public void DeletedTermsAreNoLongerEdited()
+		{
+			using (var db = new FfDatabase())
+			{
+				CompanyProfile profile = db.CreateCompanyProfile("Deleting Ltd");
+				ProgramContext.Use(db);
+				using (Form form = Show(new ReminderTermsControl()))
+				{
+					var list = Find<ReminderTermsControl>(form).List;
+					list.OnToolClick("New");
+					Application.DoEvents();
+					var editor = Find<EditReminderTermsControl>(form);
+					var terms = (ReminderTerms) editor.EditingObject;
+					list.OnToolClick("Delete");
+					Application.DoEvents();
+					Assert.DoesNotContain(terms, profile.ReminderTerms.Cast<ReminderTerms>());
+					Assert.Null(editor.EditingObject);
+					Assert.False(Find<ToolStrip>(form).Items["Delete"].Enabled);
+				}
+			}
+		}
+
 		[Fact]
 		public void ChangedVatCodeRateIsTheRateOfTheNextItemLine()
 		{

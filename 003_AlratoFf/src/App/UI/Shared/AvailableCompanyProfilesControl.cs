@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using System.Drawing;
-using System.Windows.Forms;
 using Alrato.Common.CommonService;
 using Alrato.Ff.App.Logic;
 using Alrato.Ff.App.Logic.Shared;
@@ -10,13 +8,11 @@ namespace Alrato.Ff.App.UI.Shared
     /// <summary>
     /// The company profiles the online service holds for an account, to choose one.
     /// </summary>
-    public class AvailableCompanyProfilesControl : ControlBase, IAvailableCompanyProfilesView
+    public class AvailableCompanyProfilesControl : AvailableChoicesControlBase<CompanyProfileData>, IAvailableCompanyProfilesView
     {
-        private ListBox list;
-
         public AvailableCompanyProfilesControl()
         {
-            InitializeComponent();
+            this.Name = "AvailableCompanyProfilesControl";
         }
 
         #region Controller
@@ -35,45 +31,17 @@ namespace Alrato.Ff.App.UI.Shared
 
         public void LoadCompanyProfiles(IList<CompanyProfileData> profiles)
         {
-            list.BeginUpdate();
-            list.Items.Clear();
-            if (profiles != null)
-                foreach (CompanyProfileData profile in profiles)
-                    list.Items.Add(profile);
-            list.EndUpdate();
-            SelectFirst();
+            LoadItems(profiles);
         }
 
         public CompanyProfileData SelectedCompanyProfile
         {
-            get { return list.SelectedItem as CompanyProfileData; }
+            get { return SelectedItem; }
         }
 
-        public void SelectFirst()
+        protected override string Format(CompanyProfileData profile)
         {
-            if (list.Items.Count > 0)
-                list.SelectedIndex = 0;
-        }
-
-        private void list_Format(object sender, ListControlConvertEventArgs e)
-        {
-            var profile = (CompanyProfileData) e.ListItem;
-            e.Value = string.Format("{0}  {1}, {2} {3}", profile.Number, profile.Name, profile.PostalCode, profile.City);
-        }
-
-        private void InitializeComponent()
-        {
-            this.list = new ListBox();
-            this.SuspendLayout();
-            this.list.Dock = DockStyle.Fill;
-            this.list.IntegralHeight = false;
-            this.list.FormattingEnabled = true;
-            this.list.Format += new ListControlConvertEventHandler(this.list_Format);
-            this.list.Name = "list";
-            this.Controls.Add(this.list);
-            this.Size = new Size(300, 150);
-            this.Name = "AvailableCompanyProfilesControl";
-            this.ResumeLayout(false);
+            return string.Format("{0}  {1}, {2} {3}", profile.Number, profile.Name, profile.PostalCode, profile.City);
         }
     }
 }

@@ -1,6 +1,3 @@
-using System;
-using System.Windows.Forms;
-using Alrato.Data;
 using Alrato.Data.Entities;
 using Alrato.Ff.App.Logic;
 using Alrato.Ff.App.Logic.Shared;
@@ -11,18 +8,8 @@ namespace Alrato.Ff.App.UI.Shared
     /// <summary>
     /// The company's reminder terms by name, with New and Delete.
     /// </summary>
-    public class ReminderTermsListControl : ControlBase, IReminderTermsListView
+    public class ReminderTermsListControl : TermsListControlBase<ReminderTerms>, IReminderTermsListView
     {
-        private ToolStrip toolStrip;
-        private ToolStripButton newButton;
-        private ToolStripButton deleteButton;
-        private ListBox list;
-
-        public ReminderTermsListControl()
-        {
-            InitializeComponent();
-        }
-
         #region Controller
 
         protected override ControlControllerBase CreateController()
@@ -35,69 +22,35 @@ namespace Alrato.Ff.App.UI.Shared
             get { return (ReminderTermsListController) base.Controller; }
         }
 
+        protected override void OnToolClick(string key)
+        {
+            Controller.OnToolClick(key);
+        }
+
+        protected override void OnActivate(ReminderTerms terms)
+        {
+            Controller.OnActivate(terms);
+        }
+
+        protected override void OnDoubleClick(ReminderTerms terms)
+        {
+            Controller.OnDoubleClick(terms);
+        }
+
         #endregion
 
         #region IReminderTermsListView
 
         public void LoadList(DataObjectCollection<ReminderTerms> collection)
         {
-            object selected = list.SelectedItem;
-            list.BeginUpdate();
-            list.Items.Clear();
-            foreach (ReminderTerms terms in collection)
-                list.Items.Add(terms);
-            list.EndUpdate();
-            if (selected != null && list.Items.Contains(selected))
-                list.SelectedItem = selected;
+            LoadTerms(collection);
         }
 
         public void SelectReminderTerms(ReminderTerms reminderTerms)
         {
-            list.SelectedItem = reminderTerms;
-        }
-
-        public void SetAllowDelete(bool allowDelete)
-        {
-            deleteButton.Enabled = allowDelete;
+            SelectTerms(reminderTerms);
         }
 
         #endregion
-
-        /// <summary>
-        /// Names changed in the editor show at once.
-        /// </summary>
-        protected override void DataObject_AfterChanges(BatchEventsArgs e)
-        {
-            base.DataObject_AfterChanges(e);
-            list.DisplayMember = string.Empty;
-            list.DisplayMember = "Name";
-        }
-
-        private void InitializeComponent()
-        {
-            this.toolStrip = new ToolStrip();
-            this.newButton = new ToolStripButton();
-            this.deleteButton = new ToolStripButton();
-            this.list = new ListBox();
-            this.SuspendLayout();
-            this.newButton.Name = "New";
-            this.newButton.Text = "New";
-            this.deleteButton.Name = "Delete";
-            this.deleteButton.Text = "Delete";
-            this.deleteButton.Enabled = false;
-            this.toolStrip.GripStyle = ToolStripGripStyle.Hidden;
-            this.toolStrip.Items.AddRange(new ToolStripItem[] { this.newButton, this.deleteButton });
-            this.toolStrip.ItemClicked += (s, e) => Controller.OnToolClick(e.ClickedItem.Name);
-            this.list.Name = "list";
-            this.list.Dock = DockStyle.Fill;
-            this.list.IntegralHeight = false;
-            this.list.DisplayMember = "Name";
-            this.list.SelectedIndexChanged += (s, e) => Controller.OnActivate(list.SelectedItem as ReminderTerms);
-            this.list.DoubleClick += (s, e) => Controller.OnDoubleClick(list.SelectedItem as ReminderTerms);
-            this.Controls.Add(this.list);
-            this.Controls.Add(this.toolStrip);
-            this.Size = new System.Drawing.Size(200, 250);
-            this.ResumeLayout(false);
-        }
     }
 }

@@ -123,6 +123,12 @@ namespace Alrato.Tests.Documents
 			using (var db = new Fixture()) {
 				using (var window = new DocumentsWindow(db.Db)) {
 					var view = Page<QuoteControl>(window, "Quote");
+					// Issue 37: at the shell's own size the last header field and the VAT list's columns are in view.
+					var header = DocumentsWindow.Find<TableLayoutPanel>(view, "header");
+					var terms = DocumentsWindow.Find<Control>(view, "paymentTerms");
+					Assert.True(header.ClientRectangle.Contains(header.RectangleToClient(terms.RectangleToScreen(terms.ClientRectangle))));
+					var vatList = DocumentsWindow.Find<ListView>(DocumentsWindow.Find<Control>(view, "vatSummary"), "list");
+					Assert.True(vatList.Columns.Cast<ColumnHeader>().Sum(c => c.Width) <= vatList.ClientSize.Width);
 					FillNewDocument(view, db.Company, 2m, true);
 					var quote = (Quote) view.Controller.SelectedObject;
 

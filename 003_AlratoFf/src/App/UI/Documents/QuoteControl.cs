@@ -128,6 +128,8 @@ namespace Alrato.Ff.App.UI.Documents
             this.paymentTerms.Chosen += (s, e) => Controller.PaymentTermsSelected((PaymentTerms) paymentTerms.SelectedItem);
             AddField(this.fields, "Payment terms", this.paymentTerms);
             FieldTable.AddFiller(this.fields);
+            // The quote has more fields than the other documents: its header is as high as they are.
+            this.header.Height = Math.Max(this.header.Height, this.fields.GetPreferredSize(System.Drawing.Size.Empty).Height + this.fields.Margin.Vertical);
         }
     }
 }

@@ -71,6 +71,12 @@ namespace Alrato.Ff.App.UI.Documents
             this.list.Columns.Add("VAT", 110);
             this.list.Columns.Add("Net", 80, HorizontalAlignment.Right);
             this.list.Columns.Add("VAT amount", 80, HorizontalAlignment.Right);
+            // The columns share the list's width (3:3:4), so all three stay in view.
+            this.list.Resize += (s, e) =>
+            {
+                for (int i = 0; i < 3; i++)
+                    this.list.Columns[i].Width = (this.list.ClientSize.Width - 1) * new[] { 3, 3, 4 }[i] / 10;
+            };
             this.Controls.Add(this.list);
             this.Size = new System.Drawing.Size(280, 110);
         }

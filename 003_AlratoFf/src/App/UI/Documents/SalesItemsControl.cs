@@ -56,7 +56,7 @@ namespace Alrato.Ff.App.UI.Documents
         {
             base.AddColumns(fields, captions);
             fields.AddRange(new[] { "UnitPrice", "DiscountPercent", "VatGroupId", "NetTotal", "GrossTotal" });
-            captions.AddRange(new[] { "Unit price", "Discount %", "VAT", "Total", "Total" });
+            captions.AddRange(new[] { "Unit price", "Discount %", "VAT", "Net total", "Total" });
         }
 
         private DataGridViewComboBoxColumn VatGroupColumn

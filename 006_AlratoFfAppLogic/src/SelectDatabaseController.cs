@@ -54,7 +54,7 @@ namespace Alrato.Ff.App.Logic
 
       // The locate box is prefilled only when the default database already exists, so an empty box
       // means nothing was found there.
-      if (File.Exists(defaultPath))
+      if (File.Exists(defaultPath + ".ffen"))
       {
         View.LocatePath = defaultPath;
       }

@@ -11,7 +11,8 @@ namespace Alrato.Tests.Shell
 {
     /// <summary>
     /// Issue 32: started with no database, OK on the select-database dialog's default creates the default
-    /// database (&lt;name&gt;.ffen) in the user's folder and the link that later starts open.
+    /// database (&lt;name&gt;.ffen) in the user's folder and the link that later starts open;
+    /// issue 38: without the link, the dialog offers that database to open.
     /// </summary>
     public class DefaultDatabaseTests
     {
@@ -53,25 +54,34 @@ namespace Alrato.Tests.Shell
                 return;
             }
 
-            bool dialogShown = false;
-            var run = new ProgramRun();
-            bool ended = run.Run(delegate(Form form)
+            string located = null;
+            Action<Form> step = delegate(Form form)
             {
                 var window = form as IControlFormView;
                 var select = window == null ? null : window.Control as ISelectDatabaseView;
                 var wizard = window == null ? null : window.Control as IWizardView;
                 if (select != null)
                 {
-                    dialogShown = true;
+                    located = select.IsLocatingDatabase ? select.LocatePath : string.Empty;
                     select.Controller.OnOk();
                 }
                 else if (wizard != null && wizard.Controller is RegisterCompanyProfileController)
                     wizard.Controller.OnCancelClicked();
-            }, TimeSpan.FromMinutes(3));
+            };
+            var run = new ProgramRun();
+            bool ended = run.Run(step, TimeSpan.FromMinutes(3));
 
             string database = Path.Combine(home, "Invoicing", "Invoicing.ffen");
-            Assert.True(ended && dialogShown, "messages: " + string.Join(", ", run.MessageBoxes));
+            Assert.True(ended && located == string.Empty, "messages: " + string.Join(", ", run.MessageBoxes));
             Assert.True(File.Exists(database), string.Join(", ", Directory.GetFiles(Path.Combine(home, "Invoicing"))));
+            Assert.Equal(database, new ShellShortcut(BootStrapper.DatabaseLinkPath).Path);
+
+            // Issue 38: without the link, the next start offers the default database to open, and OK opens it.
+            File.Delete(BootStrapper.DatabaseLinkPath);
+            run = new ProgramRun();
+            ended = run.Run(step, TimeSpan.FromMinutes(1));
+            Assert.True(ended, "messages: " + string.Join(", ", run.MessageBoxes));
+            Assert.Equal(Path.Combine(home, "Invoicing", "Invoicing"), located);
             Assert.Equal(database, new ShellShortcut(BootStrapper.DatabaseLinkPath).Path);
         }
     }

@@ -1,5 +1,6 @@
 #region
 
+using System;
 using System.Windows.Forms;
 using Alrato.Ff.App.Logic;
 using Alrato.Ff.App.Logic.Settings;
@@ -37,12 +38,12 @@ namespace Alrato.Ff.App.UI.Settings
 
         public void ShowLayot(DocumentLayout layout)
         {
-            // Reading Handle forces the window handle to be created now, so the HandleCreated
-            // handler below runs as soon as it is attached.
+            // Reading Handle forces the window handle to be created now, so the handler below
+            // is also run directly right after it is attached.
             this.Handle.ToInt32();
             // Each call attaches one more handler. Every later handle re-creation reruns all of
             // them, so the layout passed to the latest call is the one applied last.
-            HandleCreated += (_, __) =>
+            EventHandler apply = (_, __) =>
             {
                 // Binding stays off while the column checkboxes are added or removed, so the
                 // previous object is not filled from a half-built panel.
@@ -98,6 +99,8 @@ namespace Alrato.Ff.App.UI.Settings
                     bm.Fill(this);
                 }
             };
+            HandleCreated += apply;
+            apply(this, EventArgs.Empty);
         }
 
     }

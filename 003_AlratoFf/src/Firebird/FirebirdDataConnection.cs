@@ -735,8 +735,8 @@ namespace Alrato.Ff.Firebird
         public override void BackupDatabase(string backupFolder, int backupVersionsToKeep)
         {
             Version v = CurrentVersion;
-            var credentials = GetCredentials()[0];
-            var dbBackups = GetCompanyProfileDatabaseBackups(credentials);
+            var credentials = GetCredentials().FirstOrDefault();
+            var dbBackups = credentials != null ? GetCompanyProfileDatabaseBackups(credentials) : null;
             CloseConnection();
             var location = networkPath ?? LocalDatabasePath;
             if (!Path.IsPathRooted(backupFolder))

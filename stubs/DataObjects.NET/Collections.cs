@@ -293,6 +293,15 @@ namespace DataObjects.NET
 			foreach (object v in values) Add(v);
 		}
 
+		public void Insert(int index, object value)
+		{
+			Change(() =>
+			{
+				items.Insert(index, value);
+				owner.Session.Undo(() => items.RemoveAt(index));
+			});
+		}
+
 		public void RemoveAt(int index)
 		{
 			Change(() =>

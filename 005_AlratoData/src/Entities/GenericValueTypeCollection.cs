@@ -189,9 +189,8 @@ namespace Alrato.Data.Entities
 		/// </exception>
 		public void Insert(int index, T item)
 		{
-			// The index is not passed on; the item is added at the end of the source, not at
-			// index.
-			source.Add(item);
+			// The item is inserted into the source at index.
+			source.Insert(index, (object)item);
 			Changed();
 		}
 

@@ -482,7 +482,7 @@ namespace Alrato.Data.Entities
             List<DataObject> retVal = new List<DataObject>();
             if (RunQuery(false))
             {
-                for (int i = FirstVisibleIndex; i <= LastVisibleIndex; i++)
+                for (int i = Math.Max(0, FirstVisibleIndex); i <= LastVisibleIndex; i++)
                 {
                     retVal.Add(QueryResult[i]);
                 }

@@ -98,7 +98,10 @@ namespace Alrato.Data.Entities
               break;
             }
           case TypedDataType.DataObject:
-            td.DataObject = (DataObject) value;
+            if (value is DataObject)
+              td.DataObject = (DataObject) value;
+            else
+              td.IsNull = true;
             break;
           case TypedDataType.Object:
             td.Object = value;

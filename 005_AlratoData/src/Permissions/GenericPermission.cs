@@ -14,7 +14,7 @@ namespace Alrato.Data.Permissions
   {
     /// <summary>
     /// One instance is kept per permission definition and record type, so repeated checks reuse the
-    /// same object. The dictionaries have no locking.
+    /// same object. GetPermission locks on cache while it reads and fills the dictionaries.
     /// </summary>
     protected static Dictionary<Type, Dictionary<Type, GenericPermission>> cache = new Dictionary<Type, Dictionary<Type, GenericPermission>>();
 
@@ -26,15 +26,18 @@ namespace Alrato.Data.Permissions
     /// </summary>
     public static GenericPermission GetPermission(Type permission, Type objectType)
     {
-      if (!cache.ContainsKey(permission))
-        cache.Add(permission, new Dictionary<Type, GenericPermission>());
+      lock (cache)
+      {
+        if (!cache.ContainsKey(permission))
+          cache.Add(permission, new Dictionary<Type, GenericPermission>());
 
-      Dictionary<Type, GenericPermission> permissionCache = cache[permission];
+        Dictionary<Type, GenericPermission> permissionCache = cache[permission];
 
-      if (!permissionCache.ContainsKey(objectType))
-        permissionCache.Add(objectType, (GenericPermission)Activator.CreateInstance(permission.MakeGenericType(objectType)));
+        if (!permissionCache.ContainsKey(objectType))
+          permissionCache.Add(objectType, (GenericPermission)Activator.CreateInstance(permission.MakeGenericType(objectType)));
 
-      return cache[permission][objectType];
+        return cache[permission][objectType];
+      }
     }
 
     /// <summary>

@@ -33,6 +33,9 @@ namespace Alrato.Data.Query
       this.Value = template.Value;
       this.Reverse = template.Reverse;
       this.Hidden = template.Hidden;
+      this.Disabled = template.Disabled;
+      if (template is QueryCondition) this.Key = ((QueryCondition)template).Key;
+      if (template is Alrato.Data.Entities.QueryCondition) this.Key = ((Alrato.Data.Entities.QueryCondition)template).Key;
     }
 
     public abstract string FieldName { get; }

@@ -419,8 +419,8 @@ namespace Alrato.Data.Query
                     // ends.
                     while (objIndex < FirstVisibleIndex && currentIndex != FirstVisibleIndex)
                     {
+                        currentIndex = FirstVisibleIndex;
                         CurrentPageIndex = (lastIndex = CurrentPageIndex) - 1;
-                        currentIndex = lastIndex;
                     }
                     currentIndex = -1;
                     while (objIndex > LastVisibleIndex && currentIndex != LastVisibleIndex)

@@ -106,8 +106,9 @@ namespace Alrato.Data.Query
                             )
                         {
                             // When the selected object is the last one and is being deleted, the
-                            // selection moves back one so it stays inside the shortened list.
-                            if (i > -1 && e.DataObjectID == q[i] && i >= q.Count - 1)
+                            // selection moves back one so it stays inside the shortened list. Deleting
+                            // an object before the selection also moves it back one.
+                            if (i > -1 && (q.IndexOf(e.DataObjectID) < i || (e.DataObjectID == q[i] && i >= q.Count - 1)))
                                 i--;
                             q.Remove(e.DataObjectID);
                             change = true;

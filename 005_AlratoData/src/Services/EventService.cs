@@ -153,9 +153,9 @@ namespace Alrato.Data.Services {
 				eventsColPrTransaction.Remove(transaction);
 			}
 			if (eventsAfterCommitPrTransaction.ContainsKey(transaction)) {
-				// Unlike the line above, this always adds to the shared list and never to the
-				// enclosing transaction's queue.
-				eventsAfterCommit.AddRange(eventsAfterCommitPrTransaction[transaction]);
+				// Like the line above, this folds into the enclosing transaction's queue when one
+				// is current.
+				EventsAfterCommit.AddRange(eventsAfterCommitPrTransaction[transaction]);
 				eventsAfterCommitPrTransaction.Remove(transaction);
 			}
 
@@ -375,10 +375,10 @@ namespace Alrato.Data.Services {
 			// events put them on an empty list, and the recursive flush picks them up.
 			EventsAfterCommit.Clear();
 
-			// This is the live collection, not a copy. It is cleared in finally, so change events
-			// added by handlers during dispatch are lost unless they arrive in the controller's
-			// own transaction queue.
-			ChangeEventArgsCollection eventsColBackup = EventsCol;
+			// This is a copy, and the live collection is cleared before dispatch, so change events
+			// added by handlers during dispatch are kept for the next pass.
+			ChangeEventArgsCollection eventsColBackup = new ChangeEventArgsCollection(EventsCol);
+			EventsCol.Clear();
 
 			// If any events has been spooled since last transmission,
 			// do the actual event transmission.

@@ -131,11 +131,11 @@ namespace Alrato.Data.Services
                     singleCondition.Initialize(objectsToQuery);
 
                 // The validating conditions are collected once here and not per object. Disabled
-                // ones are not skipped here, unlike in the static Validate.
+                // ones are skipped here, as in the static Validate.
                 List<IQueryCondition> onlyMyValidateConditions = new List<IQueryCondition>();
                 foreach (IQueryCondition condition in query.Conditions)
                 {
-                    if (condition.NeedsValidation)
+                    if (!condition.Disabled && condition.NeedsValidation)
                         onlyMyValidateConditions.Add(condition);
                 }
                 bool singleConditionNeedsValidation = singleCondition != null && singleCondition.NeedsValidation;
@@ -232,7 +232,7 @@ namespace Alrato.Data.Services
             bool bFirst = true;
             if (!string.IsNullOrEmpty(filter))
             {
-                oql += " Where " + filter;
+                oql += " Where (" + filter + ")";
                 bFirst = false;
             }
             if (singleCondition != null)
@@ -454,11 +454,13 @@ namespace Alrato.Data.Services
                 if (objValue.GetType() != queryValue.GetType())
                     queryValue = TypedData.ConvertValue(queryValue, objValue.GetType());
                 // Strings are compared case-insensitively by lowering both sides. This lowering
-                // also applies to Equal, to RegExp and to the ordering operators below.
+                // also applies to Equal and to the ordering operators below. A RegExp pattern keeps
+                // its case and is matched ignoring case.
                 if (objValue is string && queryValue is string)
                 {
                     objValue = ((string)objValue).ToLower();
-                    queryValue = ((string)queryValue).ToLower();
+                    if (op != Query.Operator.RegExp)
+                        queryValue = ((string)queryValue).ToLower();
                     if (op == Query.Operator.Contains)
                         return ((string)objValue).Contains((string)queryValue);
                 }
@@ -475,7 +477,7 @@ namespace Alrato.Data.Services
                         return objValue.Equals(queryValue) == (op == Query.Operator.Equal);
                 }
                 if (op == Query.Operator.RegExp)
-                    return Regex.Match(objValue.ToString(), queryValue.ToString()).Success;
+                    return Regex.Match(objValue.ToString(), queryValue.ToString(), objValue is string ? RegexOptions.IgnoreCase : RegexOptions.None).Success;
                 // Ordering works only when the two types match exactly after conversion. Any other
                 // case falls through to false.
                 if (objValue is IComparable && objValue.GetType() == queryValue.GetType())

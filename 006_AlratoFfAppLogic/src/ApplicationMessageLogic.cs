@@ -131,17 +131,15 @@ namespace Alrato.Ff.App.Logic {
 			var messages = server.GetProductMessages(OnlineService.SharedCredentials, serverVersion.Major, serverVersion.Minor, serverVersion.Build, serverVersion.Revision, UserSettings.Default.LastMessageReceived);
 			OnlineService.LinkWrappers(messages);
 
-			// One handler is created from the first message and shared by all dialogs. It captures
-			// that first message's date, so closing any product dialog compares and stores that
-			// date.
+			// One handler is created for each message. It captures that message's date, so closing
+			// a product dialog compares and stores the date of the message it shows.
 			OnFormClosedHandler onFormClosed = null;
 
 			// Consider one message at a time and show it
 			foreach (var item in messages) {
 				var productMessage = item;
 				var message = productMessage.Message;
-				if (onFormClosed==null)
-					onFormClosed=new OnFormClosedHandler( snoozed => {
+				onFormClosed=new OnFormClosedHandler( snoozed => {
 															  // Update last received message time
 															  if (!snoozed && productMessage.MessageDate>UserSettings.Default.LastMessageReceived) {
 																  UserSettings.Default.LastMessageReceived=productMessage.MessageDate;

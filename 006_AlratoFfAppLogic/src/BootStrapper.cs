@@ -224,7 +224,15 @@ namespace Alrato.Ff.App.Logic
 		{
 			Type[] l = t.GetGenericArguments();
 			Type[] l1 = type.GetGenericArguments();
-			return l.Length == l1.Length;
+			if( l.Length != l1.Length )
+				return false;
+			foreach( Type i in t.GetInterfaces() )
+				if( i.IsGenericType && i.GetGenericTypeDefinition() == type )
+					return true;
+			for( Type b = t.BaseType; b != null; b = b.BaseType )
+				if( b.IsGenericType && b.GetGenericTypeDefinition() == type )
+					return true;
+			return false;
 		}
 
 		private Type[] ResolveGenericArguments( Type[] abstractTypes )

@@ -51,12 +51,13 @@ namespace Alrato.Ff.App.Logic.Customers {
 		public void OnToolClick(string key) {
             switch (key) {
             	case "Delete":
-					// Nothing happens when no customer is selected or the user answers No. The
-					// views keep showing the removed customer, because OnCustomerActivate is not
-					// called.
+					// Nothing happens when no customer is selected or the user answers No. After
+					// removal the selection is cleared in every view through OnCustomerActivate,
+					// unless the customer list has already selected another customer.
 					if (null != selectedObject && ObjectController.ConfirmRemoveObject(selectedObject, View)) {
 						selectedObject.Remove();
-						selectedObject = null;
+						if (null != selectedObject && selectedObject.State == DataObjects.NET.DataObjectState.Removed)
+							OnCustomerActivate(null);
 					}
 					break;
             	case "ExportToExcel":

@@ -53,22 +53,24 @@ namespace Alrato.Ff.App.Logic
             {
                 if (DataConnection == null)
                 {
+                    DataConnectionBase connection;
                     // The file extension alone picks the backend: ".ffen" opens Firebird, ".ffsen"
                     // opens SQL Server, compared case-insensitively; any other extension throws.
                     if (databasePath.EndsWith(".ffen", StringComparison.InvariantCultureIgnoreCase))
                     {
-                        DataConnection = new FirebirdDataConnection(databasePath, statusHandler, true);
+                        connection = new FirebirdDataConnection(databasePath, statusHandler, true);
                     }
                     else if (databasePath.EndsWith(".ffsen", StringComparison.InvariantCultureIgnoreCase))
                     {
-                        DataConnection = new SqlDataConnection(databasePath, statusHandler);
+                        connection = new SqlDataConnection(databasePath, statusHandler);
                     }
                     else
                     {
                         throw new InvalidOperationException("Invalid Database type");
                     }
                     
-                    DataConnection.Build();
+                    connection.Build();
+                    DataConnection = connection;
 
                     // Settings are upgraded only when Build reports a schema update, and only on
                     // the first call, since later calls reuse the cached connection.

@@ -140,18 +140,23 @@ namespace Alrato.Ff.App.Logic
             
                 try
                 {
-                    if(disposing)
-                        RunDisposers(safeDisposers);
-
-                    if(null!=unmanagedDisposers)
-                        RunDisposers(unmanagedDisposers);
+                    try
+                    {
+                        if(disposing)
+                            RunDisposers(safeDisposers);
+                    }
+                    finally
+                    {
+                        if(null!=unmanagedDisposers)
+                            RunDisposers(unmanagedDisposers);
+                    }
                 }
                 finally
                 {
                     // Throwing here replaces any DisposingErrorException in flight and leaves
-                    // isDisposed false and the thread flag set. With Dispose(false), unrun managed
-                    // handlers always cause this.
-                    if(safeDisposers.Count>0 || (null!=unmanagedDisposers && unmanagedDisposers.Count>0))
+                    // isDisposed false and the thread flag set. With Dispose(false), managed
+                    // handlers are not expected to have run.
+                    if((disposing && safeDisposers.Count>0) || (null!=unmanagedDisposers && unmanagedDisposers.Count>0))
                         throw new InvalidOperationException("Not all disposers were run.");
 
                     isDisposed= true;

@@ -134,6 +134,7 @@ namespace Alrato.Ff.App.Logic.Journal
             TryExecTransactionally(delegate
             {
                 AccountService service = Session.GetService<AccountService>();
+                List<IAccountEntry> entries = new List<IAccountEntry>(this.entries);
                 // For example an invoice of 100 paid with 98 and a discount of 2 gets a
                 // cash-discount entry of 2.
                 foreach (DiscountSpecifedAccountEntry entry in assignEntriesView.Controller.InvoiceEntries)

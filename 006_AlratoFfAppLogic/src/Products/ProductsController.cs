@@ -84,6 +84,7 @@ namespace Alrato.Ff.App.Logic.Products
             Disposer.Register(disposeHandler = delegate
             {
                 UnitChanged -= OnUnitChanged;
+                delayedReloadTimer.Dispose();
             });
 
         }

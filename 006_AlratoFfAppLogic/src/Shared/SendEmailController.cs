@@ -128,9 +128,9 @@ body {{
 			using (Session s = DataContext.GetNewSession())
 			{
 				Document document = (Document)s[DocumentId];
-				// Rendering uses a service of the controller's Session while the document comes
-				// from the worker session s.
-				PerpetuumSoft.Reporting.DOM.Document reportDocument = Session.GetService<ReportingService>().RenderDocument(document);
+				// Rendering uses a service of the worker session s, which the document also comes
+				// from.
+				PerpetuumSoft.Reporting.DOM.Document reportDocument = s.GetService<ReportingService>().RenderDocument(document);
 				email.Attachments = new []
 				                    	{
 				                    		new EmailAttachment

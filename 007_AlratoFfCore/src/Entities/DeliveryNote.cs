@@ -23,13 +23,13 @@ namespace Alrato.Ff.Core.Entities
 
 		protected override string GetDefaultMessage1(Customer customer)
 		{
-			// These two defaults read the document's own Customer rather than the argument.
-			return ResolveDeliveryNoteSetting(Customer, o => o.Message1);
+			// These two defaults read the given customer's settings.
+			return ResolveDeliveryNoteSetting(customer, o => o.Message1);
 		}
 
 		protected override string GetDefaultMessage2(Customer customer)
 		{
-			return ResolveDeliveryNoteSetting(Customer, o => o.Message2);
+			return ResolveDeliveryNoteSetting(customer, o => o.Message2);
 		}
 
 		/// <summary>

@@ -93,13 +93,13 @@ namespace Alrato.Ff.Core.Entities
 
     protected override string GetDefaultMessage1(Customer customer)
     {
-      // Resolves from the document's own Customer, not the customer argument passed in.
-      return ResolveInvoiceSetting(Customer, o => o.Message1);
+      // Resolves from the customer argument passed in.
+      return ResolveInvoiceSetting(customer, o => o.Message1);
     }
 
     protected override string GetDefaultMessage2(Customer customer)
     {
-      return ResolveInvoiceSetting(Customer, o => o.Message2);
+      return ResolveInvoiceSetting(customer, o => o.Message2);
     }
 
     protected override Item CreateItem()

@@ -163,7 +163,7 @@ namespace Alrato.Ff.Core.Entities
             // walks finite.
             if (name == "BasedOn" && value != null)
             {
-                for (var parent = ((PriceList)value).BasedOn; parent != null; parent = parent.BasedOn)
+                for (var parent = (PriceList)value; parent != null; parent = parent.BasedOn)
                 {
                     if (parent == this)
                     {

@@ -158,7 +158,7 @@ namespace Alrato.Ff.Core.Entities
         }
 
         /// <summary>
-        /// The reverse mapping turns sent into open; setting the status back triggers the property
+        /// The reverse mapping turns sent into open unless the quote is won or lost; setting the status back triggers the property
         /// handler, which maps open to sent again.
         /// </summary>
         protected override void OnStatusChanged(DocumentStatus newStatus, DocumentStatus oldStatus)
@@ -174,7 +174,10 @@ namespace Alrato.Ff.Core.Entities
                     break;
 
                 case DocumentStatus.Sent:
-                    QuoteStatus = QuotesStatus.Open;
+                    if (QuoteStatus != QuotesStatus.Won && QuoteStatus != QuotesStatus.Lost)
+                    {
+                        QuoteStatus = QuotesStatus.Open;
+                    }
                     break;
                 }
 

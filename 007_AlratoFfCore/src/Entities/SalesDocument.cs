@@ -284,7 +284,7 @@ namespace Alrato.Ff.Core.Entities
 		protected override void OnChangeCustomer(Customer newCustomer)
 		{
 			// set vat zone
-			VatZone = ResolveSalesDocumentSetting(Customer, o => o.VatZone);
+			VatZone = ResolveSalesDocumentSetting(newCustomer, o => o.VatZone);
 
 			// The old Customer is still in place above this call and is read after it as well, so
 			// each setting below is compared against the old customer's default.
@@ -406,9 +406,9 @@ namespace Alrato.Ff.Core.Entities
 				if (name == "Discount" || name == "VatMode" || name == "Currency" || name == "RoundingMode")
 					Calculate();
 
-				// Changing the address re-resolves the VAT zone, which in turn triggers the
-				// VatZone branch above on its next change.
-				if (name == "Address")
+				// Changing the address or the customer re-resolves the VAT zone, which in turn
+				// triggers the VatZone branch above on its next change.
+				if (name == "Address" || name == "Customer")
 					VatZone = ResolveVatZone();
 			}
 

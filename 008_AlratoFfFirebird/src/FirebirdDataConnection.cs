@@ -209,8 +209,8 @@ namespace Alrato.Ff.Firebird
             bool fileExisted = File.Exists(network);
             // The timestamp gives each backup a separate name, e.g. "Data" plus the timestamp plus
             // ".ffen".
-            string backup = Path.GetFileNameWithoutExtension(network) +
-                DateTime.Now.ToString("yyy-MM-dd-HH-mm-ss") + FirebirdDataConnection.FILE_EXTENSION;
+            string backup = Path.Combine(Path.GetDirectoryName(network), Path.GetFileNameWithoutExtension(network) +
+                DateTime.Now.ToString("yyy-MM-dd-HH-mm-ss") + FirebirdDataConnection.FILE_EXTENSION);
             if (fileExisted)
             {
                 // The current network file is moved aside first so the File.Move below does not

@@ -85,8 +85,18 @@ namespace Alrato.WinForms.Data
                 }
                 
                 // Type.GetType without an assembly name only finds types in the calling assembly
-                // or mscorlib; a failed lookup throws rather than leaving the old type.
+                // or mscorlib, so the loaded assemblies are searched next; a failed lookup throws
+                // rather than leaving the old type.
                 Type t = Type.GetType(value);
+                if (t == null)
+                {
+                    foreach (var assembly in AppDomain.CurrentDomain.GetAssemblies())
+                    {
+                        t = assembly.GetType(value);
+                        if (t != null)
+                            break;
+                    }
+                }
                 if (t != null)
                 {
                     objectType = t;

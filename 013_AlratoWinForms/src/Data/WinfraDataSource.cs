@@ -57,7 +57,11 @@ namespace Alrato.WinForms.Data {
 							// index.
 							List<long> list = GetCachedIdList(row.ParentRow, row.ParentCollection, removedBand);
 							if (list != null && list.Contains(change.DataObjectID)) {
+								int removedIndex = list.IndexOf(change.DataObjectID);
 								list.Remove(change.DataObjectID);
+								RowsPrObjectID.Remove(change.DataObjectID);
+								for (int i = removedIndex; i < list.Count; i++)
+									RowsPrObjectID[list[i]] = row.ParentCollection[i];
 								row.ParentCollection.SetCount(list.Count);
 								
 								// The whole cache is cleared rather than the single row, since
@@ -211,6 +215,7 @@ namespace Alrato.WinForms.Data {
 				// longer resolved while the bands are rebuilt.
 				bandMapping.Clear();
 				Rebuild(Band, WinfraBand);
+				bandMapping.Clear();
 			} finally {
 				if (AfterRebuild != null) AfterRebuild(this, EventArgs.Empty);
 			}
@@ -347,9 +352,9 @@ namespace Alrato.WinForms.Data {
 					object[] attributes = mi.GetCustomAttributes(typeof(OrderByFieldsAttribute), true);
 					if (attributes.Length > 0) {
 						OrderByFieldsAttribute attribute = (OrderByFieldsAttribute)attributes[0];
-						// The method's order fields are wrapped in braces and joined with "},{" to
-						// give a query sort list such as "{A},{B}".
-						queryText = string.Format("{{{0}}}", Utils.JoinObject(attribute.Fields, "},{", "ID"));
+						// The method's order fields are joined with "}},{{"; the sort clause adds the
+						// outer braces, giving a query sort list such as "{A},{B}" once formatted.
+						queryText = Utils.JoinObject(attribute.Fields, "}},{{", "ID");
 					}
 				}
 			} else if (columnKey.StartsWith(customColumnPrefix)) {
@@ -381,7 +386,8 @@ namespace Alrato.WinForms.Data {
 					}
 					if (pi != null) {
 						readOnly = !pi.CanWrite;
-						propertyType = pi.PropertyType;
+						if (requestedFieldName.IndexOf(':') <= 0 || propertyType == null)
+							propertyType = pi.PropertyType;
 						// OrderBy
 						object[] attributes = pi.GetCustomAttributes(typeof(OrderByFieldsAttribute), true);
 						if (attributes.Length > 0) {
@@ -668,7 +674,7 @@ namespace Alrato.WinForms.Data {
 								obj = session.CreateObject(band.ObjectType);
 								// Add to parent collection if any (does not work automatically due to preload)
 								if (e.Row.ParentRow != null) {
-									DataObject parentObj = session[GetObjectIDByRow(e.Row.ParentRow, GetCachedIdList(e.Row.ParentRow, e.Row.ParentCollection, band))];
+									DataObject parentObj = session[GetObjectIDByRow(e.Row.ParentRow)];
 									// The new object is added to the parent's collection by hand,
 									// since the preloaded collection does not pick it up.
 									DataObjectCollection col = (DataObjectCollection)parentObj.GetProperty(band.ParentField);

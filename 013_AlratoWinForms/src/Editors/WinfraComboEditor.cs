@@ -47,11 +47,9 @@ namespace Alrato.WinForms.Editors
 			{
 				DataEnabled = true;
 				var dObj = e.BindingDescriptor.PropertyOwner as DataObject;
-				// Owners that are not business objects leave the editor enabled, and the method
-				// then returns without pushing any value.
-				DataEnabled = dObj == null;
-				if (dObj == null) return;
-				DataEnabled = dObj.IsAllowed(ChangePermission.Value) && !dObj.Session.IsReadOnly;
+				// Owners that are not business objects leave the editor enabled.
+				if (dObj != null)
+					DataEnabled = dObj.IsAllowed(ChangePermission.Value) && !dObj.Session.IsReadOnly;
 				CheckEnabled();
 				// A referenced business object is shown by its ID; an empty reference of a
 				// business-object type becomes 0L.

@@ -210,7 +210,7 @@ namespace Alrato.WinForms.Editors
 				}
 				else Value = e.BindingDescriptor.PropertyValue;
 			}
-			if (e.BindingManager.Stage == BindingStage.BeforeSaveChanges && !ReadOnly
+			if (e.BindingManager.Stage == BindingStage.BeforeSaveChanges && !ReadOnly && !DataReadOnly
 				&& (e.BindingManager.GetErrors(e.Control)).Length == 0)
 			{
 				if (e.BindingDescriptor.PropertyOwner is DataObject)

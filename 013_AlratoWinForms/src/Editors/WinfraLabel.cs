@@ -42,8 +42,8 @@ namespace Alrato.WinForms.Editors
 			}
 			set
 			{
-				// The cast means only a string or null can be set. Any other type throws.
-				this.Text = (string)value;
+				// Any value is shown as its text form; null is passed on as is.
+				this.Text = value == null ? null : value.ToString();
 			}
 		}
 

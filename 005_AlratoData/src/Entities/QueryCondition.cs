@@ -124,7 +124,7 @@ namespace Alrato.Data.Entities
             Owner = owner;
         }
         /// <summary>
-        /// Copies settings from the template, but not Disabled or Key; the owner is set last.
+        /// Copies settings from the template, Disabled and Key too; the owner is set last.
         /// </summary>
         protected virtual void OnCreate(IQueryConditionOwner owner, IQueryCondition template) 
         {
@@ -134,6 +134,9 @@ namespace Alrato.Data.Entities
             Value = template.Value;
             Reverse = template.Reverse;
             Hidden = template.Hidden;
+            Disabled = template.Disabled;
+            if (template is QueryCondition) Key = ((QueryCondition)template).Key;
+            if (template is Alrato.Data.Query.QueryCondition) Key = ((Alrato.Data.Query.QueryCondition)template).Key;
             OnCreate_SetOwner(owner);
         }
 

@@ -352,9 +352,9 @@ namespace Alrato.Data.Query
             List<DataObject> retValue = new List<DataObject>();
             if (RunQuery(false))
             {
-                // Both bounds are inclusive; with an empty result FirstVisibleIndex is -1 and
-                // LastVisibleIndex below it, so the loop does not run.
-                for (int i = FirstVisibleIndex; i <= LastVisibleIndex; i++)
+                // Both bounds are inclusive; with an empty result both are -1, so the loop starts
+                // at 0 and does not run.
+                for (int i = Math.Max(0, FirstVisibleIndex); i <= LastVisibleIndex; i++)
                     retValue.Add(queryResult[i]);
             }
 

@@ -54,6 +54,7 @@ namespace Alrato.Ff.App.Logic.Products
             // disposed list is not held alive or reloaded.
             ProductChanged += OnProductChanged;
             Disposer.Register(() => ProductChanged -= OnProductChanged);
+            Disposer.Register(() => delayedReloadTimer.Dispose());
         }
 
         private void OnProductChanged(object sender, EventArgs e)

@@ -65,6 +65,7 @@ namespace Alrato.Ff.App.Logic.Shared {
 			delayedReloadTimer = new Timer(DelayedReloadCallback);
 			CustomerChanged += OnCustomerChanged;
 			Disposer.Register(() => CustomerChanged -= OnCustomerChanged);
+			Disposer.Register(() => delayedReloadTimer.Dispose());
 		}
 		#endregion Public/Protected Methods
 

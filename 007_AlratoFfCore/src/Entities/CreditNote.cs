@@ -48,13 +48,13 @@ namespace Alrato.Ff.Core.Entities
 
 		protected override string GetDefaultMessage1(Alrato.Ff.Core.Entities.Customer customer)
 		{
-			// Resolved from the document's own Customer; the customer parameter is not used here.
-			return ResolveCreditNoteSetting<string>(Customer, o => o.Message1);
+			// Resolved from the customer passed in.
+			return ResolveCreditNoteSetting<string>(customer, o => o.Message1);
 		}
 
 		protected override string GetDefaultMessage2(Alrato.Ff.Core.Entities.Customer customer)
 		{
-			return ResolveCreditNoteSetting<string>(Customer, o => o.Message2);
+			return ResolveCreditNoteSetting<string>(customer, o => o.Message2);
 		}
 
 		/// <summary>

@@ -64,13 +64,13 @@ namespace Alrato.Ff.Core.Entities
 
         protected override string GetDefaultMessage1(Customer customer)
         {
-            // The current Customer is used, not the argument passed in.
-            return this.ResolveQuoteSetting(Customer, o => o.Message1);
+            // The customer passed in is used, not the current Customer.
+            return this.ResolveQuoteSetting(customer, o => o.Message1);
         }
 
         protected override string GetDefaultMessage2(Customer customer)
         {
-            return this.ResolveQuoteSetting(Customer, o => o.Message2);
+            return this.ResolveQuoteSetting(customer, o => o.Message2);
         }
 
         /// <summary>

@@ -52,7 +52,7 @@ namespace Alrato.WinForms.Editors
       	// The cast throws when the bound value is null or not a bool.
       	Checked = (bool)e.BindingDescriptor.PropertyValue;
 			}
-			if (e.BindingManager.Stage == BindingStage.BeforeSaveChanges
+			if (e.BindingManager.Stage == BindingStage.BeforeSaveChanges && DataEnabled
 				&& e.BindingManager.GetErrors(e.Control).Length == 0)
 			{
 				e.BindingDescriptor.PropertyValue = Checked;

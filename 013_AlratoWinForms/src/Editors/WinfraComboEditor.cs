@@ -59,7 +59,7 @@ namespace Alrato.WinForms.Editors
 					Value = 0L;
 				else Value = e.BindingDescriptor.PropertyValue;
 			}
-			if (e.BindingManager.Stage == BindingStage.BeforeSaveChanges && !ReadOnly
+			if (e.BindingManager.Stage == BindingStage.BeforeSaveChanges && !ReadOnly && DataEnabled
 				&& (e.BindingManager.GetErrors(e.Control)).Length == 0)
 			{
 				try

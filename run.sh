@@ -10,7 +10,7 @@ export MONO_IOMAP=all
 export MONO_WINFORMS_XIM_STYLE=disabled
 
 install() {
-  local pkgs="mono-complete xvfb xauth fonts-dejavu-core firebird3.0-server-core libfbclient2 firebird3.0-utils" missing=""
+  local pkgs="mono-complete xvfb xauth xdotool fonts-dejavu-core firebird3.0-server-core libfbclient2 firebird3.0-utils" missing=""
   for p in $pkgs; do dpkg -s "$p" >/dev/null 2>&1 || missing="$missing $p"; done
   if [ -n "$missing" ]; then
     echo "installing:$missing"

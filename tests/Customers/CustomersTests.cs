@@ -273,6 +273,15 @@ namespace Alrato.Tests.Customers
 					Assert.Empty(Names(area.Search("Delta")));
 					Assert.Equal(new[] { "Epsilon Parts" }, Names(area.Search(string.Empty)));
 					Assert.Equal(new[] { "Epsilon Parts" }, profile.Customers.Cast<Customer>().Select(c => c.Name).ToArray());
+
+					// Of two listed customers, the one left after a delete is shown, and Delete removes it in turn.
+					area.CreateCustomer("Zeta Tools", "6 Dock Road", "L1 1AA", "Liverpool");
+					WinfraGrid grid = area.Search(string.Empty);
+					Answering(area.Window, box => PressButton(box, DialogResult.Yes), () => area.Tool("Delete"));
+					Wait(300);
+					Assert.Equal(Names(grid).Single(), Child(area.Find<CustomerDetailsControl>("customerDetails"), "name").Text);
+					Assert.Single(Answering(area.Window, box => PressButton(box, DialogResult.Yes), () => area.Tool("Delete")));
+					Assert.Empty(profile.Customers.Cast<Customer>());
 				}
 			}
 		}

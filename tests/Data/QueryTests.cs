@@ -8,6 +8,7 @@ using DataObjects.NET;
 using Xunit;
 using StoredQuery = Alrato.Data.Entities.Query;
 using StoredGroup = Alrato.Data.Entities.QueryConditionGroup;
+using StoredNavigator = Alrato.Data.Entities.QueryNavigator;
 
 namespace Alrato.Tests.Data
 {
@@ -66,6 +67,25 @@ namespace Alrato.Tests.Data
 				navigator.LastPage();
 				Assert.Equal(new[] { 1 }, navigator.GetCurrentPage().Cast<DataItem>().Select(i => i.Number));
 				Assert.Equal(1, ((DataItem)navigator.SelectLastObject()).Number);
+			}
+		}
+
+		[Fact]
+		public void NavigatorsGiveAnEmptyPageForAnEmptyResult()
+		{
+			using (var data = new DataDomain())
+			using (Session session = data.Domain.CreateSession())
+			{
+				var navigator = new QueryNavigator(session, typeof(DataItem));
+				navigator.PagingEnabled = false;
+				navigator.RunQuery();
+				Assert.Empty(navigator.GetCurrentPage());
+
+				StoredNavigator stored = null;
+				session.ExecTransactionally(delegate { stored = session.CreateObject<StoredNavigator>(typeof(DataItem)); });
+				stored.PagingEnabled = false;
+				stored.RunQuery();
+				Assert.Empty(stored.GetCurrentPage());
 			}
 		}
 

@@ -17,7 +17,7 @@ using Xunit;
 namespace Alrato.Tests.CommandLine
 {
 	/// <summary>
-	/// Issue 22: the program's command-line jobs -backup, -restore and -register (BootStrapper.HandleCommandArguments).
+	/// The program's command-line jobs -backup, -restore and -register (BootStrapper.HandleCommandArguments).
 	/// </summary>
 	public class CommandLineTests
 	{

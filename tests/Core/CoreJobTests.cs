@@ -10,7 +10,7 @@ using Xunit;
 namespace Alrato.Tests.Core
 {
 	/// <summary>
-	/// Issue 7: the core jobs on a new .ffen database, through FirebirdDataConnection and the entities.
+	/// The core jobs on a new .ffen database, through FirebirdDataConnection and the entities.
 	/// </summary>
 	public class CoreJobTests
 	{

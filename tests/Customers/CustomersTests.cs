@@ -21,7 +21,7 @@ using Xunit;
 namespace Alrato.Tests.Customers
 {
 	/// <summary>
-	/// Issue 15: the Customers area (CustomersControl, made by the boot strapper, with its
+	/// The Customers area (CustomersControl, made by the boot strapper, with its
 	/// CustomersController) in a window of the program's shell, on the program's database; used as a
 	/// user uses it (tools, forms, the search box), message boxes and the save dialog answered by a
 	/// timer as a user would answer them.
@@ -201,7 +201,7 @@ namespace Alrato.Tests.Customers
 			}
 		}
 
-		/// <summary>Issue 31: the customer just created is the one selected and shown; a search of none shows no customer.</summary>
+		/// <summary>The customer just created is the one selected and shown; a search of none shows no customer.</summary>
 		[Fact]
 		public void CustomerJustCreatedIsSelectedAndShown()
 		{

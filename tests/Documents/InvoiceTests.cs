@@ -12,7 +12,7 @@ using Xunit;
 namespace Alrato.Tests.Documents
 {
 	/// <summary>
-	/// Issue 17: the invoice editor (InvoiceControl with its InvoiceController) in the Documents area
+	/// The invoice editor (InvoiceControl with its InvoiceController) in the Documents area
 	/// of the program's main window, on a test database, used through its tools, choosers and grid.
 	/// </summary>
 	public class InvoiceTests

@@ -11,7 +11,7 @@ using Xunit;
 namespace Alrato.Tests.Documents
 {
 	/// <summary>
-	/// Issue 18: the quote, sales order, delivery note and reminder editors in the Documents area of
+	/// The quote, sales order, delivery note and reminder editors in the Documents area of
 	/// the program's main window, on a test database, used through their tools, choosers and grids.
 	/// </summary>
 	public class SalesDocumentTests
@@ -123,7 +123,7 @@ namespace Alrato.Tests.Documents
 			using (var db = new Fixture()) {
 				using (var window = new DocumentsWindow(db.Db)) {
 					var view = Page<QuoteControl>(window, "Quote");
-					// Issue 37: at the shell's own size the last header field and the VAT list's columns are in view.
+					// At the shell's own size the last header field and the VAT list's columns are in view.
 					var header = DocumentsWindow.Find<TableLayoutPanel>(view, "header");
 					var terms = DocumentsWindow.Find<Control>(view, "paymentTerms");
 					Assert.True(header.ClientRectangle.Contains(header.RectangleToClient(terms.RectangleToScreen(terms.ClientRectangle))));

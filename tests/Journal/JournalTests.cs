@@ -14,7 +14,7 @@ using Xunit;
 namespace Alrato.Tests.Journal
 {
 	/// <summary>
-	/// Issue 19: the Journals area of the program's main window on a test database with the test's
+	/// The Journals area of the program's main window on a test database with the test's
 	/// licence and invoices stored by the test; the account's payments and reminders, the documents
 	/// journal's period and Excel export, as a user does them.
 	/// </summary>
@@ -203,7 +203,7 @@ namespace Alrato.Tests.Journal
 			}
 		}
 
-		/// <summary>Issue 30: an empty journal's tools are off; they are on once a row is there and selected.</summary>
+		/// <summary>An empty journal's tools are off; they are on once a row is there and selected.</summary>
 		[Fact]
 		public void EmptyJournalsToolsAreOffUntilARowIsSelected()
 		{

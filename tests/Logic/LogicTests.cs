@@ -13,7 +13,7 @@ using Xunit;
 namespace Alrato.Tests.Logic
 {
 	/// <summary>
-	/// Issue 10: the logic of App.Logic (006) that runs without a window: the plug-in bridge, the
+	/// The logic of App.Logic (006) that runs without a window: the plug-in bridge, the
 	/// licence check of CompanyProfileLogic and the command-line switches of the boot strapper.
 	/// </summary>
 	public class LogicTests

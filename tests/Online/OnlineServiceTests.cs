@@ -14,7 +14,7 @@ namespace Alrato.Tests.Online
     using OnlineService = Alrato.Ff.Core.Services.OnlineService;
 
     /// <summary>
-    /// Issue 11: the program's OnlineService (Core) against the stand-in of the online service.
+    /// The program's OnlineService (Core) against the stand-in of the online service.
     /// </summary>
     [Collection("Online")]
     public class OnlineServiceTests

@@ -14,7 +14,7 @@ using Xunit;
 namespace Alrato.Tests.Plugins
 {
 	/// <summary>
-	/// Issue 23: the example plug-in (examples/InvoiceNumberPlugin), as the build puts it into the
+	/// The example plug-in (examples/InvoiceNumberPlugin), as the build puts it into the
 	/// program's Plugins folder, loaded by the boot strapper's plug-in loading of BootStrapper.Run
 	/// before the main window is made; its action in the Actions menu of the invoice editor.
 	/// </summary>

@@ -14,7 +14,7 @@ using Xunit;
 namespace Alrato.Tests.Products
 {
 	/// <summary>
-	/// Issue 16: the product catalogue (ProductsControl with its ProductsController) and the
+	/// The product catalogue (ProductsControl with its ProductsController) and the
 	/// add-product list (ProductSearchListControl with its ProductSearchListController), each in a
 	/// window on the program's database; products typed into the grid as a user types them, the
 	/// export's save dialog and the delete question answered as a user answers them.

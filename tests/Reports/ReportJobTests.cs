@@ -10,7 +10,7 @@ using Xunit;
 namespace Alrato.Tests.Reports
 {
 	/// <summary>
-	/// Issue 9: documents and journals rendered through ReportingService and exported as PDF.
+	/// Documents and journals rendered through ReportingService and exported as PDF.
 	/// </summary>
 	public class ReportJobTests
 	{

@@ -15,7 +15,7 @@ using Xunit;
 namespace Alrato.Tests.Settings
 {
 	/// <summary>
-	/// Issue 14: the document options, VAT and prices pages of Settings, through their controllers
+	/// The document options, VAT and prices pages of Settings, through their controllers
 	/// on the real views, shown in a window under Xvfb.
 	/// </summary>
 	public class SettingsOptionsTests
@@ -63,7 +63,7 @@ namespace Alrato.Tests.Settings
 			}
 		}
 
-		/// <summary>Issue 28: a function inserted into the payment terms text is stored without the text box being left.</summary>
+		/// <summary>A function inserted into the payment terms text is stored without the text box being left.</summary>
 		[Fact]
 		public void FunctionInsertedIntoPaymentTermsTextIsStored()
 		{

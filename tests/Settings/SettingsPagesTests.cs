@@ -16,7 +16,7 @@ using Xunit;
 namespace Alrato.Tests.Settings
 {
 	/// <summary>
-	/// Issue 13: the Settings pages of number series, document layouts and e-mail templates, each
+	/// The Settings pages of number series, document layouts and e-mail templates, each
 	/// shown in a window with its controller made by the view, on the program's database.
 	/// </summary>
 	public class SettingsPagesTests
@@ -148,7 +148,7 @@ namespace Alrato.Tests.Settings
 		}
 
 		/// <summary>
-		/// Issue 28: every column option of an items layout is on the Columns group, and what is ticked
+		/// Every column option of an items layout is on the Columns group, and what is ticked
 		/// there is stored with the layout and shown again after the database is reopened.
 		/// </summary>
 		[Fact]
@@ -186,7 +186,7 @@ namespace Alrato.Tests.Settings
 		}
 
 		/// <summary>
-		/// Issue 26: the opened Phone numbers group of Company info shows its list under its header, and a number
+		/// The opened Phone numbers group of Company info shows its list under its header, and a number
 		/// added there is stored with the company.
 		/// </summary>
 		[Fact]

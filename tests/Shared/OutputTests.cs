@@ -19,7 +19,7 @@ using Xunit;
 namespace Alrato.Tests.Shared
 {
 	/// <summary>
-	/// Issue 21: a document's PDF from its editor and from the print preview.
+	/// A document's PDF from its editor and from the print preview.
 	/// </summary>
 	public class OutputTests
 	{
@@ -127,7 +127,7 @@ namespace Alrato.Tests.Shared
 	}
 
 	/// <summary>
-	/// Issue 21: a document sent by e-mail through the vendor's server, and the error dialog with its
+	/// A document sent by e-mail through the vendor's server, and the error dialog with its
 	/// report to the vendor (the stand-in of the online service).
 	/// </summary>
 	[Collection("Online")]

@@ -10,9 +10,9 @@ using Xunit;
 namespace Alrato.Tests.Shell
 {
     /// <summary>
-    /// Issue 32: started with no database, OK on the select-database dialog's default creates the default
+    /// Started with no database, OK on the select-database dialog's default creates the default
     /// database (&lt;name&gt;.ffen) in the user's folder and the link that later starts open;
-    /// issue 38: without the link, the dialog offers that database to open.
+    /// without the link, the dialog offers that database to open.
     /// </summary>
     public class DefaultDatabaseTests
     {
@@ -76,7 +76,7 @@ namespace Alrato.Tests.Shell
             Assert.True(File.Exists(database), string.Join(", ", Directory.GetFiles(Path.Combine(home, "Invoicing"))));
             Assert.Equal(database, new ShellShortcut(BootStrapper.DatabaseLinkPath).Path);
 
-            // Issue 38: without the link, the next start offers the default database to open, and OK opens it.
+            // Without the link, the next start offers the default database to open, and OK opens it.
             File.Delete(BootStrapper.DatabaseLinkPath);
             run = new ProgramRun();
             ended = run.Run(step, TimeSpan.FromMinutes(1));

@@ -11,7 +11,7 @@ using Xunit;
 namespace Alrato.Tests.Shell
 {
     /// <summary>
-    /// Issue 33: the warning bar's "Register a licence key" opens the licence wizard on its key page, where
+    /// The warning bar's "Register a licence key" opens the licence wizard on its key page, where
     /// a made-up key is refused with the program's message.
     /// </summary>
     public class LicenceWizardTests

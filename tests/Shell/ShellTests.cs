@@ -11,7 +11,7 @@ using Xunit;
 namespace Alrato.Tests.Shell
 {
     /// <summary>
-    /// Issue 12: the program starts on a new database, registers the company on the first run and opens
+    /// The program starts on a new database, registers the company on the first run and opens
     /// the main window.
     /// </summary>
     [Collection("Online")]

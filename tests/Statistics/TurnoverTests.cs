@@ -11,7 +11,7 @@ using Xunit;
 namespace Alrato.Tests.Statistics
 {
 	/// <summary>
-	/// Issue 20: the turnover chart (TurnoverControl with its TurnoverController) in a window, on the
+	/// The turnover chart (TurnoverControl with its TurnoverController) in a window, on the
 	/// program's database with invoices stored by the test.
 	/// </summary>
 	public class TurnoverTests

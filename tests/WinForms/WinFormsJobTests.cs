@@ -13,7 +13,7 @@ using Xunit;
 namespace Alrato.Tests.WinForms
 {
 	/// <summary>
-	/// Issue 8: 013's grid, data source and editors over the stand-in controls, on customers of a new
+	/// 013's grid, data source and editors over the stand-in controls, on customers of a new
 	/// database (run under Xvfb).
 	/// </summary>
 	public class WinFormsJobTests

@@ -111,7 +111,7 @@ namespace Alrato.Ff.App.UI.Settings
             filling = true;
             try
             {
-                // The same steps as ShowLayot, run now rather than on the next handle creation.
+                // The same steps as ShowLayot, without the handler it leaves for later handle creations.
                 EnableBindingManager = false;
                 bool items = layout is ItemsDocumentLayout;
                 groupColumns.Visible = items;

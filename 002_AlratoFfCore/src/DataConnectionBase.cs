@@ -714,7 +714,7 @@ namespace Alrato.Ff.Core
                 Initialize.RegisterQueryNavigator(Domain);
                 Initialize.RegisterSecurity(Domain);
                 Initialize.RegisterEventService(Domain);
-                Initialize.RegisterFilerService(Domain);
+                Initialize.RegisterFilterService(Domain);
                 Domain.TransactionalUpdate = true;
 				Domain.InitializeSystemObjects += InitSystemObjects;
 

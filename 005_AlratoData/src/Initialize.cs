@@ -84,9 +84,8 @@ namespace Alrato.Data
             }
         }
 
-        public static void RegisterFilerService(Domain domain)
+        public static void RegisterFilterService(Domain domain)
         {
-            // The key is "FilterService", which differs from the method name.
             if (!IsRegistered(domain, "FilterService"))
             {
                 domain.RegisterService(typeof(FilterService));

@@ -225,7 +225,7 @@ namespace Alrato.Ff.App.Logic {
 		/// Each check is isolated, so a failure in customer messages still lets product messages
 		/// run. All exceptions are swallowed.
 		/// </summary>
-		public void OnDoBackroundOnlineChecks(Session session) {
+		public void OnDoBackgroundOnlineChecks(Session session) {
 			try {
 				ShowCustomerMessages(session);
 			} catch {}

@@ -190,7 +190,7 @@ namespace Alrato.Ff.App.Logic
 					{
 						foreach( Type subType in this.ImplementationTypes )
 						{
-							if( subType.IsGenericTypeDefinition && GenericArgumentsAreEqual( type, subType ) )
+							if( subType.IsGenericTypeDefinition && ImplementsGenericDefinition( type, subType ) )
 								return subType;
 						}
 						return null;
@@ -220,17 +220,17 @@ namespace Alrato.Ff.App.Logic
 		}
 
 
-		private static bool GenericArgumentsAreEqual( Type type, Type t )
+		private static bool ImplementsGenericDefinition( Type type, Type t )
 		{
-			Type[] l = t.GetGenericArguments();
-			Type[] l1 = type.GetGenericArguments();
-			if( l.Length != l1.Length )
+			Type[] candidateArguments = t.GetGenericArguments();
+			Type[] definitionArguments = type.GetGenericArguments();
+			if( candidateArguments.Length != definitionArguments.Length )
 				return false;
-			foreach( Type i in t.GetInterfaces() )
-				if( i.IsGenericType && i.GetGenericTypeDefinition() == type )
+			foreach( Type implemented in t.GetInterfaces() )
+				if( implemented.IsGenericType && implemented.GetGenericTypeDefinition() == type )
 					return true;
-			for( Type b = t.BaseType; b != null; b = b.BaseType )
-				if( b.IsGenericType && b.GetGenericTypeDefinition() == type )
+			for( Type baseType = t.BaseType; baseType != null; baseType = baseType.BaseType )
+				if( baseType.IsGenericType && baseType.GetGenericTypeDefinition() == type )
 					return true;
 			return false;
 		}
@@ -828,10 +828,10 @@ namespace Alrato.Ff.App.Logic
 		{
 			try
 			{
-				Process forum = new Process();
-				forum.StartInfo.FileName = url;
-				forum.StartInfo.UseShellExecute = true;
-				forum.Start();
+				Process browser = new Process();
+				browser.StartInfo.FileName = url;
+				browser.StartInfo.UseShellExecute = true;
+				browser.Start();
 			}
 			catch
 			{

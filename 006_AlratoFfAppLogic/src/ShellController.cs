@@ -154,7 +154,7 @@ namespace Alrato.Ff.App.Logic
 
                 // Checks are queued only after the company profile is confirmed, so they never run
                 // against a missing profile.
-                System.Threading.ThreadPool.QueueUserWorkItem( DoBackroundOnlineChecks );
+                System.Threading.ThreadPool.QueueUserWorkItem( DoBackgroundOnlineChecks );
                 messageLogic.UpdateWarnings();
             }
         }
@@ -215,13 +215,13 @@ namespace Alrato.Ff.App.Logic
         /// Runs on a thread-pool thread with its own session, so the checks never share the UI
         /// context's session; the session is disposed when all three checks finish.
         /// </summary>
-        private void DoBackroundOnlineChecks( object state )
+        private void DoBackgroundOnlineChecks( object state )
         {
             using(Session s = DataContext.GetNewSession() )
             {
                 companyProfileLogic.OnDoBackgroundOnlineChecks( s );
-                messageLogic.OnDoBackroundOnlineChecks( s );
-                upgradeLogic.OnDoBackroundOnlineChecks( s );
+                messageLogic.OnDoBackgroundOnlineChecks( s );
+                upgradeLogic.OnDoBackgroundOnlineChecks( s );
             }
         }
 

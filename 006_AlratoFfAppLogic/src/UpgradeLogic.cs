@@ -226,7 +226,7 @@ namespace Alrato.Ff.App.Logic {
 			}
 		}
 		
-		public void OnDoBackroundOnlineChecks(DataObjects.NET.Session session) {
+		public void OnDoBackgroundOnlineChecks(DataObjects.NET.Session session) {
 			try {
 				CheckForUpgrades();
 			} catch {}

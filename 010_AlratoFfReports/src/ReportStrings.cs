@@ -14,12 +14,12 @@ namespace Alrato.Ff.Reports {
         /// Falls back to the English text, then to a placeholder, so a caption is never null.
         /// </summary>
         public static string Get(string key) {
-            return ResourceMananger.GetString(key) 
+            return ResourceManager.GetString(key) 
                 ?? ReportStringsEnglish.ResourceManager.GetString(key) 
                 ?? Strings.StringIsMissingText;
         }
 
-        public static ResourceManager ResourceMananger {
+        public static ResourceManager ResourceManager {
             get {
                 string currentCulture;
                 // Outside a report the first domain's default culture is used, and "English" when

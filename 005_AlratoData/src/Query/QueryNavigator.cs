@@ -412,7 +412,7 @@ namespace Alrato.Data.Query
                 int objIndex = queryResult.IndexOf(obj);
                 if (objIndex >= 0)
                 {
-                    int lastIndex;
+                    int previousPage;
                     int currentIndex = -1;
                     // Steps back a page at a time until the object is visible or the first visible
                     // index stops changing, which keeps the loop from running forever past the
@@ -420,13 +420,13 @@ namespace Alrato.Data.Query
                     while (objIndex < FirstVisibleIndex && currentIndex != FirstVisibleIndex)
                     {
                         currentIndex = FirstVisibleIndex;
-                        CurrentPageIndex = (lastIndex = CurrentPageIndex) - 1;
+                        CurrentPageIndex = CurrentPageIndex - 1;
                     }
                     currentIndex = -1;
                     while (objIndex > LastVisibleIndex && currentIndex != LastVisibleIndex)
                     {
-                        CurrentPageIndex = (lastIndex = CurrentPageIndex) + 1;
-                        currentIndex = lastIndex;
+                        CurrentPageIndex = (previousPage = CurrentPageIndex) + 1;
+                        currentIndex = previousPage;
                     }
                     if (objIndex >= FirstVisibleIndex && objIndex <= LastVisibleIndex)
                         return true;

@@ -10,13 +10,13 @@ namespace Alrato.Data.Services {
 		/// Filters a queryresult.
 		/// </summary>
 		/// <param name="source">The queryresult to filter.</param>
-		/// <param name="requiredPaermission">The required permission a DataObject must have to not be filtered out.</param>
+		/// <param name="requiredPermission">The required permission a DataObject must have to not be filtered out.</param>
 		/// <returns>The filtered QueryResult.</returns>
 
-		public virtual QueryResult FilterByPermission(QueryResult source, IPermission requiredPaermission) {
+		public virtual QueryResult FilterByPermission(QueryResult source, IPermission requiredPermission) {
 			// A fresh target is created on each call, so the only duplicates removed are those
 			// already inside the source.
-			return FilterByPermission(source, Session.CreateQueryResult(), requiredPaermission);
+			return FilterByPermission(source, Session.CreateQueryResult(), requiredPermission);
 		}
 
 		/// <summary>

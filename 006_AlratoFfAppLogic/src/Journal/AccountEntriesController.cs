@@ -79,12 +79,12 @@ namespace Alrato.Ff.App.Logic.Journal
 
 				case "ReopenSelectdItem":
 					// The key spelling "ReopenSelectdItem" has to match the tool key in the view.
-					ReopenSelectdEntry();
+					ReopenSelectedEntry();
 					break;
 			}
 		}
 
-		private void ReopenSelectdEntry()
+		private void ReopenSelectedEntry()
 		{
 			AccountService accountService = Session.GetService<AccountService>();
 			foreach (Voucher voucher in View.SelectedItems)

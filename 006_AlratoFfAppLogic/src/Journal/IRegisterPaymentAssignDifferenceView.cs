@@ -14,7 +14,7 @@ namespace Alrato.Ff.App.Logic.Journal
 		/// When true, the difference is booked as a correction entry.
 		/// </summary>
 		bool CreateCorrectionEntry { get; set; }
-		void LoadInvoices(List<DiscountSpecifedAccountEntry> invoiceEntries);
+		void LoadInvoices(List<DiscountSpecifiedAccountEntry> invoiceEntries);
 		/// <summary>
 		/// Shows the difference amount the correction would post.
 		/// </summary>

@@ -20,7 +20,7 @@ namespace Alrato.Ff.App.Logic.Journal
 			get { return (IRegisterPaymentAssignDifferenceView)base.View; }
 		}
 
-		private List<DiscountSpecifedAccountEntry> invoiceEntries;
+		private List<DiscountSpecifiedAccountEntry> invoiceEntries;
 		private decimal paidAmount;
 		private List<IAccountEntry> selectedAccountEntries;
 
@@ -30,11 +30,11 @@ namespace Alrato.Ff.App.Logic.Journal
 			this.paidAmount = amount;
 
 			AccountService accountService = Session.GetService<AccountService>();
-			List<DiscountSpecifedAccountEntry> suggestedPayment = accountService.SuggestPayment(selectedAccountEntries, paidAmount);
+			List<DiscountSpecifiedAccountEntry> suggestedPayment = accountService.SuggestPayment(selectedAccountEntries, paidAmount);
 			// A null or empty suggestion falls back to zero discounts for every selected invoice.
 			if (suggestedPayment != null && suggestedPayment.Count > 0)
 			{
-				invoiceEntries = suggestedPayment.FindAll(delegate(DiscountSpecifedAccountEntry e)
+				invoiceEntries = suggestedPayment.FindAll(delegate(DiscountSpecifiedAccountEntry e)
 				{
 					// Only invoices can take a discount, so other suggested entries are dropped.
 					return e.Entry is Invoice;
@@ -43,12 +43,12 @@ namespace Alrato.Ff.App.Logic.Journal
 			else
 			{
 				// Capacity is the selection size, an upper bound, since only invoices are added.
-				invoiceEntries = new List<DiscountSpecifedAccountEntry>(selectedAccountEntries.Count);
+				invoiceEntries = new List<DiscountSpecifiedAccountEntry>(selectedAccountEntries.Count);
 				foreach (IAccountEntry accountEntry in selectedAccountEntries)
 				{
 					if (accountEntry is Invoice)
 					{
-						invoiceEntries.Add(new DiscountSpecifedAccountEntry(accountEntry, 0));
+						invoiceEntries.Add(new DiscountSpecifiedAccountEntry(accountEntry, 0));
 					}
 				}
 			}
@@ -57,7 +57,7 @@ namespace Alrato.Ff.App.Logic.Journal
 			UpdateCorrectionAmount();
 		}
 
-		public List<DiscountSpecifedAccountEntry> InvoiceEntries
+		public List<DiscountSpecifiedAccountEntry> InvoiceEntries
 		{
 			get { return invoiceEntries; }
 		}
@@ -98,7 +98,7 @@ namespace Alrato.Ff.App.Logic.Journal
 			}
 
 			decimal discountAmount = 0;
-			foreach (DiscountSpecifedAccountEntry e in invoiceEntries)
+			foreach (DiscountSpecifiedAccountEntry e in invoiceEntries)
 			{
 				discountAmount += e.DiscountAmount;
 			}

@@ -137,7 +137,7 @@ namespace Alrato.Ff.App.Logic.Journal
                 List<IAccountEntry> entries = new List<IAccountEntry>(this.entries);
                 // For example an invoice of 100 paid with 98 and a discount of 2 gets a
                 // cash-discount entry of 2.
-                foreach (DiscountSpecifedAccountEntry entry in assignEntriesView.Controller.InvoiceEntries)
+                foreach (DiscountSpecifiedAccountEntry entry in assignEntriesView.Controller.InvoiceEntries)
                 {
                     // Only create a correction entry if the user has written a amount.
                     if (entry.DiscountAmount != 0)
@@ -195,12 +195,12 @@ namespace Alrato.Ff.App.Logic.Journal
 
                 // Get the account decided entries based on the amount.
                 // The method gets the payment suggestion.
-                var acountEntries = Session.GetService<AccountService>().SuggestPayment(customer, View.Amount);
+                var accountEntries = Session.GetService<AccountService>().SuggestPayment(customer, View.Amount);
                 // A null suggestion leaves the current selection as it is.
-                if (acountEntries != null)
+                if (accountEntries != null)
                 {
                     var entries = new List<Voucher>();
-                    foreach (var entry in acountEntries)
+                    foreach (var entry in accountEntries)
                     {
                         entries.Add((Voucher) entry.Entry);
                     }

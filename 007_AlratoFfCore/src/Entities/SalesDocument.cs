@@ -125,7 +125,7 @@ namespace Alrato.Ff.Core.Entities
 
 		#region Fields
 
-		int vatSpecificationCacheVersiondId;
+		int vatSpecificationCacheVersionId;
 		List<VatSpecifiedAmount> vatSpecificationCache;
 		bool suspendCalculation;
 
@@ -149,7 +149,7 @@ namespace Alrato.Ff.Core.Entities
 			decimal netTotalCalc = 0.00m;
 			decimal vatTotalCalc = 0.00m;
 
-			bool singleVatGroup = false;
+			bool severalVatGroups = false;
 			VatGroup distinctVatGroup = null;
 
 			// Drops the cached VAT specification so the VatSpecification read below rebuilds it
@@ -165,13 +165,13 @@ namespace Alrato.Ff.Core.Entities
 				grossTotalBeforeCalc += si.GrossTotal;
 
 				// calc distinct VatGroup
-				if (filterNoVatMode && !singleVatGroup)
+				if (filterNoVatMode && !severalVatGroups)
 				{
 					VatGroup vatGroup = si.VatGroup;
 					if (distinctVatGroup == null)
 						distinctVatGroup = vatGroup;
 					else if (distinctVatGroup != vatGroup) // distinct VatGroup
-						singleVatGroup = true;
+						severalVatGroups = true;
 				}
 			}
 
@@ -206,7 +206,7 @@ namespace Alrato.Ff.Core.Entities
 			SetProtectedProperty("RoundingAmount", Calc.GetRoundingAmount(GrossTotal, RoundingMode));
 			// Null when the items have more than one VAT group, when there are no items, or in
 			// NoVat mode.
-			SetProtectedProperty("DistinctVatGroup", singleVatGroup ? null : distinctVatGroup);
+			SetProtectedProperty("DistinctVatGroup", severalVatGroups ? null : distinctVatGroup);
 		}
 
 		#endregion
@@ -223,7 +223,7 @@ namespace Alrato.Ff.Core.Entities
 			{
 				// The cache is valid only for the VersionID it was built at; any change to the
 				// document produces a new version and forces a rebuild.
-				if (vatSpecificationCache == null || vatSpecificationCacheVersiondId != VersionID)
+				if (vatSpecificationCache == null || vatSpecificationCacheVersionId != VersionID)
 				{
 					Dictionary<long, VatSpecifiedAmount> dict = new Dictionary<long, VatSpecifiedAmount>(2);
 					VatMode vatMode = VatMode;
@@ -253,7 +253,7 @@ namespace Alrato.Ff.Core.Entities
 							calculator.AddDiscountAndRound(vsa2, discount, vatMode);
 					}
 					// In NoVat mode an empty list is cached, so callers see no VAT lines.
-					vatSpecificationCacheVersiondId = VersionID;
+					vatSpecificationCacheVersionId = VersionID;
 					vatSpecificationCache = new List<VatSpecifiedAmount>(dict.Values);
 				}
 				return vatSpecificationCache;

@@ -196,14 +196,14 @@ namespace Alrato.Ff.Core.Services
     /// to settle the requested <paramref name="amount"/>, or <see langword="null"/> if no 
     /// suitable combination could be found.
     /// </returns>
-    public virtual List<DiscountSpecifedAccountEntry> SuggestPayment(Customer customer, decimal amount)
+    public virtual List<DiscountSpecifiedAccountEntry> SuggestPayment(Customer customer, decimal amount)
     {
       if (ReferenceEquals(customer, null))
         throw new ArgumentNullException("customer");
 
       // A zero amount needs no entries, so an empty list is returned rather than null.
       if (amount == 0)
-        return new List<DiscountSpecifedAccountEntry>(0);
+        return new List<DiscountSpecifiedAccountEntry>(0);
 
       List<IAccountEntry> openEntries = GetOpenEntries(customer);
       return SuggestPayment(openEntries, amount);
@@ -220,13 +220,13 @@ namespace Alrato.Ff.Core.Services
     /// to settle the requested <paramref name="amount"/>, or <see langword="null"/> if no 
     /// suitable combination could be found.
     /// </returns>
-    public virtual List<DiscountSpecifedAccountEntry> SuggestPayment(List<IAccountEntry> entries, decimal amount)
+    public virtual List<DiscountSpecifiedAccountEntry> SuggestPayment(List<IAccountEntry> entries, decimal amount)
     {
       if (entries == null)
         throw new ArgumentNullException("entries");
 
       if (amount == 0)
-        return new List<DiscountSpecifedAccountEntry>(0);
+        return new List<DiscountSpecifiedAccountEntry>(0);
 
       // The search is exponential: each entry yields up to three variants, so nine entries give up
       // to 27 variants and 2^27 subsets. With ten or more entries no search is made and null is
@@ -235,8 +235,8 @@ namespace Alrato.Ff.Core.Services
       {
         #region Find matching set
 
-        List<DiscountSpecifedAccountEntry> suggestions 
-          = new List<DiscountSpecifedAccountEntry>(entries.Count * 2);
+        List<DiscountSpecifiedAccountEntry> suggestions 
+          = new List<DiscountSpecifiedAccountEntry>(entries.Count * 2);
 
         // Each entry gets one variant with its cash discount, one with its rounding amount
         // negated, and one with no adjustment, so the search can match the amount with or without
@@ -245,17 +245,17 @@ namespace Alrato.Ff.Core.Services
         {
           var invoice = entry as Invoice;
           if (invoice != null && invoice.PaymentTerms.CashDiscount != 0)
-            suggestions.Add(new DiscountSpecifedAccountEntry(entry, invoice.PaymentTerms.CashDiscount));
+            suggestions.Add(new DiscountSpecifiedAccountEntry(entry, invoice.PaymentTerms.CashDiscount));
 
           var salesDocument = entry as SalesDocument;
           if (salesDocument != null && salesDocument.RoundingAmount != 0)
-            suggestions.Add(new DiscountSpecifedAccountEntry(entry, -salesDocument.RoundingAmount));
+            suggestions.Add(new DiscountSpecifiedAccountEntry(entry, -salesDocument.RoundingAmount));
 
-          suggestions.Add(new DiscountSpecifedAccountEntry(entry, 0));
+          suggestions.Add(new DiscountSpecifiedAccountEntry(entry, 0));
         }
 
-        List<List<DiscountSpecifedAccountEntry>> list
-          = CreatePowerSet<DiscountSpecifedAccountEntry>(suggestions.ToArray());
+        List<List<DiscountSpecifiedAccountEntry>> list
+          = CreatePowerSet<DiscountSpecifiedAccountEntry>(suggestions.ToArray());
 
         decimal paymentSum; int currentEntry;
         foreach (var items in list)

@@ -257,8 +257,8 @@ namespace Alrato.WinForms.Data {
 			}
 
 			// Requested fields
-			foreach (string requestedFielName in doband.Fields) {
-				Type propertyType = ResolveFieldNameDeep(doband, requestedFielName, out columnAlias, out readOnly, out queryText);
+			foreach (string requestedFieldName in doband.Fields) {
+				Type propertyType = ResolveFieldNameDeep(doband, requestedFieldName, out columnAlias, out readOnly, out queryText);
 				if (!band.Columns.Exists(columnAlias))
 					band.Columns.Add(columnAlias, propertyType);
 				else
@@ -270,7 +270,7 @@ namespace Alrato.WinForms.Data {
 				band.Columns[columnAlias].ReadOnly = readOnly ? DefaultableBoolean.True : DefaultableBoolean.Default;
 				// The Tag keeps the requested field path; reading and saving values go by the Tag,
 				// not the column key.
-				band.Columns[columnAlias].Tag = requestedFielName;
+				band.Columns[columnAlias].Tag = requestedFieldName;
 			}
 
 			// Remove unused columns

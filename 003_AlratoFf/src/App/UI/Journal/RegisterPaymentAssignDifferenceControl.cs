@@ -49,7 +49,7 @@ namespace Alrato.Ff.App.UI.Journal
             set { createCorrectionEntry.Checked = value; }
         }
 
-        public void LoadInvoices(List<DiscountSpecifedAccountEntry> invoiceEntries)
+        public void LoadInvoices(List<DiscountSpecifiedAccountEntry> invoiceEntries)
         {
             invoices.DataSource = null;
             invoices.DataSource = invoiceEntries;

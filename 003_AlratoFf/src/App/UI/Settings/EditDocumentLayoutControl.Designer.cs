@@ -64,7 +64,7 @@ namespace Alrato.Ff.App.UI.Settings
         private UltraExpandableGroupBox groupColumns;
         private UltraCheckEditor chkPrintProductCode;
         // Spacing settings of a later version, which this version's entity has no properties for:
-        // made, so ShowLayot finds it, but placed on no panel.
+        // made, so ShowLayout finds it, but placed on no panel.
         private UltraExpandableGroupBox groupMiscSpace;
         private UltraCheckEditor chkPrintProductPosition;
         private UltraCheckEditor chkPrintProductQuantity;
@@ -111,7 +111,7 @@ namespace Alrato.Ff.App.UI.Settings
             filling = true;
             try
             {
-                // The same steps as ShowLayot, without the handler it leaves for later handle creations.
+                // The same steps as ShowLayout, without the handler it leaves for later handle creations.
                 EnableBindingManager = false;
                 bool items = layout is ItemsDocumentLayout;
                 groupColumns.Visible = items;

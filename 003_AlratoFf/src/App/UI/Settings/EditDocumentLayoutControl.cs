@@ -36,7 +36,7 @@ namespace Alrato.Ff.App.UI.Settings
             set { Visible = value; }
         }
 
-        public void ShowLayot(DocumentLayout layout)
+        public void ShowLayout(DocumentLayout layout)
         {
             // Reading Handle forces the window handle to be created now, so the handler below
             // is also run directly right after it is attached.

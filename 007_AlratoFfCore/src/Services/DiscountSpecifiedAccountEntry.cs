@@ -6,9 +6,9 @@ namespace Alrato.Ff.Core.Services
 	/// Discount is a fraction of the entry's account amount. Setting either Discount or
 	/// DiscountAmount recalculates the other, so the two always stay consistent.
 	/// </summary>
-	public class DiscountSpecifedAccountEntry
+	public class DiscountSpecifiedAccountEntry
 	{
-		public DiscountSpecifedAccountEntry(IAccountEntry entry, decimal cashDiscount)
+		public DiscountSpecifiedAccountEntry(IAccountEntry entry, decimal cashDiscount)
 		{
 			Entry = entry;
 			Discount = cashDiscount;

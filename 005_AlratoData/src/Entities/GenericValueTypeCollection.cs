@@ -190,7 +190,7 @@ namespace Alrato.Data.Entities
 		public void Insert(int index, T item)
 		{
 			// The item is inserted into the source at index.
-			source.Insert(index, (object)item);
+			source.Insert(index, item);
 			Changed();
 		}
 
@@ -243,7 +243,7 @@ namespace Alrato.Data.Entities
 		public void Add(T item)
 		{
 			// Boxing to object selects the source's untyped Add.
-			source.Add((object)item);
+			source.Add(item);
 			Changed();
 		}
 

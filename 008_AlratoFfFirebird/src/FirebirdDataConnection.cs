@@ -408,7 +408,7 @@ namespace Alrato.Ff.Firebird
         {
             // The domain connects to the local path, which for a network file is the cached copy,
             // not the share.
-            CreateDomain("firebird://SYSDBA:accesskey@/" + this.localDatabasePath, this.createDatabaseIfNotExists);
+            CreateDomain("firebird://SYSDBA:masterkey@/" + this.localDatabasePath, this.createDatabaseIfNotExists);
         }
     }
 }

@@ -48,6 +48,23 @@ namespace Alrato.Tests.Data
 		}
 
 		[Fact]
+		public void StoredFieldConditionTakesItsFieldsTypeAndLikeMatchesInMemory()
+		{
+			using (var data = new DataDomain())
+			using (Session session = data.Domain.CreateSession())
+			{
+				data.AddItems(session, 3);
+				StoredQuery query = null;
+				session.ExecTransactionally(delegate { query = session.CreateObject<StoredQuery>(typeof(DataItem)); });
+				var number = query.AddCondition<IQueryFieldCondition>("Number", Operator.GreaterThan, "1");
+				Assert.Equal(1, number.Value);
+				query.AddCondition<IQueryFieldCondition>("Name", Operator.Like, "C%");
+				var items = session.CreateQuery("Select DataItem").Execute().Cast<DataItem>();
+				Assert.Equal(new[] { "c" }, items.Where(query.Validates).Select(i => i.Name));
+			}
+		}
+
+		[Fact]
 		public void NavigatorPagesThroughSortedResult()
 		{
 			using (var data = new DataDomain())

@@ -105,13 +105,13 @@ namespace Alrato.Data.Entities
     }
 
     /// <summary>
-    /// Value is set before Field is assigned, so FieldObject is still null at this point and the
-    /// value is stored unconverted.
+    /// Value is set once Field and the owner are assigned, so it is converted to the field's type
+    /// and its change notice reaches the owner.
     /// </summary>
     protected virtual void OnCreate(IQueryConditionOwner owner, string f, Operator op, object value)
     {
-      Value = value;
       OnCreate(owner, f, op);
+      Value = value;
     }
 
     protected virtual void OnCreate(IQueryConditionOwner owner, IQueryFieldCondition template)

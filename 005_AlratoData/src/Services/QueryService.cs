@@ -463,6 +463,9 @@ namespace Alrato.Data.Services
                         queryValue = ((string)queryValue).ToLower();
                     if (op == Query.Operator.Contains)
                         return ((string)objValue).Contains((string)queryValue);
+                    if (op == Query.Operator.Like)
+                        return Regex.IsMatch((string)objValue,
+                            "^" + Regex.Escape((string)queryValue).Replace("%", ".*").Replace("_", ".") + "$", RegexOptions.Singleline);
                 }
                 if (op == Query.Operator.Equal || op == Query.Operator.NotEqual)
                 {
